@@ -78,7 +78,8 @@ public partial class BattleScene : CSceneBase
         EM_BattleType_Random,
         EM_BattleType_TopBoard,
         EM_BattleType_PVE,
-        EM_BattleType_Endless
+        EM_BattleType_Endless,
+        EM_BattleType_Multi
     }
     public enum EMGameOverType
     {
@@ -297,7 +298,7 @@ public partial class BattleScene : CSceneBase
         while (CTankManager.Instance.Enemys.Count < m_objCurStage.nEnemyLimit && m_listEnemyRemain.Count > 0)
         {
             CTBLInfo.ST_StageEnemy enemy = m_listEnemyRemain[0];
-            CTankManager.Instance.AddEnemy(enemy, new Vector3(enemy.nX, 0, enemy.nY), -1, enemy.nDropPropID, type: CTankBase.EM_TankType.EM_TankType_Enemy, deadCallback: onDead, bRemove: true);
+            CTankManager.Instance.AddEnemy(enemy, new Vector3(enemy.nX, 0, enemy.nY), -1, enemy.nDropPropID, emTankType: CTankBase.EM_TankType.EM_TankType_Enemy, dlgDead: onDead);
             m_listEnemyRemain.Remove(enemy);
 
         }
@@ -310,7 +311,7 @@ public partial class BattleScene : CSceneBase
             for (int i = 0; i < m_listEnemyRemain.Count; ++i, --i)
             {
                 CTBLInfo.ST_StageEnemy enemy = m_listEnemyRemain[i];
-                CTankManager.Instance.AddEnemy(enemy, new Vector3(enemy.nX, 0, enemy.nY), -1, enemy.nDropPropID, type: CTankBase.EM_TankType.EM_TankType_Enemy, deadCallback: null, bRemove: true);
+                CTankManager.Instance.AddEnemy(enemy, new Vector3(enemy.nX, 0, enemy.nY), -1, enemy.nDropPropID, emTankType: CTankBase.EM_TankType.EM_TankType_Enemy, dlgDead: null);
                 m_listEnemyRemain.Remove(enemy);
             }
         }
@@ -615,7 +616,7 @@ public partial class BattleScene : CSceneBase
             if (m_listEnemyRemain.Count > 0)
             {
                 CTBLInfo.ST_StageEnemy enemy = m_listEnemyRemain[0];
-                CTankManager.Instance.AddEnemy(enemy, new Vector3(enemy.nX, 0, enemy.nY), -1, enemy.nDropPropID, type: CTankBase.EM_TankType.EM_TankType_Enemy, deadCallback: onDead, bRemove: true);
+                CTankManager.Instance.AddEnemy(enemy, new Vector3(enemy.nX, 0, enemy.nY), -1, enemy.nDropPropID, emTankType: CTankBase.EM_TankType.EM_TankType_Enemy, dlgDead: onDead);
                 m_listEnemyRemain.Remove(enemy);
             }
             CTimeCtrlManager.Instance.StopTimer(key);

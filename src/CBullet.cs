@@ -85,7 +85,7 @@ public class CBullet : MonoBehaviour
             if (bDestroy && pTerrain != null && pTerrain.bCheckBullet)
             {
                 // Terrain that checks bullets only stops shots whose camp differs from its own.
-                bDestroy = bDestroy && pTerrain.emCampType != m_emBulletType;
+                bDestroy = bDestroy && (int)pTerrain.emCampType != (int)m_emBulletType;
             }
             if (bDestroy && bHitTerrainDestroy && pTerrain != null && pTerrain.Lev <= m_nLevel)
             {
@@ -118,7 +118,7 @@ public class CBullet : MonoBehaviour
             CTankBase pTank = null;
             bDestroy = (pTank = collisionInfo.gameObject.GetComponent<CTankBase>()) != null;
             // A tank of the shot's own camp takes no hit and leaves the shot alive.
-            bDestroy = bDestroy && pTank.m_emType != m_emBulletType; //阵营分别
+            bDestroy = bDestroy && (int)pTank.m_emType != (int)m_emBulletType; //阵营分别
             if (bDestroy)
             {
                 pTank.OnHit(this);

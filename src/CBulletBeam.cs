@@ -75,7 +75,7 @@ public class CBulletBeam : CBullet
             //碰撞坦克
             CTankBase pTank = null;
             bDestroy = (pTank = collisionInfo.gameObject.GetComponent<CTankBase>()) != null;
-            bDestroy = bDestroy && pTank.m_emType != m_emBulletType; //阵营分别
+            bDestroy = bDestroy && (int)pTank.m_emType != (int)m_emBulletType; //阵营分别
             if (bDestroy)
             {
                 pTank.OnHit(this);

@@ -423,6 +423,12 @@ public class CTBLInfo
 		EM_COSTTYPE_Gold,
 	}
 
+	// An enemy driven by the game counts once in the battle's enemy list.
+	public enum TankModel
+	{
+		AI = 1,
+	}
+
 protected   bool    m_bInited = false;
 private     CTBLInfo() { }
 static      CTBLInfo m_Instance = null;

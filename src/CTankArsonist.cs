@@ -167,7 +167,7 @@ public class CTankArsonist : CTankBase {
 
 		Vector3 beginPos = transform.position + pos * 0.5f + Vector3.up*0.5f;
 		GameObject go = null;
-		if(m_emType == EM_TankType.Self)
+		if(m_emType == EM_TankType.EM_TankType_Self)
 		{
 			go = Instantiate(m_objBullet, beginPos, Quaternion.identity) as GameObject;
 		}

@@ -97,9 +97,9 @@ public class CUIBattleResult : CUIBase
                        m_uiPVEBoxCover.delay = 99999;
                        m_uiPVEBoxCover.Reset();
                        m_bIsOpened = false;
-                       // Relies on enum order: every value from PVE_Normal up counts as PVE,
+                       // Relies on enum order: every value from PVE up counts as PVE,
                        // TopBoard as PVP, and everything else as crusade.
-                       if (BattleScene.m_emBattleType >= BattleScene.EM_BattleType.EM_BattleType_PVE_Normal)
+                       if (BattleScene.m_emBattleType >= BattleScene.EM_BattleType.EM_BattleType_PVE)
                            PVEOver(obj);
                        else if (BattleScene.m_emBattleType == BattleScene.EM_BattleType.EM_BattleType_TopBoard)
                            PVPOver(obj);
@@ -151,7 +151,7 @@ public class CUIBattleResult : CUIBase
 
                     //update money to base
                     CPlayerInfo.Instance.m_pBaseInfo.nMoney = json["nowCoin"].AsInt;
-                    CPlayerInfo.Instance.m_pBaseInfo.nGold = json["nowCsh"].AsInt;
+                    CPlayerInfo.Instance.m_pBaseInfo.nGold = json["nowCash"].AsInt;
                     // Called without a null check, unlike in PVEOver.
                     CPlayerInfo.Instance.m_dlgBaseInfo();
 

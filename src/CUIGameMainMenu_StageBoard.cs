@@ -158,7 +158,7 @@ public class CUIGameMainMenu_StageBoard : MonoBehaviour {
                 }
 
                 break;
-            case  EM_Type.EM_Type_Shop:
+            case  EM_Type.EM_Type_Shop: {
                 // The info box shows the stage picked for battle, not just the highlighted one,
                 // since a locked stage never sets ReadyStageID.
                 SetStageInfo(BattleScene.ReadyStageID);
@@ -177,9 +177,9 @@ public class CUIGameMainMenu_StageBoard : MonoBehaviour {
                 TweenPosition t5 =  TweenPosition.Begin(m_objStageInfo, 0.2f, m_vInfoHide);
                 t5.onFinished.Clear();
                 t5.onFinished.Add(new EventDelegate(OnStageInfoHide));
-                break;
+                break; }
 
-            case EM_Type.EM_Type_PVP:
+            case EM_Type.EM_Type_PVP: {
                 NGUITools.SetActive(m_objRankBoard, true);
                 NGUITools.SetActive(m_objStageSelect, false);
                 NGUITools.SetActive(m_objShop, false);
@@ -194,7 +194,7 @@ public class CUIGameMainMenu_StageBoard : MonoBehaviour {
                 TweenPosition t2 =  TweenPosition.Begin(m_objStageInfo, 0.2f, m_vInfoShow);
                 t2.onFinished.Clear();
 
-                break;
+                break; }
         }
 
         // The tank slot is rebuilt only when the current tank changed, avoiding a reload on each

@@ -43,9 +43,9 @@ public class CUIMainBoardListInfo : MonoBehaviour
         m_nScore = json["endlessScore"].AsInt;
 
 
-        // Rank shows for EM_World1 and score for EM_EndLess. Other tab types leave the label
+        // Rank shows for EM_PK and score for EM_EndLess. Other tab types leave the label
         // unchanged.
-        if (type == CUIMainBoard_List.EM_TabType.EM_World1)
+        if (type == CUIMainBoard_List.EM_TabType.EM_PK)
         {
             m_uiLabelNum.text = "" + m_nRank;
         }

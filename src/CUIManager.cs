@@ -166,7 +166,7 @@ public class CUIManager
         }
     }
     //创建UI
-    public void CreateUI(EM_UIList type, bool bFirstVisible, LoadComplete dlg = null, object data = null)
+    public void CreateUI(EM_UIList type, bool bFirstVisible = true, LoadComplete dlg = null, object data = null)
     {
         CUIBase uiSp = null;
         CUIBase uiPrefabSp = null;

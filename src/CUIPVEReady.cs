@@ -201,7 +201,7 @@ public class CUIPVEReady : CUIBase
             int code    = json["code"].AsInt;
             if ( code == 0 )
             {
-                CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.Common_NoSp), CUIMsgBox.EM_MSGBOX_TYPE.EM_MSGBOX_OK);
+                CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.Common_NoSp), true);
             }
             else if ( code == 1 )
             {

@@ -166,7 +166,7 @@ public class CUIPVEReadyStart : CUIBase
                             }
                             else
                             {
-                                CUIMsgBox.Show( CStringMgr.GetSString( CStringMgr.CONTENT.Common_NoDiamond ), CUIMsgBox.EM_MSGBOX_TYPE.EM_MSGBOX_OK );
+                                CUIMsgBox.Show( CStringMgr.GetSString( CStringMgr.CONTENT.Common_NoDiamond ), true );
                             }
                         });
                     }

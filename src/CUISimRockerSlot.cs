@@ -44,7 +44,7 @@ public class CUISimRockerSlot : MonoBehaviour
 						// claims it, but either way the scan stops at that first empty press.
 						if (objClicked == null)
 						{
-							if (CUISimRocker.emSimRockerType == CUISimRocker.EMType.FloatRocker)
+							if (CUISimRocker.emSimRockerType == CUISimRocker.EM_SIMROCKER.FOLLOW)
 							{
 								Vector3 vPos = CUIManager.Inst.GetUICamera().ScreenToWorldPoint(vScreenPos);
 								transform.position = vPos;
@@ -72,7 +72,7 @@ public class CUISimRockerSlot : MonoBehaviour
 					objClicked = UICamera.Raycast(vScreenPos, out hit) ? hit.collider.gameObject : null;
 					if (objClicked == null)
 					{
-						if (CUISimRocker.emSimRockerType == CUISimRocker.EMType.FloatRocker)
+						if (CUISimRocker.emSimRockerType == CUISimRocker.EM_SIMROCKER.FOLLOW)
 						{
 							Vector3 vPos = CUIManager.Inst.GetUICamera().ScreenToWorldPoint(vScreenPos);
 							transform.position = vPos;

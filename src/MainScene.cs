@@ -42,7 +42,7 @@ public class MainScene : CSceneBase
                 return;
             }
 
-            // Any battle type other than PVE, TopBoard or NormalStage opens the endless-mode
+            // Any battle type other than PVE, TopBoard or Random opens the endless-mode
             // screen.
             if (BattleScene.m_emBattleType == BattleScene.EM_BattleType.EM_BattleType_PVE)
             {
@@ -52,7 +52,7 @@ public class MainScene : CSceneBase
             {
                 CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_PVPModle);
             }
-            else if (BattleScene.m_emBattleType == BattleScene.EM_BattleType.EM_BattleType_NormalStage)
+            else if (BattleScene.m_emBattleType == BattleScene.EM_BattleType.EM_BattleType_Random)
             { 
                 CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_RandomReady);
             }

@@ -132,8 +132,7 @@ public class TopboardScene : PVPScene
             }
             else if (stTerrain != null)
             {
-                Vector3 pos = new Vector3(stStageTerrain.nX, 0, stStageTerrain.nY);
-                AddTerrain(stTerrain, pos, stStageTerrain);
+                AddTerrain(stTerrain, new Vector3(stStageTerrain.nX, 0, stStageTerrain.nY), stStageTerrain);
             }
         }
 
