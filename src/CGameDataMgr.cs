@@ -1,0 +1,73 @@
+using UnityEngine;
+
+/// <summary>
+/// Local saves in PlayerPrefs: the last account and the game settings (shadow, stick type, music,
+/// sound). Also the engine's log hook.
+/// </summary>
+public class CGameDataMgr
+{
+    protected const string KEY_ACCOUNT = "Account";
+    protected const string KEY_PASSWORD = "Password";
+    protected const string KEY_SHADOW = "ShadowOpen";
+    protected const string KEY_ROCKER = "SimRockerType";
+    protected const string KEY_MUSIC = "OpenMusic";
+    protected const string KEY_SOUND = "OpenSound";
+
+    private static CGameDataMgr m_Instance = new CGameDataMgr();
+    public static CGameDataMgr Instance
+    {
+        get { return m_Instance; }
+    }
+
+    private CGameDataMgr()
+    {
+    }
+
+    public void LoadAccount(out string strName, out string strPwd)
+    {
+        strName = PlayerPrefs.GetString(KEY_ACCOUNT, string.Empty);
+        strPwd = PlayerPrefs.GetString(KEY_PASSWORD, string.Empty);
+    }
+
+    public void SaveAccount(string strName, string strPwd)
+    {
+        PlayerPrefs.SetString(KEY_ACCOUNT, strName);
+        PlayerPrefs.SetString(KEY_PASSWORD, strPwd);
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>
+    /// Unsaved settings keep their current values. The audio flags save themselves when they change,
+    /// so they are read before any is set and music is set last: that save then holds every loaded value.
+    /// </summary>
+    public void LoadGameConfig()
+    {
+        bool bSound = PlayerPrefs.GetInt(KEY_SOUND, CAudioManager.Inst.bOpenSound ? 1 : 0) == 1;
+        bool bMusic = PlayerPrefs.GetInt(KEY_MUSIC, CAudioManager.Inst.bOpenMusic ? 1 : 0) == 1;
+        CUISimRocker.bShadowOpen = PlayerPrefs.GetInt(KEY_SHADOW, CUISimRocker.bShadowOpen ? 1 : 0) == 1;
+        CUISimRocker.emSimRockerType = (CUISimRocker.EM_SIMROCKER)PlayerPrefs.GetInt(KEY_ROCKER, (int)CUISimRocker.emSimRockerType);
+        CAudioManager.Inst.bOpenSound = bSound;
+        CAudioManager.Inst.bOpenMusic = bMusic;
+    }
+
+    public void SaveGameConfig()
+    {
+        PlayerPrefs.SetInt(KEY_SHADOW, CUISimRocker.bShadowOpen ? 1 : 0);
+        PlayerPrefs.SetInt(KEY_ROCKER, (int)CUISimRocker.emSimRockerType);
+        PlayerPrefs.SetInt(KEY_MUSIC, CAudioManager.Inst.bOpenMusic ? 1 : 0);
+        PlayerPrefs.SetInt(KEY_SOUND, CAudioManager.Inst.bOpenSound ? 1 : 0);
+        PlayerPrefs.Save();
+    }
+
+    /// <summary>
+    /// Hooked to Application.RegisterLogCallback. Exceptions go to standard error with their stack;
+    /// Debug.Log is not used here, since it would call this hook again.
+    /// </summary>
+    public void ProcessException(string condition, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception)
+        {
+            System.Console.Error.WriteLine("Exception: " + condition + "\n" + stackTrace);
+        }
+    }
+}

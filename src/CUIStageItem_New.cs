@@ -1,0 +1,67 @@
+using UnityEngine;
+
+/// <summary>
+/// One stage on the campaign map (CUIPVEReady_New): chapter-stage label, lock and the three goal
+/// stars. A click on an open stage makes it the battle stage and opens the stage detail screen.
+/// </summary>
+public class CUIStageItem_New : MonoBehaviour
+{
+    public UILabel m_uiLabelStage;
+    public UISprite m_uiSpriteIcon;
+    public GameObject m_objLock;
+    public GameObject[] m_objStars;
+
+    protected int m_nStageID;
+    protected bool m_bLock;
+
+    void Start()
+    {
+        UIEventListener.Get(gameObject).onClick = OnClickItem;
+    }
+
+    public void SetStageInfo(int nStageID)
+    {
+        m_nStageID = nStageID;
+        CTBLInfo.ST_Stage stage = CTBLInfo.Inst.GetStageByID(nStageID);
+        if (stage != null)
+        {
+            m_uiLabelStage.text = stage.nChapter + "-" + stage.nStage;
+        }
+        RefreshLock();
+    }
+
+    /// <summary>
+    /// One flag per star; 1 means that goal was reached.
+    /// </summary>
+    public void SetTarget(int[] aryTarget)
+    {
+        for (int i = 0; i < m_objStars.Length && i < aryTarget.Length; ++i)
+        {
+            NGUITools.SetActive(m_objStars[i], aryTarget[i] == 1);
+        }
+    }
+
+    public void RefreshLock()
+    {
+        m_bLock = m_nStageID > Mathf.Max(CPlayerInfo.Instance.StageProgress, 1);
+        NGUITools.SetActive(m_objLock, m_bLock);
+        CTBLInfo.ST_Stage stage = CTBLInfo.Inst.GetStageByID(m_nStageID);
+        if (stage != null)
+        {
+            m_uiSpriteIcon.spriteName = m_bLock ? stage.strLockIconName : stage.strIconName;
+        }
+    }
+
+    public void OnClickItem(GameObject go)
+    {
+        if (m_bLock)
+        {
+            CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.UI_NotPassPreStage), true);
+            return;
+        }
+        BattleScene.ReadyStageID = m_nStageID;
+        BattleScene.m_emBattleType = BattleScene.EM_BattleType.EM_BattleType_PVE;
+        BattleScene.nBuyLifeCount = 3;
+        CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_PVEReadyStart, true);
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Parameterless notification, e.g. DestoryThinTimed.DestoryCallback.
+/// </summary>
+public delegate void Callback();

@@ -1,0 +1,343 @@
+// Stand-in for the Unity player loop: the host API the Player and tests drive (frames, input, roots), plus message dispatch.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Host
+    {
+        public const float FrameDelta = 1f / 30f;
+
+        internal static List<GameObject> s_roots = new List<GameObject>();
+        private static bool s_inFrame;
+        private static List<Object> s_destroyQueue = new List<Object>();
+        private static string s_pendingLevel;
+        private static string s_assetsPath;
+
+        private class Timer
+        {
+            public float due;
+            public MonoBehaviour owner;
+            public string method;
+        }
+        private static List<Timer> s_timers = new List<Timer>();
+
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static bool QuitRequested { get; set; }
+        public static Vector3 PointerPosition { get; set; }
+
+        // Layer names by index, read from Assets/Layers.txt (`index name` a line).
+        public static string[] LayerNames { get { if (s_layers == null) s_layers = LoadLayers(); return s_layers; } }
+        private static string[] s_layers;
+
+        // Folder holding Resources/ and Scenes/: from the current directory, then the program's folder, upwards.
+        public static string AssetsPath
+        {
+            get
+            {
+                if (s_assetsPath == null)
+                    s_assetsPath = FindAssets(Directory.GetCurrentDirectory()) ?? FindAssets(AppContext.BaseDirectory);
+                return s_assetsPath;
+            }
+            set { s_assetsPath = value; s_layers = null; }
+        }
+
+        private static string FindAssets(string dir)
+        {
+            for (; dir != null; dir = Path.GetDirectoryName(dir))
+                if (Directory.Exists(Path.Combine(dir, "Assets")))
+                    return Path.Combine(dir, "Assets");
+            return null;
+        }
+
+        private static string[] LoadLayers()
+        {
+            string[] names = new string[32];
+            for (int i = 0; i < 32; i++)
+                names[i] = "";
+            string file = AssetsPath == null ? null : Path.Combine(AssetsPath, "Layers.txt");
+            if (file != null && File.Exists(file))
+            {
+                foreach (string line in File.ReadAllLines(file))
+                {
+                    string[] p = line.Trim().Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    int i;
+                    if (p.Length == 2 && int.TryParse(p[0], out i) && i >= 0 && i < 32)
+                        names[i] = p[1].Trim();
+                }
+            }
+            return names;
+        }
+
+        // Live roots (scene and DontDestroyOnLoad), in creation order.
+        public static List<GameObject> Roots { get { return s_roots.FindAll(g => !g.m_isAsset && !g.m_destroyed); } }
+
+        public static void SetKey(KeyCode k, bool down) { Input.SetKey(k, down); }
+        public static void SetAxis(string name, float v) { Input.SetAxis(name, v); }
+
+        // Server requests (WWW) not yet seen done by the game.
+        public static int PendingRequests { get { return WWW.Pending; } }
+
+        // An active object by name, or by a slash path whose last names match its own and its parents' names.
+        public static GameObject Resolve(string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            foreach (GameObject root in Roots)
+            {
+                GameObject g = Search(root, parts);
+                if (g != null)
+                    return g;
+            }
+            return null;
+        }
+
+        private static GameObject Search(GameObject go, string[] parts)
+        {
+            if (!go.activeInHierarchy)
+                return null;
+            if (go.name == parts[parts.Length - 1])
+            {
+                Transform t = go.transform;
+                int i = parts.Length - 1;
+                for (; i >= 0 && t != null && t.name == parts[i]; i--)
+                    t = t.parent;
+                if (i < 0)
+                    return go;
+            }
+            foreach (Transform c in go.transform.m_children.ToArray())
+            {
+                GameObject g = Search(c.gameObject, parts);
+                if (g != null)
+                    return g;
+            }
+            return null;
+        }
+
+        // The slash path of an object from its root.
+        public static string PathOf(GameObject go)
+        {
+            string p = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+                p = t.name + "/" + p;
+            return p;
+        }
+
+        // One frame: Start for new behaviours, Update, Invoke timers, physics, LateUpdate, then destroys and a level load.
+        public static void Frame()
+        {
+            s_inFrame = true;
+            try
+            {
+                Time.Advance(FrameDelta);
+                Input.NextFrame();
+                foreach (MonoBehaviour b in LiveBehaviours())
+                {
+                    if (!b.m_started && b.m_awoken && b.isActiveAndEnabled && !b.m_destroyed)
+                    {
+                        b.m_started = true;
+                        Call(b, "Start", null);
+                    }
+                }
+                RunPhase("Update");
+                RunTimers();
+                Physics.Simulate(Time.deltaTime);
+                RunPhase("LateUpdate");
+                while (s_destroyQueue.Count > 0)
+                {
+                    Object o = s_destroyQueue[0];
+                    s_destroyQueue.RemoveAt(0);
+                    DestroyNow(o);
+                }
+            }
+            finally
+            {
+                s_inFrame = false;
+            }
+            if (s_pendingLevel != null)
+            {
+                string level = s_pendingLevel;
+                s_pendingLevel = null;
+                LoadLevelNow(level);
+            }
+        }
+
+        private static void RunPhase(string message)
+        {
+            foreach (MonoBehaviour b in LiveBehaviours())
+                if (b.m_started && b.isActiveAndEnabled && !b.m_destroyed)
+                    Call(b, message, null);
+        }
+
+        // Behaviours on active objects, depth first from the roots.
+        private static List<MonoBehaviour> LiveBehaviours()
+        {
+            List<MonoBehaviour> list = new List<MonoBehaviour>();
+            foreach (GameObject root in Roots)
+                Gather(root, list);
+            return list;
+        }
+
+        private static void Gather(GameObject go, List<MonoBehaviour> list)
+        {
+            if (!go.m_activeSelf)
+                return;
+            foreach (Component c in go.m_components)
+                if (c is MonoBehaviour)
+                    list.Add((MonoBehaviour)c);
+            foreach (Transform t in go.transform.m_children)
+                Gather(t.gameObject, list);
+        }
+
+        // Awake for behaviours of an object that is (now) active, and of its active children.
+        internal static void AwakeTree(GameObject go)
+        {
+            if (!go.activeInHierarchy)
+                return;
+            List<MonoBehaviour> list = new List<MonoBehaviour>();
+            Gather(go, list);
+            foreach (MonoBehaviour b in list)
+                if (b.gameObject.activeInHierarchy)
+                    AwakeOne(b);
+        }
+
+        internal static void AwakeOne(MonoBehaviour b)
+        {
+            if (b.m_awoken || b.m_destroyed)
+                return;
+            b.m_awoken = true;
+            Call(b, "Awake", null);
+        }
+
+        internal static void LoadLevel(string name)
+        {
+            if (s_inFrame)
+                s_pendingLevel = name;
+            else
+                LoadLevelNow(name);
+        }
+
+        private static void LoadLevelNow(string name)
+        {
+            foreach (GameObject root in Roots)
+                if (!root.m_keepOnLoad)
+                    DestroyNow(root);
+            Application.s_loadedLevelName = name;
+            ViewLoader.LoadScene(name);
+        }
+
+        internal static void QueueDestroy(Object o)
+        {
+            if (!s_inFrame)
+                DestroyNow(o);
+            else if (!s_destroyQueue.Contains(o))
+                s_destroyQueue.Add(o);
+        }
+
+        // OnDestroy for behaviours that had their Awake, then the object is gone (a GameObject with its children).
+        internal static void DestroyNow(Object o)
+        {
+            if (o.m_destroyed)
+                return;
+            GameObject go = o as GameObject;
+            if (go != null)
+            {
+                List<GameObject> all = new List<GameObject>();
+                CollectTree(go, all);
+                foreach (GameObject g in all)
+                    foreach (Component c in g.m_components.ToArray())
+                        if (c is MonoBehaviour && ((MonoBehaviour)c).m_awoken && !c.m_destroyed)
+                            Call(c, "OnDestroy", null);
+                go.transform.SetParentRaw(null);
+                s_roots.Remove(go);
+                foreach (GameObject g in all)
+                {
+                    foreach (Component c in g.m_components)
+                        c.m_destroyed = true;
+                    g.m_destroyed = true;
+                }
+                return;
+            }
+            Component comp = o as Component;
+            if (comp is Transform)
+                return;
+            if (comp != null)
+            {
+                if (comp is MonoBehaviour && ((MonoBehaviour)comp).m_awoken)
+                    Call(comp, "OnDestroy", null);
+                comp.m_gameObject.m_components.Remove(comp);
+            }
+            o.m_destroyed = true;
+        }
+
+        private static void CollectTree(GameObject go, List<GameObject> all)
+        {
+            all.Add(go);
+            foreach (Transform t in go.transform.m_children)
+                CollectTree(t.gameObject, all);
+        }
+
+        internal static void AddInvoke(MonoBehaviour b, string method, float t)
+        {
+            s_timers.Add(new Timer { due = Time.time + t, owner = b, method = method });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour b, string method)
+        {
+            s_timers.RemoveAll(x => x.owner == (object)b && (method == null || x.method == method));
+        }
+
+        private static void RunTimers()
+        {
+            List<Timer> due = s_timers.FindAll(x => x.due <= Time.time);
+            s_timers.RemoveAll(due.Contains);
+            due.Sort((a, b) => a.due.CompareTo(b.due));
+            foreach (Timer t in due)
+            {
+                if (!t.owner.m_destroyed)
+                    Call(t.owner, t.method, null);
+            }
+        }
+
+        private static Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+
+        // The most-derived declaration of a method by name (private too) with at most one parameter.
+        private static MethodInfo FindMethod(Type type, string name)
+        {
+            MethodInfo m;
+            if (s_methods.TryGetValue((type, name), out m))
+                return m;
+            for (Type t = type; t != null && m == null; t = t.BaseType)
+                foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (mi.Name == name && mi.GetParameters().Length <= 1 && !mi.IsGenericMethodDefinition)
+                    {
+                        m = mi;
+                        break;
+                    }
+            s_methods[(type, name)] = m;
+            return m;
+        }
+
+        // Calls a message on a component if it has one; an exception is logged and the frame goes on.
+        internal static bool Call(Component c, string name, object arg)
+        {
+            MethodInfo m = FindMethod(c.GetType(), name);
+            if (m == null)
+                return false;
+            try
+            {
+                m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+            }
+            catch (ArgumentException e)
+            {
+                Debug.LogError(c.GetType().Name + "." + name + ": " + e.Message);
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine's Rigidbody and ForceMode: a velocity that Physics.Simulate adds to the position each step.
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Impulse
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public float mass = 1f;
+        public bool isKinematic;    // set in a view: not moved, forces ignored, still a body for overlap tests
+
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (!isKinematic)
+                velocity = velocity + force * (1f / mass);
+        }
+    }
+}
