@@ -774,12 +774,12 @@ public class CTankBase : MonoBehaviour
 
 		// -1 stops the tank by zeroing the vector but keeps m_nDirection, so the facing rotation
 		// stays put. -2 picks a random value from 0 to 3. Any other value is clamped between None
-		// and Right.
+		// and Up, the highest direction code.
 		if ( direction != -1  )
 		{
 			m_nDirection	= (direction == -2 ? Random.Range(0, 4) : direction);
             m_nDirection    = System.Math.Max(m_nDirection, (int)EM_Direction.EM_Direction_None);
-            m_nDirection    = System.Math.Min(m_nDirection, (int)EM_Direction.EM_Direction_Right);
+            m_nDirection    = System.Math.Min(m_nDirection, (int)EM_Direction.EM_Direction_Up);
 			m_vDirection	= Constants.GetDirectionByInt(m_nDirection);
 			m_vCantMoveDir	= Vector3.zero;
 		}
