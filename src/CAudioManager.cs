@@ -13,12 +13,17 @@ public class CAudioManager
         get { return m_Instance; }
     }
 
+    /// <summary>
+    /// Starts from the saved switches, so a screen shown before the settings are loaded shows them.
+    /// </summary>
     private CAudioManager()
     {
+        m_bOpenMusic = PlayerPrefs.GetInt(CGameDataMgr.KEY_MUSIC, 1) == 1;
+        m_bOpenSound = PlayerPrefs.GetInt(CGameDataMgr.KEY_SOUND, 1) == 1;
     }
 
-    protected bool m_bOpenMusic = true;
-    protected bool m_bOpenSound = true;
+    protected bool m_bOpenMusic;
+    protected bool m_bOpenSound;
     protected GameObject m_objAudio;
     protected AudioSource m_pSoundSource;
     protected Dictionary<AudioClip, AudioSource> m_dicMusic = new Dictionary<AudioClip, AudioSource>();

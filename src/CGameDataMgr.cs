@@ -10,8 +10,8 @@ public class CGameDataMgr
     protected const string KEY_PASSWORD = "Password";
     protected const string KEY_SHADOW = "ShadowOpen";
     protected const string KEY_ROCKER = "SimRockerType";
-    protected const string KEY_MUSIC = "OpenMusic";
-    protected const string KEY_SOUND = "OpenSound";
+    public const string KEY_MUSIC = "OpenMusic";
+    public const string KEY_SOUND = "OpenSound";
 
     private static CGameDataMgr m_Instance = new CGameDataMgr();
     public static CGameDataMgr Instance

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The logged-in role: currencies, SP, tanks, equipment, bag props and supplies. Init loads it
 /// with role_getInfo; the replies of other commands patch it through the members below. The
-/// Money, Gold and SP setters call m_dlgBaseInfo so every currency view redraws.
+/// Money, Gold, SP and Icon setters call m_dlgBaseInfo so every view of them redraws.
 /// </summary>
 public class CPlayerInfo
 {
@@ -127,7 +127,7 @@ public class CPlayerInfo
     public string Icon
     {
         get { return m_pBaseInfo.strAvatar; }
-        set { m_pBaseInfo.strAvatar = value; }
+        set { m_pBaseInfo.strAvatar = value; m_dlgBaseInfo(); }
     }
 
     public int Money
@@ -145,7 +145,16 @@ public class CPlayerInfo
     public int SP
     {
         get { return m_nSP; }
-        set { m_nSP = value; m_dlgBaseInfo(); }
+        set
+        {
+            m_nSP = value;
+            // Stopped first at maxSp, so the views drawn below show MAX or +n instead of a countdown.
+            if (m_nMaxSP > 0 && m_nSP >= m_nMaxSP)
+            {
+                m_timeCtrlSP.Stop();
+            }
+            m_dlgBaseInfo();
+        }
     }
 
     public int CurTank

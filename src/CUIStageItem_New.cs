@@ -22,6 +22,7 @@ public class CUIStageItem_New : MonoBehaviour
     public void SetStageInfo(int nStageID)
     {
         m_nStageID = nStageID;
+        name = "Stage" + nStageID;      // one node per stage, found by its stage
         CTBLInfo.ST_Stage stage = CTBLInfo.Inst.GetStageByID(nStageID);
         if (stage != null)
         {

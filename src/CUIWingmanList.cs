@@ -20,9 +20,10 @@ public class CUIWingmanList : CUIBase {
 
 	// Use this for initialization
 	void Start () {
-        // Close only hides the list; the created items remain.
+        // Close only hides the list; the created items remain. It hides the screen under the type it
+        // was opened as (EM_UIList_Wingman), which has no class of its own.
         UIEventListener.Get(m_uiBtnClose.gameObject).onClick += (GameObject go) => {
-            CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_WingmanList, false);
+            CUIManager.Inst.SetUIVisible(m_emType, false);
         };
 
         // Creates m_nMaxNum (10) copies of the item prefab, adds them to the grid in order, then

@@ -369,10 +369,10 @@ namespace GameServer
                 // Notice board and shop
                 ["notice_get"] = (p, a) => new JsonObject
                 {
-                    ["list"] = new JsonArray(new JsonObject
+                    ["list"] = Arr(Fixed.Notices.Select(n => (JsonNode)new JsonObject
                     {
-                        ["title"] = "Notice", ["secondTitle"] = "Welcome", ["text"] = "Welcome to the battlefield!\\nGood luck, commander.", ["type"] = 1, ["tag"] = 1,
-                    }),
+                        ["title"] = n.Title, ["secondTitle"] = n.SecondTitle, ["text"] = n.Text, ["type"] = n.Type, ["tag"] = n.Tag,
+                    })),
                 },
                 ["shop_getInfo"] = (p, a) => new JsonObject
                 {
@@ -404,7 +404,10 @@ namespace GameServer
                     JsonObject r = Bal(p, "code", 0);
                     if (claim && ready)
                     {
-                        r = new JsonObject { ["code"] = 1, ["income"] = Give(p, Fixed.OLGiftCoin), ["price"] = 0, ["itemID"] = 0, ["nowCoin"] = p.Coin, ["nowCash"] = p.Cash };
+                        // A chest offer shows its contents and credits nothing until dailyOL_buyReward.
+                        p.OLChest = ++p.OLClaims % Fixed.OLChestEvery == 0;
+                        JsonObject income = p.OLChest ? new JsonObject { ["coin"] = Fixed.OLChestCoin } : Give(p, Fixed.OLGiftCoin);
+                        r = new JsonObject { ["code"] = 1, ["income"] = income, ["price"] = p.OLChest ? Fixed.OLChestCash : 0, ["itemID"] = p.OLChest ? Fixed.OLChestItem : 0, ["nowCoin"] = p.Coin, ["nowCash"] = p.Cash };
                     }
                     if (!claim || ready) p.OLNext = Store.Clock().AddMilliseconds(Fixed.OLTimeMs);
                     r["dailyOLRewardTime"] = Store.OLLeft(p);
@@ -412,15 +415,18 @@ namespace GameServer
                 },
                 ["dailyOL_buyReward"] = (p, a) =>
                 {
+                    if (!p.OLChest || I(a, 0) != Fixed.OLChestItem) return Bal(p, "code", 0);
                     if (!Pay(p, 0, Fixed.OLChestCash)) return Bal(p, "code", 2);
+                    p.OLChest = false;
                     JsonObject income = Give(p, Fixed.OLChestCoin);
                     JsonObject r = Bal(p, "code", 1);
                     r["income"] = income;
                     return r;
                 },
 
-                // Payment: unpaid unless a test marked the player paid. [2] is the daily gift bought with diamonds.
-                ["pay_add"] = (p, a) => Code(p.Paid ? 1 : 0),
+                // Payment: a recharge is recorded and always answered unpaid; the rewards need a player a test marked paid.
+                // [2] is the daily gift bought with diamonds.
+                ["pay_add"] = (p, a) => { p.PayRequests.Add(I(a, 0)); return Code(0); },
                 ["pay_getInfo"] = (p, a) =>
                 {
                     var r = new JsonObject

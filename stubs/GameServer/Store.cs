@@ -25,7 +25,8 @@ namespace GameServer
         public const int TopFights = 5, TopWinCoin = 100, TopLoseCoin = 20, TopRivals = 3;
         public const int TopRewardMin = 1, TopRewardMax = 10, TopRewardCoin = 500, TopRewardCash = 50;
         public const int RecSpPerDay = 5, FriendPointPerSp = 10, FriendRandom = 5, WelcomeCoin = 100, ListSize = 50;
-        public const int OLGiftCoin = 100, OLChestCash = 20, OLChestCoin = 500;
+        // Every second online gift is a chest offer (item OLChestItem) bought with diamonds instead of a free gift.
+        public const int OLGiftCoin = 100, OLChestCash = 20, OLChestCoin = 500, OLChestItem = 1, OLChestEvery = 2;
         public const int ShopFreeCdMs = 86400000;   // a lucky draw is free once a day
         // Shop pages: 1 lucky draws, 2 coins, 3 diamonds. Price types: 1 coin, 2 diamonds, 3 real money (pay_add, unpaid).
         // The two draws hand out fixed equips: an Engine, then a Gun (the tutorial composes and swaps these).
@@ -35,6 +36,11 @@ namespace GameServer
             new ShopItem { ItemID = 2, Page = 1, PriceType = 2, Price = 20, EquipID = 10101, Name = "Lucky draw" },
             new ShopItem { ItemID = 11, Page = 2, PriceType = 2, Price = 10, Coin = 1000, Name = "1000 coins" },
             new ShopItem { ItemID = 21, Page = 3, PriceType = 3, Price = 6, Cash = 60, Name = "60 diamonds" },
+        };
+        public static readonly (string Title, string SecondTitle, string Text, int Type, int Tag)[] Notices =
+        {
+            ("Notice", "Welcome", "Welcome to the battlefield!\\nGood luck, commander.", 1, 1),
+            ("Event", "Double coins", "This weekend every stage pays double coins.", 2, 0),
         };
         public const int PayGiftCoin = 500, BuyGiftPrice = 50, BuyGiftCoin = 1000, FirstRewardCash = 100, TotalRewardCash = 200, TotalPayNeed = 100;
     }
@@ -53,7 +59,9 @@ namespace GameServer
         public string Account, Password, PlayerID, SessionID, NickName = "", Avatar = "";
         public int Coin = Fixed.StartCoin, Cash = Fixed.StartCash, Sp = Fixed.StartSp, Stage = Fixed.StartStage, GuideStep = Fixed.StartGuideStep;
         public int EndlessMaxLevel, FriendPoint, RecSpCount, CurTank = Fixed.StartTank, TopNum, BestTopNum, TopCount, CrusadeID = 1;
-        public bool CrusadeFighting, Paid, FirstRewardTaken, TotalRewardTaken, PayGiftTaken, BuyGiftTaken;
+        public int OLClaims;
+        public bool CrusadeFighting, Paid, FirstRewardTaken, TotalRewardTaken, PayGiftTaken, BuyGiftTaken, OLChest;
+        public List<int> PayRequests = new List<int>();   // pay_add amounts, all answered unpaid
         public DateTime SpTime, OLNext, Day;
         public Dictionary<int, int> Tanks = new Dictionary<int, int> { { Fixed.StartTank, 1 } };
         public Dictionary<int, int> Props = new Dictionary<int, int>(), Supplys = new Dictionary<int, int>();

@@ -269,7 +269,7 @@ static class Program
         if (toggle != null)
             Console.WriteLine("  toggle " + path + " " + (toggle.value ? "on" : "off"));
         if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
-            Console.WriteLine("  sprite " + path + " " + sprite.spriteName);
+            Console.WriteLine("  sprite " + path + " " + sprite.spriteName + Tint(sprite.color));
         if ((button != null && button.isEnabled) || go.GetComponent<UIImageButton>() != null)
             Console.WriteLine("  button " + path);
         for (int c = 0; c < go.transform.childCount; c++)
@@ -278,6 +278,12 @@ static class Program
             if (child != null && child.activeSelf)
                 ShowTree(child, path + "/" + child.name);
         }
+    }
+
+    // A widget tinted other than white (a switched-off toggle, say) shows its colour.
+    static string Tint(Color c)
+    {
+        return c == Color.white ? "" : " color " + Num(c.r) + "," + Num(c.g) + "," + Num(c.b) + (c.a == 1f ? "" : "," + Num(c.a));
     }
 
     static string Quote(string s)

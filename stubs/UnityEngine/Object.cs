@@ -132,7 +132,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(from);
                     Type ft = f.FieldType;
-                    if (typeof(Delegate).IsAssignableFrom(ft))
+                    if (typeof(Delegate).IsAssignableFrom(ft) || ft == typeof(Guid))    // a Guid is not serialized: the copy keeps its own
                         continue;
                     if (v is Object)
                         v = Remap((Object)v, map);
