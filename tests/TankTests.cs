@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 
 /// <summary>The tank and equipment jobs (J16-J19, J7) played through the Player from the main board.</summary>
@@ -10,7 +11,6 @@ public class TankTests
     static string Play(PlayerRun run, string account, string script)
     {
         string shown = run.Play(PlayerRun.Login(account) + script);
-        System.IO.File.AppendAllText("/tmp/tank_out.txt", shown + "\n----ERR\n" + run.Errors);
         Assert.DoesNotContain("Exception", run.Errors);
         return shown;
     }
@@ -26,7 +26,7 @@ public class TankTests
             string shown = Play(run, "tankbag", OpenBag + "click m_uiButtonRight\nclick m_uiButtonBuy\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiButtonBuyDiamond\nshow");
             Assert.Contains("m_uiLabelTankName \"飓风\"", shown);
-            Assert.Contains("m_uiLabelTankPrice \"5/20\"", shown);
+            Assert.Contains("m_uiLabelTankPrice \"5/10\"", shown);
             Assert.Contains("零件不足", shown);
             Assert.Contains("钻石不足", shown);
             Assert.False(p.Tanks.ContainsKey(4));
@@ -54,7 +54,7 @@ public class TankTests
             Assert.Contains("m_uiLabelSpecial \"5/10\"", shown);
             Assert.Contains("零件不足", shown);
             Assert.Contains("钻石不足，无法升星", shown);
-            Assert.Contains("m_uiLabelSpecialDiamond \"200\"", shown);   // browsed to star 2
+            Assert.Contains("m_uiSlotNext/m_uiObjRoot/m_ojbStar/Star5 star", shown);   // browsed to star 2 of 3
             Assert.Equal(1, p.Tanks[1]);
 
             p.Props[101] = 10;
@@ -78,7 +78,60 @@ public class TankTests
             string shown = Play(run, "tankequip", OpenBag + "click Gun/m_uiButtonSlot\nshow\nclick EquipListItem(Clone)\nclick m_uiButtonLevelUp\n"
                 + "click m_uiButtonLevelUp\nshow\nclick m_uiCloseBtn\nclick m_uiButtonEquip\nshow\nclick Gun/m_uiButtonSlot\n"
                 + "click EquipListItem(Clone)\nclick m_uiButtonSell\nshow\nclick m_uiOkBtn\nshow");
-            System.IO.File.WriteAllText("/tmp/x.txt", shown);
+            Assert.Contains("m_uiLabelLevelUpCost \"150\"", shown);
+            Assert.Contains("金币不足", shown);
+            Assert.Contains("Gun/m_uiLabelLev \"LV 2\"", shown);
+            Assert.Contains("确定出售这件装备吗", shown);
+            Assert.True(b.Active);
+            Assert.Equal(2, b.Level);
+            Assert.False(p.Equips.ContainsKey(a.Tid));
+            Assert.Equal(50, p.Coin);
+
+            b.Level = 5;
+            p.Equips["gunm"] = new Equip { Tid = "gunm", EquipID = 10101 };
+            shown = Play(run, "tankequip", OpenBag + "click Gun/m_uiButtonSlot\nclick m_uiButtonCompose\nclick m_uiOKBtn\nshow\n"
+                + "click m_uiToggleBtn\nshow\nclick m_uiOKBtn\nshow");
+            Assert.Contains("m_uiButtonCompose \"升级\"", shown);          // at max level compose replaces level-up
+            Assert.Contains("m_uiLabelCount \"已选择：0\"", shown);          // OK with nothing ticked stays silent
+            Assert.DoesNotContain("screen Msg", shown);
+            Assert.Contains("m_uiLabelExp \"50/100\"", shown);
+            Assert.Equal(50, b.Exp);
+            Assert.Equal(10101, b.EquipID);
+            Assert.False(p.Equips.ContainsKey("gunm"));
+        }
+    }
+
+    [Fact]
+    public void WingmanScreenOpensAndCloses()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            run.Veteran("tankwing");
+            string shown = Play(run, "tankwing", "click m_uiSpriteAssistantIcon\nshow\nclick m_uiBtnClose\nshow\nclick m_uiSpriteAssistantIcon\nshow");
+            string[] shows = Regex.Split(shown, "(?=screen MainBoard)");
+            Assert.Equal(4, shows.Length);
+            Assert.Contains("screen Wingman(Clone)", shows[1]);
+            Assert.Contains("button Wingman(Clone)/Anchor/Panel/m_uiBtnClose", shows[1]);
+            Assert.DoesNotContain("screen Wingman", shows[2]);
+            Assert.Contains("screen Wingman(Clone)", shows[3]);
+        }
+    }
+
+    [Fact]
+    public void AvatarChangesOnlyToIconsOfOwnedTanks()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            PlayerRecord p = run.Veteran("tankicon");
+            string shown = Play(run, "tankicon", "click m_uiSpritePlayerIcon\nshow\nclick Icon1\nshow\nclick Icon2\nshow");
+            string[] shows = Regex.Split(shown, "(?=screen MainBoard)");
+            Assert.Contains("IconSprite1 Head04", shows[1]);
+            Assert.Contains("m_objLock/Lock1 lock", shows[1]);
+            Assert.Contains("screen SelectIcon", shows[2]);                     // the locked icon did nothing
+            Assert.DoesNotContain("screen SelectIcon", shows[3]);
+            Assert.Contains("m_uiSpritePlayerIcon Head02", shows[3]);
+            Assert.Equal("Head02", p.Avatar);
+            Assert.Equal("Veteran", p.NickName);
         }
     }
 }

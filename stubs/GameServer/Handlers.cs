@@ -53,7 +53,8 @@ namespace GameServer
 
                 // Tanks
                 ["tank_buy"] = (p, a) => BuyTank(p, I(a, 0), false),
-                ["tank_buyByCash"] = (p, a) => BuyTank(p, I(a, 0), true),
+                // [id, 1] is the random tank offer (KikiGifts), sold at that tank's offer price.
+                ["tank_buyByCash"] = (p, a) => BuyTank(p, I(a, 0), true, I(a, 1) == 1 ? Fixed.TankOfferCash.GetValueOrDefault(I(a, 0), Fixed.TankBuyCash) : Fixed.TankBuyCash),
                 ["tank_lvup"] = (p, a) => LvUpTank(p, I(a, 0), false),
                 ["tank_lvupByCash"] = (p, a) => LvUpTank(p, I(a, 0), true),
                 ["tank_toggle"] = (p, a) =>
@@ -68,7 +69,7 @@ namespace GameServer
                 {
                     Equip e = GetEquip(p, S(a, 0));
                     if (e == null) return Code(3);
-                    int code = e.Level >= Fixed.EquipMaxLevel ? 0 : Pay(p, Fixed.EquipLvUpCoin, 0) ? 1 : 2;
+                    int code = e.Level >= Fixed.EquipMaxLevel ? 0 : Pay(p, Fixed.EquipLvUpCoin + Fixed.EquipLvUpCoinAdt * (e.Level - 1), 0) ? 1 : 2;
                     if (code == 1) e.Level++;
                     JsonObject r = Bal(p, "code", code);
                     r["nowLevel"] = e.Level;
@@ -203,9 +204,9 @@ namespace GameServer
                         ["preEnemy"] = CrusadeEnemy(p, p.CrusadeID - 1), ["curEnemy"] = CrusadeEnemy(p, p.CrusadeID), ["nextEnemy"] = CrusadeEnemy(p, p.CrusadeID + 1),
                     },
                 },
+                // A fight left without crusade_win (lost) may be fought again: the ready screen has no revive.
                 ["crusade_fight"] = (p, a) =>
                 {
-                    if (p.CrusadeFighting) return Code(0);
                     if (p.CrusadeID == Fixed.CrusadeSteps)
                     {
                         JsonObject income = Give(p, Fixed.CrusadeCoin * p.CrusadeID, Fixed.CrusadeCash);
@@ -220,7 +221,7 @@ namespace GameServer
                         p.Sp--;
                         p.CrusadeFighting = true;
                         r["otherPlayerID"] = o.PlayerID; r["otherTankID"] = o.CurTank; r["otherTankLevel"] = o.Tanks[o.CurTank];
-                        r["otherAvatar"] = o.Avatar; r["otherName"] = o.NickName;
+                        r["otherAvatar"] = o.Avatar; r["otherName"] = o.NickName; r["equips"] = EquipObjs(o);
                     }
                     return SpInfo(p, r);
                 },
@@ -255,8 +256,7 @@ namespace GameServer
                     p.TopCount--;
                     return new JsonObject
                     {
-                        ["code"] = 1, ["count"] = p.TopCount,
-                        ["equips"] = Arr(o.ActiveEquips().Select(e => (JsonNode)new JsonObject { ["equipID"] = e.EquipID, ["level"] = e.Level })),
+                        ["code"] = 1, ["count"] = p.TopCount, ["equips"] = EquipObjs(o),
                     };
                 },
                 ["top_list"] = (p, a) => new JsonObject
@@ -518,10 +518,10 @@ namespace GameServer
 
         static Equip GetEquip(PlayerRecord p, string tid) { Equip e; return p.Equips.TryGetValue(tid, out e) ? e : null; }
 
-        JsonObject BuyTank(PlayerRecord p, int id, bool byCash)
+        JsonObject BuyTank(PlayerRecord p, int id, bool byCash, int cash = Fixed.TankBuyCash)
         {
             int code = p.Tanks.ContainsKey(id) ? 3
-                : byCash ? (Pay(p, 0, Fixed.TankBuyCash) ? 1 : 2)
+                : byCash ? (Pay(p, 0, cash) ? 1 : 2)
                 : (UseParts(p, id, Fixed.TankBuyParts) ? 1 : 0);
             if (code == 1) p.Tanks[id] = 1;
             return TankReply(p, id, code);
@@ -600,6 +600,12 @@ namespace GameServer
             PlayerRecord o = Rival(p, step);
             if (o == null) return new JsonObject();
             return new JsonObject { ["crusadeID"] = step, ["tankID"] = o.CurTank, ["avatar"] = o.Avatar, ["name"] = o.NickName };
+        }
+
+        /// <summary>The active equips as the battle reads them: [{equipID, level}].</summary>
+        static JsonArray EquipObjs(PlayerRecord o)
+        {
+            return Arr(o.ActiveEquips().Select(e => (JsonNode)new JsonObject { ["equipID"] = e.EquipID, ["level"] = e.Level }));
         }
 
         static JsonObject TopEntry(PlayerRecord o)

@@ -17,7 +17,8 @@ namespace GameServer
         public const int SpBuyCash = 10, SpBuyAmount = 5;
         // A tank's parts are bag prop PartsPropBase + tank id (TBL/Tank DebrisType). Prices are those of tank 1.
         public const int PartsPropBase = 100, TankBuyParts = 10, TankBuyCash = 100, TankLvUpParts = 10, TankLvUpCash = 100, TankMaxLevel = 3;
-        public const int EquipLvUpCoin = 100, EquipMaxLevel = 10, EquipSellCoin = 50, ComposeExp = 50;
+        public static readonly Dictionary<int, int> TankOfferCash = new Dictionary<int, int> { [1] = 80, [4] = 150 };  // TBL/PlayerTank costCash
+        public const int EquipLvUpCoin = 100, EquipLvUpCoinAdt = 50, EquipMaxLevel = 10, EquipSellCoin = 50, ComposeExp = 50;   // a level costs Coin + Adt * (level - 1)
         public const int SupplyCoin = 200, BattleItemCoin = 100, BattleItemCash = 10;
         public const int StageCoin = 100, StageCash = 5, EndlessLevelCoin = 20;
         public const int StagesPerChapter = 3, ChapterStarStep = 3, ChapterRewardSteps = 3, ChapterRewardCoin = 500, StarWarCoin = 10;

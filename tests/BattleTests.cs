@@ -1,0 +1,163 @@
+using System.IO;
+
+/// <summary>
+/// PVE from the main board's entry: chapter select, stage detail, the battle on stage 1, pause, result and defeat offers.
+/// Stage 1 puts the enemies in a walled lane straight ahead of the player's tank, so firing alone wins it.
+/// </summary>
+public class BattleTests
+{
+    const string Stage1 = "click m_uiButtonPVE\nclick Stage1\nclick m_uiButtonStart\n";
+    const string Shot = "key Space down\nwait 0.1\nkey Space up\n";
+
+    static string Repeat(string s, int n) { return string.Concat(System.Linq.Enumerable.Repeat(s, n)); }
+
+    // The part of the output from the last line containing the marker on.
+    static string From(string shown, string marker) { return shown.Substring(shown.LastIndexOf(marker)); }
+
+    [Fact]
+    public void FiringDownTheLaneWinsStageOne()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            run.Veteran("pvewin");
+            string shown = run.Play(PlayerRun.Login("pvewin") + Stage1 + "wait 2.5\n" + Repeat(Shot, 30)
+                + "wait 2\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
+            string result = From(shown, "screen BattleResult(Clone)");
+            Assert.Contains("sprite BattleResult(Clone)/Anchor/Panel/m_objWin win", result);
+            Assert.Contains("m_goScore/m_uiLabelMoney \"100\"", result);
+            Assert.Matches("m_goScore/m_uiLabelPoint \"[1-9][0-9]*\"", result);
+            Assert.Contains("m_imgStar/Star1 star", result);
+            var p = run.Server.Store.Find("pvewin");
+            Assert.Equal(2, p.Stage);
+            Assert.Equal(1100, p.Coin);
+            Assert.Equal(205, p.Cash);
+            Assert.Equal(4, p.Sp);
+            Assert.Equal(1, p.Stars[1][0]);
+            // Back on the main menu the stage select reopens, stage 2 now open.
+            string board = From(shown, "screen PVEReady(Clone)");
+            Assert.DoesNotContain("screen UISimRock", board);
+            Assert.Contains("Stage2/m_uiSpriteIcon StageIcon", board);
+            Assert.DoesNotContain("Stage2/m_objLock", board);
+            Assert.Contains("m_uiLabelMoney \"1100\"", board);
+        }
+    }
+
+    [Fact]
+    public void LosingOffersALifeThenTheTankOrStrengthenTips()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            // 15 diamonds: the first life (10) is bought, the second (20) is refused.
+            run.Veteran("pvelose").Cash = 15;
+            string shown = run.Play(PlayerRun.Login("pvelose") + Stage1 + "wait 60\nshow\n"
+                + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nwait 60\n"
+                + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
+                + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
+            Assert.Contains("m_uiOkBtn/m_uiTextPrice \"10\"", shown);
+            Assert.Contains("m_uiOkBtn/m_uiTextPrice \"20\"", shown);
+            Assert.Contains("label Msg(Clone)/m_uiTextLabel \"钻石不足\"", shown);
+            Assert.Contains("sprite BattleResult(Clone)/Anchor/Panel/m_objLose lose", From(shown, "screen BattleResult(Clone)"));
+            string after = From(shown, "screen PVEReady(Clone)");
+            Assert.Contains("screen RechargeTank(Clone)", after);
+            Assert.Contains("btn_TankBag/txtCostDiamond \"100\"", after);   // tank 1's next star
+            var p = run.Server.Store.Find("pvelose");
+            Assert.Equal(5, p.Cash);
+            Assert.Equal(1, p.Stage);
+
+            // Every tank owned at its top star: nothing to offer, so the strengthen tips.
+            var q = run.Veteran("pvemax");
+            q.Tanks[1] = 3;
+            q.Tanks[4] = 3;
+            q.Cash = 0;
+            shown = run.Play(PlayerRun.Login("pvemax") + Stage1 + "wait 90\nclick MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\n"
+                + "click BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
+            Assert.Contains("screen LoseStrengthen(Clone)", From(shown, "screen PVEReady(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void PauseSavesControlAndViewAndExitsToTheStageSelect()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            run.Veteran("pvepause");
+            string shown = run.Play(PlayerRun.Login("pvepause") + Stage1 + "wait 2.5\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
+                + "click m_uiReturn\nshow\nkey X down\nkey X up\nclick m_uiExit\nshow");
+            Assert.Contains("m_uiCtrl/m_uiLabelCtrl \"定点摇杆\"", shown);
+            Assert.Contains("m_uiView/m_uiLabelView \"画质：低\"", shown);
+            string returned = From(shown, "screen UISimRock");
+            Assert.DoesNotContain("screen Pause(Clone)", returned);
+            Assert.Contains("battle score", returned);
+            string prefs = File.ReadAllText(Path.Combine(run.PrefsDir, "PlayerPrefs.txt"));
+            Assert.Contains("SimRockerType\t1", prefs);
+            Assert.Contains("ShadowOpen\t0", prefs);
+            string menu = From(shown, "screen PVEReady(Clone)");
+            Assert.DoesNotContain("screen UISimRock", menu);
+            Assert.DoesNotContain("screen Pause(Clone)", menu);
+            Assert.Equal(1, run.Server.Store.Find("pvepause").Stage);
+        }
+    }
+
+    [Fact]
+    public void ChapterSelectLocksByProgressAndHandsOutStarRewards()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            var p = run.Veteran("pvechapter");
+            p.Stage = 2;
+            p.Stars[1] = new[] { 1, 1, 1 };
+            p.Sp = 0;
+            string shown = run.Play(PlayerRun.Login("pvechapter") + "click m_uiButtonPVE\nshow\nclick Stage3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
+                + "click m_btnWatchReward\nshow\nclick CharRewrad(Clone)/Anchor/Panel/m_btnClose\n"
+                + "click m_btnReceive\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nclick m_btnReceive\n"
+                + "click PVEReady(Clone)/Anchor/Panel/m_btnAutoWar\nclick AutoWar(Clone)/Anchor/Panel/m_btnAutoWar\nshow\n"
+                + "click Msg(Clone)/Anchor/Panel/m_uiOkBtn\nclick AutoWar(Clone)/Anchor/Panel/m_btnAutoWar\nshow");
+            string first = shown.Substring(0, shown.IndexOf("screen Msg(Clone)"));
+            Assert.Contains("Stage1/m_objStars/Star3 star", first);
+            Assert.DoesNotContain("Stage2/m_objLock", first);
+            Assert.Contains("Stage3/m_objLock lock", first);
+            Assert.Contains("m_txtStar \"3/3\"", first);
+            Assert.Contains("label Msg(Clone)/m_uiTextLabel \"请先通过上一关\"", shown);
+            Assert.Contains("m_StarNum \"9\"", From(shown, "screen CharRewrad(Clone)"));
+            Assert.Contains("m_txtStar \"3/6\"", shown);
+            Assert.Contains("command error: click m_btnReceive: disabled", run.Errors);  // too few stars for the next reward
+            Assert.Contains("label AutoWar(Clone)/Anchor/Panel/m_coin \"*30\"", shown);
+            Assert.Contains("\"体力不足，是否购买体力？\"", shown);
+            p = run.Server.Store.Find("pvechapter");
+            Assert.Equal(1, p.ChapterRewards[1]);
+            Assert.Equal(1000 + 500 + 30, p.Coin);
+            Assert.Equal(190, p.Cash);
+            Assert.Equal(4, p.Sp);
+        }
+    }
+
+    [Fact]
+    public void StageDetailSellsSuppliesAndChecksCombatAndStamina()
+    {
+        using (PlayerRun run = new PlayerRun())
+        {
+            var p = run.Veteran("pvedetail");
+            p.Stage = 3;
+            p.Sp = 0;
+            string shown = run.Play(PlayerRun.Login("pvedetail") + "click m_uiButtonPVE\nclick Stage1\nclick m_uiButtonBuy\nshow\n"
+                + "click m_uiButtonStart\nshow\nclick Msg(Clone)/Anchor/Panel/m_uiOkBtn\n"
+                + "click Stage3\nclick m_uiButtonStart\nshow\nclick btn_forceBattle\nwait 2.5\nshow");
+            string detail = From(shown.Substring(0, shown.IndexOf("screen Msg(Clone)")), "screen PVEReadyStart(Clone)");
+            Assert.Contains("m_uiLabelStage \"1-1\"", detail);
+            Assert.Contains("m_uiLabelGold \"10\"", detail);        // passed already: a tenth of the coins, no diamonds
+            Assert.Contains("m_uiLabelDiamond \"0\"", detail);
+            Assert.Contains("m_enemyCount/Count1 \"*3\"", detail);
+            Assert.Contains("m_uiLabelTarget/Target2 \"90秒内通关\"", detail);
+            Assert.Contains("m_uiLabelName \"双倍金币 X1\"", detail);
+            Assert.Contains("\"体力不足，是否购买体力？\"", shown);
+            Assert.Matches("sprite PVEReadyStart\\(Clone\\)/Anchor/Panel/tweenColor combat color", shown);    // combat 180 < 300 flashes
+            Assert.Contains("screen CombatPoor(Clone)", shown);
+            Assert.Contains("tank Tank01(Clone) EM_TankType_Self hp 137.5/137.5", From(shown, "battle score"));   // forced in at half strength
+            p = run.Server.Store.Find("pvedetail");
+            Assert.Equal(1, p.Supplys[7]);
+            Assert.Equal(800, p.Coin);
+            Assert.Equal(190, p.Cash);
+            Assert.Equal(4, p.Sp);
+        }
+    }
+}
