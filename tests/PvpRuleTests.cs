@@ -68,13 +68,13 @@ public class PvpRuleTests : IDisposable
     [Fact]
     public void EndlessWinLoadsTheNextHarderLevel()
     {
-        // Floor 3 starts at stage 9 (not in the table: stage 1 is loaded) as endless level 19; the AI strengthens with it.
+        // Floor 3 starts at stage 9 as endless level 19; the AI strengthens with the level.
         BattleScene.ReadyStageID = 9;
         BattleScene.EndlessLevel = 19;
         BattleScene.IsReward = false;
         Load(BattleScene.EM_BattleType.EM_BattleType_Endless, "BattleScene");
         Step(80);
-        Assert.Equal(1, BattleScene.ReadyStageID);
+        Assert.Equal(9, BattleScene.Instance.m_objCurStage.nID);
         Assert.Equal(30 + 19, CGameDiffculty.Rotate);
         Assert.Equal(65, CGameDiffculty.Fire);              // 60 + 19 * 0.3
         Assert.All(Enemies(), e => Assert.Equal(19, e.nLev));
@@ -88,14 +88,15 @@ public class PvpRuleTests : IDisposable
             Enemies().ForEach(e => e.Stop(100));
         }
         Assert.True(BattleScene.Instance.IsGameOver);
-        Assert.Equal(2, BattleScene.ReadyStageID);
+        Assert.Equal(10, BattleScene.ReadyStageID);
         Assert.Equal(20, BattleScene.EndlessLevel);
         Assert.True(BattleScene.IsReward);
         Assert.Null(CUIManager.Inst.GetUI(CUIManager.EM_UIList.EM_UIList_BattleResult));
 
-        Step(90 + 80);  // the 3 s endless tip, then the new level's count-down
+        Step(90 + 80);  // the 3 s endless tip, then the new level's count-down (no stage 10: stage 1 is loaded)
         Assert.False(BattleScene.Instance.IsGameOver);
-        Assert.Equal(2, BattleScene.Instance.m_objCurStage.nID);
+        Assert.Equal(1, BattleScene.Instance.m_objCurStage.nID);
+        Assert.Equal(1, BattleScene.ReadyStageID);
         Assert.Equal(30 + 20, CGameDiffculty.Rotate);
         Assert.All(Enemies(), e => Assert.Equal(20, e.nLev));
     }
@@ -141,7 +142,7 @@ public class PvpRuleTests : IDisposable
         Assert.Equal((220 * 2) + 170, rival.m_fMaxHP);     // the arena doubles the rival's HP, then adds the equipment
         Assert.Equal(2, Enemies().Count(e => e.m_emType == CTankBase.EM_TankType.EM_TankType_Self));    // our wingmen
         Assert.Equal(3, Enemies().Count(e => e.m_emType == CTankBase.EM_TankType.EM_TankType_Enemy));   // theirs and the rival
-        Assert.Equal("01:59", board.m_uiTimeLabel.text);
+        Assert.Equal("01:59", board.m_uiTimeLabel.text);     // 2.33 s in: 2 s count-down, then the clock runs
 
         rival.Dead();
         CTankBase self = CTankManager.Instance.Self;
@@ -159,7 +160,7 @@ public class PvpRuleTests : IDisposable
         Assert.False(CTankManager.Instance.Enemys.ContainsKey(arena.m_enemyGuid));
         Step(120);
         Assert.True(CTankManager.Instance.Enemys.ContainsKey(arena.m_enemyGuid));
-        Assert.Equal("01:53", board.m_uiTimeLabel.text);
+        Assert.Equal("01:54", board.m_uiTimeLabel.text);     // 2 s count-down, then 5.67 s of the 120
 
         // The side that loses its 20th point loses.
         arena.m_nBScore = 1;

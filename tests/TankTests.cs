@@ -23,7 +23,7 @@ public class TankTests
             PlayerRecord p = run.Veteran("tankbag");
             p.Props[104] = 5;
             p.Cash = 50;
-            string shown = Play(run, "tankbag", OpenBag + "click m_uiButtonRight\nclick m_uiButtonBuy\nshow\nclick m_uiCloseBtn\n"
+            string shown = Play(run, "tankbag", OpenBag + "drag m_objBoxCollider -30 0\nclick m_uiButtonBuy\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiButtonBuyDiamond\nshow");
             Assert.Contains("m_uiLabelTankName \"飓风\"", shown);
             Assert.Contains("m_uiLabelTankPrice \"5/10\"", shown);
@@ -89,7 +89,9 @@ public class TankTests
 
             b.Level = 5;
             p.Equips["gunm"] = new Equip { Tid = "gunm", EquipID = 10101 };
-            shown = Play(run, "tankequip", OpenBag + "click Gun/m_uiButtonSlot\nclick m_uiButtonCompose\nclick m_uiOKBtn\nshow\n"
+            p.Coin = 1000;
+            // At max level the bag slot's level-up button opens the equipment screen straight at compose.
+            shown = Play(run, "tankequip", OpenBag + "click Gun/m_uiButtonLvUp\nclick m_uiOKBtn\nshow\n"
                 + "click m_uiToggleBtn\nshow\nclick m_uiOKBtn\nshow");
             Assert.Contains("m_uiButtonCompose \"升级\"", shown);          // at max level compose replaces level-up
             Assert.Contains("m_uiLabelCount \"已选择：0\"", shown);          // OK with nothing ticked stays silent
@@ -114,6 +116,12 @@ public class TankTests
             Assert.Contains("button Wingman(Clone)/Anchor/Panel/m_uiBtnClose", shows[1]);
             Assert.DoesNotContain("screen Wingman", shows[2]);
             Assert.Contains("screen Wingman(Clone)", shows[3]);
+
+            shown = Play(run, "tankwing", "click m_uiButtonPVP\nclick m_objAssistantSlot\nshow\nclick m_uiBtnClose\nshow");
+            shows = Regex.Split(shown, "(?=screen Billboard)");                   // from the ranked-PVP screen's wingman slot
+            Assert.Contains("screen PVPModle(Clone)", shows[1]);
+            Assert.Contains("screen Wingman(Clone)", shows[1]);
+            Assert.DoesNotContain("screen Wingman", shows[2]);
         }
     }
 
