@@ -557,7 +557,7 @@ public class CTankBase : MonoBehaviour
 			if (m_guid.Equals(CTankManager.Instance.Self.m_guid))
 			{
 				// 自机被破坏游戏结束
-				if(CStartHelperMgr.Instance.nStartHelpProgress==(int)CStartHelperMgr.EMSTEP.HELPBATTLE)
+				if(CStartHelperMgr.Instance.nStartHelpProgress==(int)CStartHelperMgr.EMSTEP.HELPBATTLE_2)
 				{
 				}
 				else

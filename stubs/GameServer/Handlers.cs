@@ -31,7 +31,7 @@ namespace GameServer
                     p.NickName = S(a, 0); p.Avatar = S(a, 1);
                     return Ok("isSuccess", 1);
                 },
-                ["role_guideStep"] = (p, a) => { p.GuideStep = I(a, 0); return Code(1); },
+                ["role_guideStep"] = (p, a) => { p.GuideStep = I(a, 0); p.GuideSteps.Add(p.GuideStep); return Code(1); },
                 ["role_costSP"] = (p, a) =>
                 {
                     if (p.Sp < 1) return SpInfo(p, Code(0));

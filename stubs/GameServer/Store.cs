@@ -12,6 +12,8 @@ namespace GameServer
         // One starting equip per slot, ids as in TBL/Equip: the slot type is id / 100 % 10 (1 Gun, 2 Armor, 3 Reload,
         // 4 Engine) and the next tier (compose with no material) is id + 1.
         public static readonly int[] StartEquips = { 10101, 10201, 10301, 10401 };
+        // The engine (bag slot 3) starts at its top level (TBL/Equip maxLevel), so the tutorial can compose it (steps 10-12).
+        public const int StartEngineLevel = 5;
         public const int TutorialDone = 16;
         public const int MaxSp = 5, RecoverTimeSp = 600, OLTimeMs = 600000;          // seconds / ms
         public const int SpBuyCash = 10, SpBuyAmount = 5;
@@ -63,6 +65,7 @@ namespace GameServer
         public int OLClaims;
         public bool CrusadeFighting, Paid, FirstRewardTaken, TotalRewardTaken, PayGiftTaken, BuyGiftTaken, OLChest;
         public List<int> PayRequests = new List<int>();   // pay_add amounts, all answered unpaid
+        public List<int> GuideSteps = new List<int>();    // each role_guideStep sent (the tutorial's save points), in order
         public DateTime SpTime, OLNext, Day;
         public Dictionary<int, int> Tanks = new Dictionary<int, int> { { Fixed.StartTank, 1 } };
         public Dictionary<int, int> Props = new Dictionary<int, int>(), Supplys = new Dictionary<int, int>();
@@ -94,7 +97,7 @@ namespace GameServer
                 DateTime now = Clock();
                 var p = new PlayerRecord { Account = account, Password = password, PlayerID = Guid.NewGuid().ToString(), NickName = nickName, Avatar = avatar,
                     SpTime = now, OLNext = now.AddMilliseconds(Fixed.OLTimeMs), Day = now.Date, RecSpCount = Fixed.RecSpPerDay, TopCount = Fixed.TopFights };
-                foreach (int id in Fixed.StartEquips) AddEquip(p, id, true);
+                foreach (int id in Fixed.StartEquips) AddEquip(p, id, true).Level = id == Fixed.StartEquips[3] ? Fixed.StartEngineLevel : 1;
                 p.Mails.Add(new Mail { Tid = NewId(), Tab = "1", Title = "Welcome", Content = "Welcome, commander! Here are some coins to start with.", Created = now, Coin = Fixed.WelcomeCoin });
                 Players.Add(p);
                 p.TopNum = p.BestTopNum = Players.Count;
