@@ -36,6 +36,14 @@ public sealed class PlayerRun : IDisposable
         return "type m_uiNameInput " + account + "\ntype m_uiPwdInput pass1234\nclick m_uiLoginBtn\n";
     }
 
+    /// <summary>Logs the account in, plays the script, and checks the game threw nothing.</summary>
+    public string PlayAs(string account, string script)
+    {
+        string shown = Play(Login(account) + script);
+        Assert.DoesNotContain("Exception", Errors);
+        return shown;
+    }
+
     /// <summary>Plays the script (one command a line) and returns what it printed.</summary>
     public string Play(string script, string platform = null)
     {

@@ -22,12 +22,6 @@ public class PvpTests
 
     static string Last(string shown, string marker) { return shown.Substring(shown.LastIndexOf(marker)); }
 
-    static string Play(PlayerRun run, string account, string script)
-    {
-        string shown = run.Play(PlayerRun.Login(account) + script);
-        Assert.DoesNotContain("Exception", run.Errors);
-        return shown;
-    }
 
     [Fact]
     public void J25_EndlessFloorsRankSuppliesAndARunToTheFirstLoss()
@@ -40,7 +34,7 @@ public class PvpTests
             p.Equips.Values.First(e => e.EquipID == 10101).Level = 100;    // a gun that kills with one hit
             // Floor 3 is locked (best 5 < 10); the double-coin supply is bought; floor 2 starts at level 15: won (its two
             // enemies shot), then level 16 is lost and the offered life refused.
-            string shown = Play(run, "endless", "click m_uiButtonEndless\nclick Floor3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
+            string shown = run.PlayAs("endless", "click m_uiButtonEndless\nclick Floor3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
                 + "click m_uiRankBtn\nshow\nclick EndlessRank(Clone)/Anchor/Panel/m_uiBtnClose\nclick SupplySlot(Clone)/m_uiButtonBuy\n"
                 + "click Floor2\nclick m_uiStartBtn\nwait 2.5\nshow\n" + Repeat(Shot, 6) + "show\nwait 4\nshow\nwait 60\nshow\n"
                 + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
@@ -83,7 +77,7 @@ public class PvpTests
             run.Veteran("cruscharlie", "Charlie");
             PlayerRecord p = run.Veteran("crusade", "Alpha");
             foreach (Equip e in p.Equips.Values) e.Level = e.EquipID == 10101 ? 50 : e.EquipID == 10201 ? 100 : 1;
-            string shown = Play(run, "crusade", "click m_uiButtonRandomPVP\nshow\nclick m_uiButtonStart\nwait 3\nshow\n" + Repeat(Shot, 30)
+            string shown = run.PlayAs("crusade", "click m_uiButtonRandomPVP\nshow\nclick m_uiButtonStart\nwait 3\nshow\n" + Repeat(Shot, 30)
                 + "click m_uiReceiveButton\nwait 2\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
             string ready = Part(shown, "screen RandomReady(Clone)", 1);
             Assert.Contains("m_uiLabelCoin \"100\"", ready);
@@ -103,7 +97,7 @@ public class PvpTests
             // The last stage is a chest, won at once; stage 1 again then needs stamina.
             p.CrusadeID = 5;
             p.Sp = 0;
-            shown = Play(run, "crusade", "click m_uiButtonRandomPVP\nshow\nclick m_uiButtonStart\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
+            shown = run.PlayAs("crusade", "click m_uiButtonRandomPVP\nshow\nclick m_uiButtonStart\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
                 + "click m_uiButtonStart\nshow");
             Assert.Contains("RandomReadyItem(Clone)/m_uiLabelName \"宝箱\"", shown);
             Assert.Contains("m_uiLabelCoin \"500\"", Part(shown, "screen RandomReady(Clone)", 1));
@@ -124,7 +118,7 @@ public class PvpTests
             run.Veteran("arenabravo", "Bravo");
             run.Veteran("arenacharlie", "Charlie");
             PlayerRecord p = run.Veteran("arena", "Alpha");
-            string shown = Play(run, "arena", "click m_uiButtonPVP\nshow\nclick m_uiButtonRuleDes\nshow\nclick PVPRuleDes(Clone)/Anchor/Panel/m_uiButtonExit\n"
+            string shown = run.PlayAs("arena", "click m_uiButtonPVP\nshow\nclick m_uiButtonRuleDes\nshow\nclick PVPRuleDes(Clone)/Anchor/Panel/m_uiButtonExit\n"
                 + "click m_uiButtonRankList\nshow\nclick PVPRankList(Clone)/Anchor/Panel/m_uiButtonExit\nclick Rival1/m_uiButtonPK\nwait 3\nshow\n"
                 + "wait 120\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nclick m_uiButtonRecord\nshow");
             string modle = Part(shown, "screen PVPModle(Clone)", 1);
@@ -158,7 +152,7 @@ public class PvpTests
             Assert.Single(p.History);
 
             p.TopCount = 0;
-            shown = Play(run, "arena", "click m_uiButtonPVP\nclick Rival1/m_uiButtonPK\nshow");
+            shown = run.PlayAs("arena", "click m_uiButtonPVP\nclick Rival1/m_uiButtonPK\nshow");
             Assert.Contains("label Msg(Clone)/m_uiTextLabel \"挑战次数不足\"", shown);
             Assert.Contains("m_uiLabelPKCount \"剩余挑战：0/5\"", shown);
             Assert.DoesNotContain("screen UISimRock", shown);

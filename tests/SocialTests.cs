@@ -10,12 +10,6 @@ public class SocialTests
 {
     const string CashPage = "GridCash/ShopItem(Clone)/m_uiLabelName \"60 diamonds\"";
 
-    static string Play(PlayerRun run, string account, string script)
-    {
-        string shown = run.Play(PlayerRun.Login(account) + script);
-        Assert.DoesNotContain("Exception", run.Errors);
-        return shown;
-    }
 
     [Fact]
     public void J9_FriendsRequestAcceptSendSpDelete()
@@ -23,12 +17,12 @@ public class SocialTests
         using (var run = new PlayerRun())
         {
             PlayerRecord a = run.Veteran("alfa", "Alfa"), b = run.Veteran("bravo", "Bravo");
-            string shown = Play(run, "alfa", "click m_uiButtonFriend\nclick m_uiToggleTab2\nshow\nclick m_uiButtonRequest");
+            string shown = run.PlayAs("alfa", "click m_uiButtonFriend\nclick m_uiToggleTab2\nshow\nclick m_uiButtonRequest");
             Assert.Contains("m_uiGroup2/m_uiButtonRequest", shown);
             Assert.Contains("FriendItem(Clone)/m_uiLabelName \"Bravo\"", shown);
             Assert.Contains(a.PlayerID, b.Requests);
 
-            shown = Play(run, "bravo", "click m_uiButtonFriend\nclick m_uiToggleTab3\nshow\nclick m_uiButtonAccept\nclick m_uiToggleTab1\nshow\n"
+            shown = run.PlayAs("bravo", "click m_uiButtonFriend\nclick m_uiToggleTab3\nshow\nclick m_uiButtonAccept\nclick m_uiToggleTab1\nshow\n"
                 + "click m_uiButtonSendSP\nshow\nclick m_uiButtonDelete\nshow\nclick m_uiOkBtn\nshow");
             Assert.Contains("m_uiGroup3/m_uiButtonAccept", shown);
             Assert.Contains("m_uiFriendNum \"1/126\"", shown);
@@ -50,7 +44,7 @@ public class SocialTests
             PlayerRecord a = run.Veteran("alfa", "Alfa"), b = run.Veteran("bravo", "Bravo");
             a.Friends.Add(b.PlayerID); b.Friends.Add(a.PlayerID);
             b.EndlessMaxLevel = 7;
-            string shown = Play(run, "alfa", "click m_uiButtonMode\nshow\nclick m_uiToggleEndless\nshow\nclick m_uiButtonSend\nshow");
+            string shown = run.PlayAs("alfa", "click m_uiButtonMode\nshow\nclick m_uiToggleEndless\nshow\nclick m_uiButtonSend\nshow");
             Assert.Contains("MainBoardListInfo(Clone)/m_uiLabelNum \"2\"", shown);      // PK: Bravo's rank
             Assert.Contains("m_uiToggleEndless on", shown);
             Assert.Contains("MainBoardListInfo(Clone)/m_uiLabelNum \"7\"", shown);      // Endless: Bravo's score
@@ -69,7 +63,7 @@ public class SocialTests
             a.RecSpCount = 1;
             a.Mails.Add(new Mail { Tid = "sp1", Tab = "2", Title = "Stamina", Content = "Bravo sent you stamina.", Created = DateTime.UtcNow.AddHours(-2), Sp = 1 });
             a.Mails.Add(new Mail { Tid = "sys1", Tab = "3", Title = "Reward", Content = "Arena reward.", Created = DateTime.UtcNow.AddDays(-3), Cash = 5 });
-            string shown = Play(run, "alfa", "click m_uiButtonMail\nshow\nclick m_uiButtonReceive\nshow\nclick m_uiToggleTab2\nclick m_uiButtonReceive\nshow\n"
+            string shown = run.PlayAs("alfa", "click m_uiButtonMail\nshow\nclick m_uiButtonReceive\nshow\nclick m_uiToggleTab2\nclick m_uiButtonReceive\nshow\n"
                 + "click m_uiToggleTab3\nshow");
             Assert.Contains("m_uiLabelSPCount \"今日还可领取体力：1次\"", shown);
             Assert.Contains("m_uiLabelTitle \"Welcome\"", shown);
@@ -89,7 +83,7 @@ public class SocialTests
         using (var run = new PlayerRun())
         {
             run.Veteran("alfa", "Alfa");
-            string shown = Play(run, "alfa", "click BillboardItem(Clone)\nshow\nclick m_uiBtnClose\nclick m_uiButtonNotice\nshow");
+            string shown = run.PlayAs("alfa", "click BillboardItem(Clone)\nshow\nclick m_uiBtnClose\nclick m_uiButtonNotice\nshow");
             Assert.Contains("m_uiLabelSecondTitle \"Double coins\"", shown);
             Assert.Contains("m_uiLabelTitle \"Event\"", shown);
             Assert.Contains("Text \"This weekend every stage pays double coins.\"", shown);
@@ -104,12 +98,12 @@ public class SocialTests
         {
             PlayerRecord a = run.Veteran("alfa", "Alfa");
             a.OLNext = DateTime.UtcNow;
-            string shown = Play(run, "alfa", "click m_uiButtonOLPresent\nwait 1\nshow");
+            string shown = run.PlayAs("alfa", "click m_uiButtonOLPresent\nwait 1\nshow");
             Assert.Contains("m_pItem/m_uiName \"金币×100\"", shown);
             Assert.Equal(1100, a.Coin);
 
             a.OLNext = DateTime.UtcNow; a.Cash = 5;
-            shown = Play(run, "alfa", "click m_uiButtonOLPresent\nwait 1\nshow\nclick m_uiButtonPay\nshow");
+            shown = run.PlayAs("alfa", "click m_uiButtonOLPresent\nwait 1\nshow\nclick m_uiButtonPay\nshow");
             Assert.Contains("m_uiShowItem/m_uiName \"金币×500\"", shown);
             Assert.Contains("m_uiLabelPrice \"20\"", shown);
             Assert.Contains("\"钻石不足\"", shown);
@@ -117,7 +111,7 @@ public class SocialTests
             Assert.Equal(5, a.Cash);
 
             a.OLNext = DateTime.UtcNow; a.Cash = 200; a.OLClaims = 1;
-            shown = Play(run, "alfa", "click m_uiButtonOLPresent\nwait 1\nclick m_uiButtonPay\nshow");
+            shown = run.PlayAs("alfa", "click m_uiButtonOLPresent\nwait 1\nclick m_uiButtonPay\nshow");
             Assert.Contains("\"购买成功\"", shown);
             Assert.Contains("m_uiLabelMoney \"1600\"", shown);
             Assert.Equal(180, a.Cash);
@@ -131,14 +125,14 @@ public class SocialTests
         using (var run = new PlayerRun())
         {
             PlayerRecord a = run.Veteran("alfa", "Alfa");
-            string shown = Play(run, "alfa", "click btnBuy\nshow\nclick m_uiOkBtn\nshow");
+            string shown = run.PlayAs("alfa", "click btnBuy\nshow\nclick m_uiOkBtn\nshow");
             Assert.Contains("\"今日还未充值，是否前往充值？\"", shown);
             Assert.Contains(CashPage, shown);
             Assert.DoesNotContain("m_uiPageBtn/PageLucky", shown);      // locked on the cash page
             Assert.Equal(1000, a.Coin);
 
             run.Server.Store.MarkPaid("alfa");
-            shown = Play(run, "alfa", "click btnBuy\nwait 1\nshow\nclick m_uiOkBtn\nclick btnCLose\nclick btnBuy\nwait 1\nshow");
+            shown = run.PlayAs("alfa", "click btnBuy\nwait 1\nshow\nclick m_uiOkBtn\nclick btnCLose\nclick btnBuy\nwait 1\nshow");
             Assert.Contains("m_pItem/m_uiName \"金币×500\"", shown);
             Assert.Contains("m_pItem/m_uiName \"金币×1000\"", shown);    // then the diamond-bought gift
             Assert.True(a.PayGiftTaken && a.BuyGiftTaken);
@@ -153,7 +147,7 @@ public class SocialTests
         using (var run = new PlayerRun())
         {
             PlayerRecord a = run.Veteran("alfa", "Alfa");
-            string shown = Play(run, "alfa", "click m_uiBtnFirstReward\nclick FirstReward(Clone)/Anchor/Panel/m_uiBtnFirstReward\nshow\nclick m_uiOkBtn\nshow\n"
+            string shown = run.PlayAs("alfa", "click m_uiBtnFirstReward\nclick FirstReward(Clone)/Anchor/Panel/m_uiBtnFirstReward\nshow\nclick m_uiOkBtn\nshow\n"
                 + "click m_uiCloseBtn\nclick m_uiBtnTotalReward\nclick TotalReward(Clone)/Anchor/Panel/m_uiBtnTotalReward\nshow\nclick m_uiOkBtn\nshow");
             Assert.Contains("\"还未充值，是否前往充值？\"", shown);
             Assert.Contains("m_uiLabelNeedPay \"还需充值100元\"", shown);
@@ -163,7 +157,7 @@ public class SocialTests
             Assert.Equal(200, a.Cash);
 
             run.Server.Store.MarkPaid("alfa");
-            shown = Play(run, "alfa", "click m_uiBtnFirstReward\nclick FirstReward(Clone)/Anchor/Panel/m_uiBtnFirstReward\nwait 1\nshow\nclick m_uiOkBtn\n"
+            shown = run.PlayAs("alfa", "click m_uiBtnFirstReward\nclick FirstReward(Clone)/Anchor/Panel/m_uiBtnFirstReward\nwait 1\nshow\nclick m_uiOkBtn\n"
                 + "click m_uiBtnTotalReward\nclick TotalReward(Clone)/Anchor/Panel/m_uiBtnTotalReward\nwait 1\nshow");
             Assert.Contains("m_pItem/m_uiName \"钻石×100\"", shown);
             Assert.Contains("m_pItem/m_uiName \"钻石×200\"", shown);
@@ -179,7 +173,7 @@ public class SocialTests
         using (var run = new PlayerRun())
         {
             PlayerRecord a = run.Veteran("alfa", "Alfa");
-            string shown = Play(run, "alfa", "click m_uiButtonShop\nshow\nclick m_uiBuyBtn\nwait 1\nshow\nclick m_uiOkBtn\nshow\n"
+            string shown = run.PlayAs("alfa", "click m_uiButtonShop\nshow\nclick m_uiBuyBtn\nwait 1\nshow\nclick m_uiOkBtn\nshow\n"
                 + "click PageCoin\nclick m_uiBuyBtn\nwait 1\nshow\nclick m_uiOkBtn\nclick PageCash\nclick m_uiBuyBtn\nshow");
             Assert.Contains("GridLucky/ShopItem(Clone)/m_uiLabelCD \"免费抽取\"", shown);
             Assert.Contains("m_pItem/m_uiName \"火炮I×1\"", shown);             // the second draw, free
@@ -202,14 +196,14 @@ public class SocialTests
         {
             PlayerRecord a = run.Veteran("alfa", "Alfa");
             a.Cash = 50;
-            string shown = Play(run, "alfa", "click m_uiSpriteTankIcon\nshow\nclick btn_TankBag\nshow\nclick m_uiOkBtn\nshow");
+            string shown = run.PlayAs("alfa", "click m_uiSpriteTankIcon\nshow\nclick btn_TankBag\nshow\nclick m_uiOkBtn\nshow");
             Assert.Contains("txtCostDiamond \"150钻石立即解锁\"", shown);
             Assert.Contains("\"钻石不足，无法购买坦克，是否前往商店？\"", shown);
             Assert.Contains(CashPage, shown);
             Assert.False(a.Tanks.ContainsKey(4));
 
             a.Cash = 200;
-            shown = Play(run, "alfa", "click m_uiSpriteTankIcon\nclick btn_TankBag\nshow");
+            shown = run.PlayAs("alfa", "click m_uiSpriteTankIcon\nclick btn_TankBag\nshow");
             Assert.Contains("TankSlot(Clone)/m_uiLabelName \"飓风\"", shown);
             Assert.DoesNotContain("screen KikiGifts", shown);
             Assert.Equal(1, a.Tanks[4]);

@@ -8,12 +8,6 @@ public class TankTests
     // Opens the tank bag from the main board and closes the random tank offer it shows on top.
     const string OpenBag = "click m_uiSpriteTankIcon\nclick btn_Close\n";
 
-    static string Play(PlayerRun run, string account, string script)
-    {
-        string shown = run.Play(PlayerRun.Login(account) + script);
-        Assert.DoesNotContain("Exception", run.Errors);
-        return shown;
-    }
 
     [Fact]
     public void TankBagBuysSelectsAndShowsTanks()
@@ -23,7 +17,7 @@ public class TankTests
             PlayerRecord p = run.Veteran("tankbag");
             p.Props[104] = 5;
             p.Cash = 50;
-            string shown = Play(run, "tankbag", OpenBag + "drag m_objBoxCollider -30 0\nclick m_uiButtonBuy\nshow\nclick m_uiCloseBtn\n"
+            string shown = run.PlayAs("tankbag", OpenBag + "drag m_objBoxCollider -30 0\nclick m_uiButtonBuy\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiButtonBuyDiamond\nshow");
             Assert.Contains("m_uiLabelTankName \"飓风\"", shown);
             Assert.Contains("m_uiLabelTankPrice \"5/10\"", shown);
@@ -32,7 +26,7 @@ public class TankTests
             Assert.False(p.Tanks.ContainsKey(4));
 
             p.Props[104] = 10;
-            shown = Play(run, "tankbag", OpenBag + "click m_uiButtonRight\nclick m_uiButtonBuy\nshow\nclick m_objBox\nclick m_uiButtonGo\nshow");
+            shown = run.PlayAs("tankbag", OpenBag + "click m_uiButtonRight\nclick m_uiButtonBuy\nshow\nclick m_objBox\nclick m_uiButtonGo\nshow");
             Assert.Contains("screen TankShow(Clone)", shown);
             Assert.Contains("m_uiLabelTankGo \"出战中\"", shown);
             Assert.Equal(1, p.Tanks[4]);
@@ -49,7 +43,7 @@ public class TankTests
             PlayerRecord p = run.Veteran("tanklvup");
             p.Props[101] = 5;
             p.Cash = 50;
-            string shown = Play(run, "tanklvup", OpenBag + "click Panel/m_uiButtonLvUp\nshow\nclick m_uiButtonLvUp\nshow\nclick m_uiCloseBtn\n"
+            string shown = run.PlayAs("tanklvup", OpenBag + "click Panel/m_uiButtonLvUp\nshow\nclick m_uiButtonLvUp\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiButtonLvUpDiamond\nshow\nclick m_uiCloseBtn\nclick m_uiButtonRight\nshow");
             Assert.Contains("m_uiLabelSpecial \"5/10\"", shown);
             Assert.Contains("零件不足", shown);
@@ -58,7 +52,7 @@ public class TankTests
             Assert.Equal(1, p.Tanks[1]);
 
             p.Props[101] = 10;
-            shown = Play(run, "tanklvup", OpenBag + "click Panel/m_uiButtonLvUp\nclick m_uiButtonLvUp\nshow\nclick m_uiOkBtn\nclick m_uiButtonClose\nshow");
+            shown = run.PlayAs("tanklvup", OpenBag + "click Panel/m_uiButtonLvUp\nclick m_uiButtonLvUp\nshow\nclick m_uiOkBtn\nclick m_uiButtonClose\nshow");
             Assert.Contains("升级成功", shown);
             Assert.Contains("screen TankBag(Clone)", shown);
             Assert.Equal(2, p.Tanks[1]);
@@ -75,7 +69,7 @@ public class TankTests
             Equip a = p.Equips.Values.First(e => e.EquipID == 10101);
             Equip b = p.Equips["gunb"] = new Equip { Tid = "gunb", EquipID = 10101 };
             p.Coin = 100;
-            string shown = Play(run, "tankequip", OpenBag + "click Gun/m_uiButtonSlot\nshow\nclick EquipListItem(Clone)\nclick m_uiButtonLevelUp\n"
+            string shown = run.PlayAs("tankequip", OpenBag + "click Gun/m_uiButtonSlot\nshow\nclick EquipListItem(Clone)\nclick m_uiButtonLevelUp\n"
                 + "click m_uiButtonLevelUp\nshow\nclick m_uiCloseBtn\nclick m_uiButtonEquip\nshow\nclick Gun/m_uiButtonSlot\n"
                 + "click EquipListItem(Clone)\nclick m_uiButtonSell\nshow\nclick m_uiOkBtn\nshow");
             Assert.Contains("m_uiLabelLevelUpCost \"150\"", shown);
@@ -91,7 +85,7 @@ public class TankTests
             p.Equips["gunm"] = new Equip { Tid = "gunm", EquipID = 10101 };
             p.Coin = 1000;
             // At max level the bag slot's level-up button opens the equipment screen straight at compose.
-            shown = Play(run, "tankequip", OpenBag + "click Gun/m_uiButtonLvUp\nclick m_uiOKBtn\nshow\n"
+            shown = run.PlayAs("tankequip", OpenBag + "click Gun/m_uiButtonLvUp\nclick m_uiOKBtn\nshow\n"
                 + "click m_uiToggleBtn\nshow\nclick m_uiOKBtn\nshow");
             Assert.Contains("m_uiButtonCompose \"升级\"", shown);          // at max level compose replaces level-up
             Assert.Contains("m_uiLabelCount \"已选择：0\"", shown);          // OK with nothing ticked stays silent
@@ -109,7 +103,7 @@ public class TankTests
         using (PlayerRun run = new PlayerRun())
         {
             run.Veteran("tankwing");
-            string shown = Play(run, "tankwing", "click m_uiSpriteAssistantIcon\nshow\nclick m_uiBtnClose\nshow\nclick m_uiSpriteAssistantIcon\nshow");
+            string shown = run.PlayAs("tankwing", "click m_uiSpriteAssistantIcon\nshow\nclick m_uiBtnClose\nshow\nclick m_uiSpriteAssistantIcon\nshow");
             string[] shows = Regex.Split(shown, "(?=screen MainBoard)");
             Assert.Equal(4, shows.Length);
             Assert.Contains("screen Wingman(Clone)", shows[1]);
@@ -117,7 +111,7 @@ public class TankTests
             Assert.DoesNotContain("screen Wingman", shows[2]);
             Assert.Contains("screen Wingman(Clone)", shows[3]);
 
-            shown = Play(run, "tankwing", "click m_uiButtonPVP\nclick m_objAssistantSlot\nshow\nclick m_uiBtnClose\nshow");
+            shown = run.PlayAs("tankwing", "click m_uiButtonPVP\nclick m_objAssistantSlot\nshow\nclick m_uiBtnClose\nshow");
             shows = Regex.Split(shown, "(?=screen Billboard)");                   // from the ranked-PVP screen's wingman slot
             Assert.Contains("screen PVPModle(Clone)", shows[1]);
             Assert.Contains("screen Wingman(Clone)", shows[1]);
@@ -131,7 +125,7 @@ public class TankTests
         using (PlayerRun run = new PlayerRun())
         {
             PlayerRecord p = run.Veteran("tankicon");
-            string shown = Play(run, "tankicon", "click m_uiSpritePlayerIcon\nshow\nclick Icon1\nshow\nclick Icon2\nshow");
+            string shown = run.PlayAs("tankicon", "click m_uiSpritePlayerIcon\nshow\nclick Icon1\nshow\nclick Icon2\nshow");
             string[] shows = Regex.Split(shown, "(?=screen MainBoard)");
             Assert.Contains("IconSprite1 Head04", shows[1]);
             Assert.Contains("m_objLock/Lock1 lock", shows[1]);

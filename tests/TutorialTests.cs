@@ -15,15 +15,15 @@ public class TutorialTests
     // Step 4: two dialog lines, the stick, fire, charged fire, the special board (closed by its box),
     // the bush Terrain05 in the 3D scene, two more lines; then the pro board opens step 5: pause, its
     // control switch, a line, and the tutorial swaps in tank 4 (save 6). Firing down the lane wins.
-    const string Battle = "click m_objBackCollider\nclick m_objBackCollider\nclick Collider1\nclick Collider1\nclick Collider1\n"
+    const string Battle = "click m_objBackCollider\nclick m_objBackCollider\nclick Collider1\nclick Collider1\nclick Collider1\nshow\n"
         + "click m_objBox\nshow\nclick Collider1\nclick m_objBackCollider\nclick m_objBackCollider\n"
         + "click m_uiButtonShowPro\nshow\nclick m_objBackCollider\nclick Collider1\nshow\nclick Collider1\nclick m_objBackCollider\nshow\n";
 
     // Back on the main menu the stage select shows; closing it gives the main board and step 6 (shop button),
-    // 7 (first draw), 8 (second draw, save 9).
+    // 7 (first draw), 8 (second draw, save 9); the reward box opens before its OK shows.
     const string Shop = "click BattleResult(Clone)/Anchor/Panel/m_uiButton\nclick PVEReady(Clone)/Anchor/Panel/m_uiCloseBtn\nshow\n"
-        + "click m_objBackCollider\nclick Collider1\nshow\nclick Collider1\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nshow\n"
-        + "click Collider1\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nclick Shop(Clone)/Anchor/Panel/m_uiCloseBtn\n";
+        + "click m_objBackCollider\nclick Collider1\nshow\nclick Collider1\nwait 1\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nshow\n"
+        + "click Collider1\nwait 1\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nclick Shop(Clone)/Anchor/Panel/m_uiCloseBtn\n";
 
     // The main board shown again (here after the mail) starts step 9 (tank icon), then in the bag 10 (engine
     // slot), 11 (compose button), 12 (tick the drawn engine, OK: save 13); back in the bag 13 (gun slot, the
@@ -50,6 +50,7 @@ public class TutorialTests
             Assert.DoesNotContain("Exception", run.Errors);
             Assert.DoesNotContain("command error", run.Errors);
             InOrder(shown, Help(CStringMgr.CONTENT.CStartHelpUI_1), "screen TankSpecial(Clone)", Help(CStringMgr.CONTENT.CStartHelpUI_9),
+                "m_objHand hand", "Collider1 highlight",
                 Help(CStringMgr.CONTENT.CStartHelpUI_39), Help(CStringMgr.CONTENT.CStartHelpUI_41), "tank Tank04(Clone) EM_TankType_Self",
                 "sprite BattleResult(Clone)/Anchor/Panel/m_objWin win",
                 Help(CStringMgr.CONTENT.CStartHelpUI_13), Help(CStringMgr.CONTENT.CStartHelpUI_15), Help(CStringMgr.CONTENT.CStartHelpUI_16),
@@ -58,8 +59,8 @@ public class TutorialTests
                 Help(CStringMgr.CONTENT.CStartHelpUI_30), "Gun/m_uiLabelLev \"LV 2\"",
                 Help(CStringMgr.CONTENT.CStartHelpUI_32), Help(CStringMgr.CONTENT.CStartHelpUI_34), Help(CStringMgr.CONTENT.CStartHelpUI_37),
                 Help(CStringMgr.CONTENT.CStartHelpUI_38), "screen TankShow(Clone)");
-            // The last show: the overlay is gone.
-            Assert.DoesNotContain("screen StartHelp(Clone)", shown.Substring(shown.LastIndexOf("screen TankShow(Clone)")));
+            // After the last step's pointer the overlay is gone.
+            Assert.DoesNotContain("screen StartHelp(Clone)", shown.Substring(shown.LastIndexOf(Help(CStringMgr.CONTENT.CStartHelpUI_38))));
 
             PlayerRecord p = run.Server.Store.Find("rookie");
             Assert.Equal(16, p.GuideStep);
@@ -82,12 +83,14 @@ public class TutorialTests
             p.GuideStep = 13;
             Equip drawn = p.Equips["drawn"] = new Equip { Tid = "drawn", EquipID = 10101 };
             string first = run.Play(PlayerRun.Login("resumer") + "show\nclick m_objBackCollider\nclick Collider1\nclick Collider1\nclick Collider1\nshow");
+            Assert.DoesNotContain("command error", run.Errors);
             InOrder(first, Help(CStringMgr.CONTENT.CStartHelpUI_26), Help(CStringMgr.CONTENT.CStartHelpUI_30));
             Assert.Equal(14, p.GuideStep);
             Assert.True(drawn.Active);
 
             // The next start resumes at 14: its dialog comes first, the gun levels up.
             string second = run.Play(PlayerRun.Login("resumer") + "show\nclick m_objBackCollider\nshow\nclick Collider1\nshow");
+            Assert.DoesNotContain("Exception", run.Errors);
             Assert.DoesNotContain("command error", run.Errors);
             InOrder(second, Help(CStringMgr.CONTENT.CStartHelpUI_30), Help(CStringMgr.CONTENT.CStartHelpUI_31), "Gun/m_uiLabelLev \"LV 2\"");
             Assert.DoesNotContain(Help(CStringMgr.CONTENT.CStartHelpUI_26), second);
