@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 
 static class Program
@@ -89,15 +88,14 @@ static class Program
         }
     }
 
-    // Runs frames until no server request has been out for a few frames; while one is out, each frame first
-    // gives the network some real time, so little game time passes during the round trip.
+    // Runs frames until no server request has been out for a few frames; each frame first waits for the answers
+    // to the requests out, so no game time passes during a round trip and a script plays the same every time.
     static void Settle()
     {
         int quiet = 0;
         for (int n = 0; (n < MinFrames || quiet < QuietFrames) && n < MaxFrames && !Host.QuitRequested; n++)
         {
-            if (Host.PendingRequests > 0)
-                Thread.Sleep(15);
+            Host.WaitForRequests();
             Host.Frame();
             quiet = Host.PendingRequests > 0 ? 0 : quiet + 1;
         }

@@ -79,6 +79,7 @@ namespace UnityEngine
 
         // Server requests (WWW) not yet seen done by the game.
         public static int PendingRequests { get { return WWW.Pending; } }
+        public static void WaitForRequests() { WWW.WaitAll(); }
 
         // An active object by name, or by a slash path whose last names match its own and its parents' names.
         public static GameObject Resolve(string path)

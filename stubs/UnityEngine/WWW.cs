@@ -40,6 +40,16 @@ namespace UnityEngine
         // Requests whose completion the game has not yet seen through isDone.
         internal static int Pending { get { lock (s_open) return s_open.Count; } }
 
+        // Blocks until every open request has its answer (or failed), so game time does not run on
+        // while the network works and a run plays the same frames every time.
+        internal static void WaitAll()
+        {
+            Task[] tasks;
+            lock (s_open)
+                tasks = s_open.ConvertAll(w => (Task)w.m_task).ToArray();
+            try { Task.WaitAll(tasks); } catch (AggregateException) { }
+        }
+
         public bool isDone
         {
             get
