@@ -20,7 +20,7 @@ public class BattleTests
         using (PlayerRun run = new PlayerRun())
         {
             run.Veteran("pvewin");
-            string shown = run.Play(PlayerRun.Login("pvewin") + Stage1 + "wait 2.5\n" + Repeat(Shot, 30)
+            string shown = run.PlayAs("pvewin", Stage1 + "wait 2.5\n" + Repeat(Shot, 30)
                 + "wait 2\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
             string result = From(shown, "screen BattleResult(Clone)");
             Assert.Contains("sprite BattleResult(Clone)/Anchor/Panel/m_objWin win", result);
@@ -49,7 +49,7 @@ public class BattleTests
         {
             // 15 diamonds: the first life (10) is bought, the second (20) is refused.
             run.Veteran("pvelose").Cash = 15;
-            string shown = run.Play(PlayerRun.Login("pvelose") + Stage1 + "wait 60\nshow\n"
+            string shown = run.PlayAs("pvelose", Stage1 + "wait 60\nshow\n"
                 + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nwait 60\n"
                 + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
                 + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
@@ -69,7 +69,7 @@ public class BattleTests
             q.Tanks[1] = 3;
             q.Tanks[4] = 3;
             q.Cash = 0;
-            shown = run.Play(PlayerRun.Login("pvemax") + Stage1 + "wait 90\nclick MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\n"
+            shown = run.PlayAs("pvemax", Stage1 + "wait 90\nclick MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\n"
                 + "click BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
             Assert.Contains("screen LoseStrengthen(Clone)", From(shown, "screen PVEReady(Clone)"));
         }
@@ -81,7 +81,7 @@ public class BattleTests
         using (PlayerRun run = new PlayerRun())
         {
             run.Veteran("pvepause");
-            string shown = run.Play(PlayerRun.Login("pvepause") + Stage1 + "wait 2.5\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
+            string shown = run.PlayAs("pvepause", Stage1 + "wait 2.5\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
                 + "click m_uiReturn\nshow\nkey X down\nkey X up\nclick m_uiExit\nshow");
             Assert.Contains("m_uiCtrl/m_uiLabelCtrl \"定点摇杆\"", shown);
             Assert.Contains("m_uiView/m_uiLabelView \"画质：低\"", shown);
@@ -107,7 +107,7 @@ public class BattleTests
             p.Stage = 2;
             p.Stars[1] = new[] { 1, 1, 1 };
             p.Sp = 0;
-            string shown = run.Play(PlayerRun.Login("pvechapter") + "click m_uiButtonPVE\nshow\nclick Stage3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
+            string shown = run.PlayAs("pvechapter", "click m_uiButtonPVE\nshow\nclick Stage3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
                 + "click m_btnWatchReward\nshow\nclick CharRewrad(Clone)/Anchor/Panel/m_btnClose\n"
                 + "click m_btnReceive\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nclick m_btnReceive\n"
                 + "click PVEReady(Clone)/Anchor/Panel/m_btnAutoWar\nclick AutoWar(Clone)/Anchor/Panel/m_btnAutoWar\nshow\n"
@@ -139,7 +139,7 @@ public class BattleTests
             var p = run.Veteran("pvedetail");
             p.Stage = 3;
             p.Sp = 0;
-            string shown = run.Play(PlayerRun.Login("pvedetail") + "click m_uiButtonPVE\nclick Stage1\nclick m_uiButtonBuy\nshow\n"
+            string shown = run.PlayAs("pvedetail", "click m_uiButtonPVE\nclick Stage1\nclick m_uiButtonBuy\nshow\n"
                 + "click m_uiButtonStart\nshow\nclick Msg(Clone)/Anchor/Panel/m_uiOkBtn\n"
                 + "click Stage3\nclick m_uiButtonStart\nshow\nclick btn_forceBattle\nwait 2.5\nshow");
             string detail = From(shown.Substring(0, shown.IndexOf("screen Msg(Clone)")), "screen PVEReadyStart(Clone)");

@@ -83,7 +83,7 @@ public class StartTests
         using (PlayerRun run = new PlayerRun())
         {
             run.Server.Store.Register("rookie", "pass1234");
-            string shown = run.Play(PlayerRun.Login("rookie") + "click m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
+            string shown = run.PlayAs("rookie", "click m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "type m_uiInputName abcdefg\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "type m_uiInputName abc\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiGridIcon/CreateCharSlot(Clone)\ntype m_uiInputName 管理员\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
@@ -98,7 +98,7 @@ public class StartTests
 
             run.Server.Store.Register("oldhand", "pass1234");
             run.Server.Store.FinishTutorial("oldhand");
-            shown = run.Play(PlayerRun.Login("oldhand") + "click m_uiGridIcon/CreateCharSlot(Clone)\nclick m_uiButtonRandomName\nclick m_uiButtonOK\nshow");
+            shown = run.PlayAs("oldhand", "click m_uiGridIcon/CreateCharSlot(Clone)\nclick m_uiButtonRandomName\nclick m_uiButtonOK\nshow");
             Assert.Contains("screen MainBoard(Clone)", shown);
             Assert.DoesNotContain("screen CreateChar(Clone)", shown);
         }
@@ -113,7 +113,7 @@ public class StartTests
             PlayerRecord p = run.Veteran("boarder");
             p.Sp = 2;
             p.OLNext = DateTime.UtcNow.AddSeconds(30);
-            string shown = run.Play(PlayerRun.Login("boarder") + "show\nclick m_uiBtnClose\nclick btnCLose\nshow\nclick btnCLose\n"
+            string shown = run.PlayAs("boarder", "show\nclick m_uiBtnClose\nclick btnCLose\nshow\nclick btnCLose\n"
                 + "click m_uiButtunSP\nclick m_uiOkBtn\nwait 30\nshow");
             string[] s = shown.Split("screen MainBoard(Clone)\n");
             Assert.Equal(4, s.Length);
