@@ -71,6 +71,25 @@ public sealed class PlayerRun : IDisposable
         return Output;
     }
 
+    /// <summary>The game's text for a string id, from the tables.</summary>
+    public static string Text(CStringMgr.CONTENT id)
+    {
+        CTBLInfo.Inst.Init();
+        return CStringMgr.GetSString(id);
+    }
+
+    /// <summary>Checks that the parts appear in what was shown, in this order.</summary>
+    public static void InOrder(string shown, params string[] parts)
+    {
+        int at = 0;
+        foreach (string part in parts)
+        {
+            int i = shown.IndexOf(part, at, StringComparison.Ordinal);
+            Assert.True(i >= 0, "missing after " + at + ": " + part + "\n" + shown);
+            at = i + part.Length;
+        }
+    }
+
     public void Dispose()
     {
         Server.Stop();

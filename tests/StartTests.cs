@@ -44,7 +44,7 @@ public class StartTests
                 + "type m_uiNameInput abc\ntype m_uiPwdInput secret\nclick m_uiRegistBtn\nshow\nclick m_uiCloseBtn\n"
                 + "type m_uiNameInput taken\nclick m_uiRegistBtn\nshow\nclick m_uiCloseBtn\n"
                 + "type m_uiNameInput newbie\nclick m_uiRegistBtn\nshow");
-            InOrder(shown, Msg(CStringMgr.CONTENT.UI_InputUserPwdRegister), Msg(CStringMgr.CONTENT.UI_UserPwdErr),
+            PlayerRun.InOrder(shown, Msg(CStringMgr.CONTENT.UI_InputUserPwdRegister), Msg(CStringMgr.CONTENT.UI_UserPwdErr),
                 Msg(CStringMgr.CONTENT.UI_RegisterFailed), "screen CreateChar(Clone)");
             Assert.Equal("secret", run.Server.Store.Find("newbie").Password);
         }
@@ -59,7 +59,7 @@ public class StartTests
             run.Veteran("loginer");
             string shown = run.Play("type m_uiNameInput loginer\ntype m_uiPwdInput wrong1\nclick m_uiLoginBtn\nshow\nclick m_uiCloseBtn\n"
                 + PlayerRun.Login("loginer") + "show");
-            InOrder(shown, Msg(CStringMgr.CONTENT.UI_LoginFailed), "screen MainBoard(Clone)");
+            PlayerRun.InOrder(shown, Msg(CStringMgr.CONTENT.UI_LoginFailed), "screen MainBoard(Clone)");
         }
     }
 
@@ -88,7 +88,7 @@ public class StartTests
                 + "type m_uiInputName abc\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiGridIcon/CreateCharSlot(Clone)\ntype m_uiInputName 管理员\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiButtonRandomName\nshow\nclick m_uiButtonOK\nshow");
-            InOrder(shown, Msg(CStringMgr.CONTENT.UI_RegsiterNameErr), Msg(CStringMgr.CONTENT.UI_RegsiterNameErr2),
+            PlayerRun.InOrder(shown, Msg(CStringMgr.CONTENT.UI_RegsiterNameErr), Msg(CStringMgr.CONTENT.UI_RegsiterNameErr2),
                 Msg(CStringMgr.CONTENT.UI_ChooseIcon), Msg(CStringMgr.CONTENT.UI_BanString));
             PlayerRecord rookie = run.Server.Store.Find("rookie");
             Assert.Contains("input CreateChar(Clone)/m_uiInputName \"" + rookie.NickName + "\"", shown);
@@ -166,18 +166,6 @@ public class StartTests
 
     static string Msg(CStringMgr.CONTENT text)
     {
-        CTBLInfo.Inst.Init();
-        return "label Msg(Clone)/m_uiTextLabel \"" + CStringMgr.GetSString(text) + "\"";
-    }
-
-    static void InOrder(string shown, params string[] parts)
-    {
-        int at = 0;
-        foreach (string part in parts)
-        {
-            int i = shown.IndexOf(part, at, StringComparison.Ordinal);
-            Assert.True(i >= 0, "missing after " + at + ": " + part + "\n" + shown);
-            at = i + part.Length;
-        }
+        return "label Msg(Clone)/m_uiTextLabel \"" + PlayerRun.Text(text) + "\"";
     }
 }

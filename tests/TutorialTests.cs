@@ -49,7 +49,7 @@ public class TutorialTests
             string shown = run.Play(NewCharacter + Battle + shot + "wait 2\nshow\n" + Shop + Bag + NewTank);
             Assert.DoesNotContain("Exception", run.Errors);
             Assert.DoesNotContain("command error", run.Errors);
-            InOrder(shown, Help(CStringMgr.CONTENT.CStartHelpUI_1), "screen TankSpecial(Clone)", Help(CStringMgr.CONTENT.CStartHelpUI_9),
+            PlayerRun.InOrder(shown, Help(CStringMgr.CONTENT.CStartHelpUI_1), "screen TankSpecial(Clone)", Help(CStringMgr.CONTENT.CStartHelpUI_9),
                 "m_objHand hand", "Collider1 highlight",
                 Help(CStringMgr.CONTENT.CStartHelpUI_39), Help(CStringMgr.CONTENT.CStartHelpUI_41), "tank Tank04(Clone) EM_TankType_Self",
                 "sprite BattleResult(Clone)/Anchor/Panel/m_objWin win",
@@ -84,7 +84,7 @@ public class TutorialTests
             Equip drawn = p.Equips["drawn"] = new Equip { Tid = "drawn", EquipID = 10101 };
             string first = run.Play(PlayerRun.Login("resumer") + "show\nclick m_objBackCollider\nclick Collider1\nclick Collider1\nclick Collider1\nshow");
             Assert.DoesNotContain("command error", run.Errors);
-            InOrder(first, Help(CStringMgr.CONTENT.CStartHelpUI_26), Help(CStringMgr.CONTENT.CStartHelpUI_30));
+            PlayerRun.InOrder(first, Help(CStringMgr.CONTENT.CStartHelpUI_26), Help(CStringMgr.CONTENT.CStartHelpUI_30));
             Assert.Equal(14, p.GuideStep);
             Assert.True(drawn.Active);
 
@@ -92,7 +92,7 @@ public class TutorialTests
             string second = run.Play(PlayerRun.Login("resumer") + "show\nclick m_objBackCollider\nshow\nclick Collider1\nshow");
             Assert.DoesNotContain("Exception", run.Errors);
             Assert.DoesNotContain("command error", run.Errors);
-            InOrder(second, Help(CStringMgr.CONTENT.CStartHelpUI_30), Help(CStringMgr.CONTENT.CStartHelpUI_31), "Gun/m_uiLabelLev \"LV 2\"");
+            PlayerRun.InOrder(second, Help(CStringMgr.CONTENT.CStartHelpUI_30), Help(CStringMgr.CONTENT.CStartHelpUI_31), "Gun/m_uiLabelLev \"LV 2\"");
             Assert.DoesNotContain(Help(CStringMgr.CONTENT.CStartHelpUI_26), second);
             Assert.Equal(new[] { 14, 15 }, p.GuideSteps);
             Assert.Equal(2, drawn.Level);
@@ -101,18 +101,6 @@ public class TutorialTests
 
     static string Help(CStringMgr.CONTENT text)
     {
-        CTBLInfo.Inst.Init();
-        return " \"" + CStringMgr.GetSString(text) + "\"\n";
-    }
-
-    static void InOrder(string shown, params string[] parts)
-    {
-        int at = 0;
-        foreach (string part in parts)
-        {
-            int i = shown.IndexOf(part, at, StringComparison.Ordinal);
-            Assert.True(i >= 0, "missing after " + at + ": " + part + "\n" + shown);
-            at = i + part.Length;
-        }
+        return " \"" + PlayerRun.Text(text) + "\"\n";
     }
 }
