@@ -14,7 +14,7 @@ public class CAudioManager
     }
 
     /// <summary>
-    /// Starts from the saved switches, so a screen shown before the settings are loaded shows them.
+    /// Starts from the saved switches; CGameDataMgr.SaveGameConfig saves them.
     /// </summary>
     private CAudioManager()
     {
@@ -61,7 +61,6 @@ public class CAudioManager
             m_objAudio = new GameObject("AudioManager");
             Object.DontDestroyOnLoad(m_objAudio);
             m_pSoundSource = m_objAudio.AddComponent<AudioSource>();
-            m_dicMusic.Clear();
         }
         return m_objAudio;
     }
@@ -102,7 +101,7 @@ public class CAudioManager
     public void StopMusic(AudioClip clip)
     {
         AudioSource source = null;
-        if (clip != null && m_dicMusic.TryGetValue(clip, out source) && source != null)
+        if (clip != null && m_dicMusic.TryGetValue(clip, out source))
         {
             source.Stop();
         }

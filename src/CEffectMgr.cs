@@ -42,12 +42,7 @@ public class CEffectMgr
 
     protected void CreateEff(string szPath, Transform tran, bool bAttach)
     {
-        GameObject prefab = Resources.Load(szPath) as GameObject;
-        if (prefab == null || tran == null)
-        {
-            return;
-        }
-        GameObject eff = Object.Instantiate(prefab) as GameObject;
+        GameObject eff = Object.Instantiate(Resources.Load(szPath)) as GameObject;
         eff.transform.parent = bAttach ? tran : tran.parent;
         eff.transform.position = tran.position;
         eff.transform.localScale = Vector3.one;

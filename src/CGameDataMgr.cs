@@ -37,17 +37,12 @@ public class CGameDataMgr
     }
 
     /// <summary>
-    /// Unsaved settings keep their current values. The audio flags save themselves when they change,
-    /// so they are read before any is set and music is set last: that save then holds every loaded value.
+    /// Unsaved settings keep their current values. The audio switches are read by CAudioManager itself.
     /// </summary>
     public void LoadGameConfig()
     {
-        bool bSound = PlayerPrefs.GetInt(KEY_SOUND, CAudioManager.Inst.bOpenSound ? 1 : 0) == 1;
-        bool bMusic = PlayerPrefs.GetInt(KEY_MUSIC, CAudioManager.Inst.bOpenMusic ? 1 : 0) == 1;
         CUISimRocker.bShadowOpen = PlayerPrefs.GetInt(KEY_SHADOW, CUISimRocker.bShadowOpen ? 1 : 0) == 1;
         CUISimRocker.emSimRockerType = (CUISimRocker.EM_SIMROCKER)PlayerPrefs.GetInt(KEY_ROCKER, (int)CUISimRocker.emSimRockerType);
-        CAudioManager.Inst.bOpenSound = bSound;
-        CAudioManager.Inst.bOpenMusic = bMusic;
     }
 
     public void SaveGameConfig()
@@ -60,14 +55,10 @@ public class CGameDataMgr
     }
 
     /// <summary>
-    /// Hooked to Application.RegisterLogCallback. Exceptions go to standard error with their stack;
-    /// Debug.Log is not used here, since it would call this hook again.
+    /// Hooked to Application.RegisterLogCallback. Nothing to add: the engine already writes every log
+    /// line, exceptions with their stack, to standard error.
     /// </summary>
     public void ProcessException(string condition, string stackTrace, LogType type)
     {
-        if (type == LogType.Exception)
-        {
-            System.Console.Error.WriteLine("Exception: " + condition + "\n" + stackTrace);
-        }
     }
 }

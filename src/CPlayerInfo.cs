@@ -284,14 +284,10 @@ public class CPlayerInfo
 
     protected void OnSPRecover()
     {
+        // A long frame fires the timer more than once; the SP setter stops it at maxSp.
         if (m_nSP >= m_nMaxSP)
         {
             return;
-        }
-        // Stopped first, so the views drawn by SP's callback show MAX instead of a countdown.
-        if (m_nSP + 1 >= m_nMaxSP)
-        {
-            m_timeCtrlSP.Stop();
         }
         SP = m_nSP + 1;
     }

@@ -14,10 +14,6 @@ public class CTBLLoader
 
     public void LoadFromFile(string szPath)
     {
-        m_dicColumn.Clear();
-        m_listLines.Clear();
-        m_arrCurLine = null;
-
         TextAsset txt = Resources.Load(szPath) as TextAsset;
         if (txt == null)
         {
@@ -25,7 +21,7 @@ public class CTBLLoader
             return;
         }
 
-        string[] lines = txt.text.TrimStart('\uFEFF').Replace("\r", string.Empty).Split('\n');
+        string[] lines = txt.text.Split('\n');
         foreach (string line in lines)
         {
             if (line.Trim().Length == 0)
@@ -54,13 +50,13 @@ public class CTBLLoader
 
     public void GotoLineByIndex(int nIdx)
     {
-        m_arrCurLine = (nIdx >= 0 && nIdx < m_listLines.Count) ? m_listLines[nIdx] : null;
+        m_arrCurLine = m_listLines[nIdx];
     }
 
     public string GetStringByName(string szName)
     {
         int nCol;
-        if (m_arrCurLine == null || !m_dicColumn.TryGetValue(szName, out nCol) || nCol >= m_arrCurLine.Length)
+        if (!m_dicColumn.TryGetValue(szName, out nCol) || nCol >= m_arrCurLine.Length)
         {
             return string.Empty;
         }
@@ -70,21 +66,14 @@ public class CTBLLoader
     public int GetIntByName(string szName)
     {
         int nRet;
-        string szCell = GetStringByName(szName).Trim();
-        if (int.TryParse(szCell, NumberStyles.Integer, CultureInfo.InvariantCulture, out nRet))
-        {
-            return nRet;
-        }
-        return (int)GetFloatByName(szName);
+        int.TryParse(GetStringByName(szName), NumberStyles.Integer, CultureInfo.InvariantCulture, out nRet);
+        return nRet;
     }
 
     public float GetFloatByName(string szName)
     {
         float fRet;
-        if (float.TryParse(GetStringByName(szName).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out fRet))
-        {
-            return fRet;
-        }
-        return 0f;
+        float.TryParse(GetStringByName(szName), NumberStyles.Float, CultureInfo.InvariantCulture, out fRet);
+        return fRet;
     }
 }

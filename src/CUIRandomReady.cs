@@ -65,8 +65,7 @@ public class CUIRandomReady : CUIBase
                             PVPScene.m_strOtherPlayerID = json["otherPlayerID"].Value;
                             PVPScene.m_nOtherTankID = json["otherTankID"].AsInt;
                             PVPScene.m_nOtherTankLevel = json["otherTankLevel"].AsInt;
-                            // The rival tank gets these equips in PVPScene; left unset they were null there
-                            // (or an earlier arena rival's).
+                            // PVPScene gives the rival tank these equips.
                             PVPScene.m_jsonEnemyEquips = json["equips"].AsArray;
                             // SP and recovery time are applied before the scene loads so the
                             // header shows the cost already spent.

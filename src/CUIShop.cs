@@ -43,14 +43,11 @@ public class CUIShop : CUIBase
 
     public void ShowPage(int nPage)
     {
-        m_nCurPage = Mathf.Clamp(nPage, 0, m_uiGrid.Length - 1);
+        m_nCurPage = nPage;
         for (int i = 0; i < m_uiGrid.Length; ++i)
         {
             NGUITools.SetActive(m_uiGrid[i].gameObject, i == m_nCurPage);
-            if (i < m_uiPageBtn.Length)
-            {
-                m_uiPageBtn[i].isEnabled = i != m_nCurPage;
-            }
+            m_uiPageBtn[i].isEnabled = i != m_nCurPage;
         }
     }
 
@@ -64,24 +61,16 @@ public class CUIShop : CUIBase
         {
             foreach (UIGrid grid in m_uiGrid)
             {
-                while (grid.GetItemCount() > 0)
-                {
-                    grid.RemoveByIdx(0, true);
-                }
+                grid.CleanUp();
             }
 
             JSONArray items = json["shopItems"].AsArray;
             for (int i = 0; i < items.Count; ++i)
             {
-                int nPage = items[i]["pageNum"].AsInt - 1;
-                if (nPage < 0 || nPage >= m_uiGrid.Length)
-                {
-                    continue;
-                }
                 CUIShopItem item = Instantiate(m_pItem) as CUIShopItem;
                 NGUITools.SetActive(item.gameObject, true);
                 item.SetInfo(items[i]);
-                m_uiGrid[nPage].AddItem(items[i]["itemID"].AsInt, item.gameObject);
+                m_uiGrid[items[i]["pageNum"].AsInt - 1].AddItem(items[i]["itemID"].AsInt, item.gameObject);
             }
 
             foreach (UIGrid grid in m_uiGrid)

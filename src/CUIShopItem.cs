@@ -94,11 +94,7 @@ public class CUIShopItem : MonoBehaviour
                 CPlayerInfo.Instance.Money = json["nowCoin"].AsInt;
                 CPlayerInfo.Instance.Gold = json["nowCash"].AsInt;
                 CUIIncomeShow.Show(income);
-                CUIShop pShop = CUIManager.Inst.GetUIComponent<CUIShop>(CUIManager.EM_UIList.EM_UIList_Shop);
-                if (pShop != null)
-                {
-                    pShop.Refresh();
-                }
+                CUIManager.Inst.GetUIComponent<CUIShop>(CUIManager.EM_UIList.EM_UIList_Shop).Refresh();
             }
             else if (nCode == 2)
             {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// One chapter page of the stage picker: a CUIStageItem per stage of the chapter, grid id = stage
@@ -12,21 +11,14 @@ public class CUIStageBoard : MonoBehaviour
 
     public void InitChapterInfo(int nChapter)
     {
-        while (m_uiGridItems.GetItemCount() > 0)
-        {
-            m_uiGridItems.RemoveByIdx(0, true);
-        }
+        m_uiGridItems.CleanUp();
 
-        List<CTBLInfo.ST_Stage> listStages = CTBLInfo.Inst.GetChapterStage(nChapter);
-        if (listStages != null)
+        foreach (CTBLInfo.ST_Stage stage in CTBLInfo.Inst.GetChapterStage(nChapter))
         {
-            foreach (CTBLInfo.ST_Stage stage in listStages)
-            {
-                GameObject obj = Instantiate(m_uiItemRoot.objTarget) as GameObject;
-                NGUITools.SetActive(obj, true);
-                obj.GetComponent<CUIStageItem>().SetStageInfo(stage);
-                m_uiGridItems.AddItem(stage.nStage, obj);
-            }
+            GameObject obj = Instantiate(m_uiItemRoot.objTarget) as GameObject;
+            NGUITools.SetActive(obj, true);
+            obj.GetComponent<CUIStageItem>().SetStageInfo(stage);
+            m_uiGridItems.AddItem(stage.nStage, obj);
         }
         m_uiGridItems.Reposition();
     }

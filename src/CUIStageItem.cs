@@ -33,7 +33,7 @@ public class CUIStageItem : MonoBehaviour
 
     public void RefreshLock()
     {
-        bLock = m_stStage.nID > Mathf.Max(CPlayerInfo.Instance.StageProgress, 1);
+        bLock = m_stStage.nID > CPlayerInfo.Instance.StageProgress;
         NGUITools.SetActive(m_objLock, bLock);
         m_uiSpriteIcon.spriteName = bLock ? m_stStage.strLockIconName : m_stStage.strIconName;
     }

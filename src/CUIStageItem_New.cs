@@ -11,7 +11,7 @@ public class CUIStageItem_New : MonoBehaviour
     public GameObject m_objLock;
     public GameObject[] m_objStars;
 
-    protected int m_nStageID;
+    protected CTBLInfo.ST_Stage m_stStage;
     protected bool m_bLock;
 
     void Start()
@@ -21,13 +21,9 @@ public class CUIStageItem_New : MonoBehaviour
 
     public void SetStageInfo(int nStageID)
     {
-        m_nStageID = nStageID;
+        m_stStage = CTBLInfo.Inst.GetStageByID(nStageID);
         name = "Stage" + nStageID;      // one node per stage, found by its stage
-        CTBLInfo.ST_Stage stage = CTBLInfo.Inst.GetStageByID(nStageID);
-        if (stage != null)
-        {
-            m_uiLabelStage.text = stage.nChapter + "-" + stage.nStage;
-        }
+        m_uiLabelStage.text = m_stStage.nChapter + "-" + m_stStage.nStage;
         RefreshLock();
     }
 
@@ -36,7 +32,7 @@ public class CUIStageItem_New : MonoBehaviour
     /// </summary>
     public void SetTarget(int[] aryTarget)
     {
-        for (int i = 0; i < m_objStars.Length && i < aryTarget.Length; ++i)
+        for (int i = 0; i < m_objStars.Length; ++i)
         {
             NGUITools.SetActive(m_objStars[i], aryTarget[i] == 1);
         }
@@ -44,13 +40,9 @@ public class CUIStageItem_New : MonoBehaviour
 
     public void RefreshLock()
     {
-        m_bLock = m_nStageID > Mathf.Max(CPlayerInfo.Instance.StageProgress, 1);
+        m_bLock = m_stStage.nID > CPlayerInfo.Instance.StageProgress;
         NGUITools.SetActive(m_objLock, m_bLock);
-        CTBLInfo.ST_Stage stage = CTBLInfo.Inst.GetStageByID(m_nStageID);
-        if (stage != null)
-        {
-            m_uiSpriteIcon.spriteName = m_bLock ? stage.strLockIconName : stage.strIconName;
-        }
+        m_uiSpriteIcon.spriteName = m_bLock ? m_stStage.strLockIconName : m_stStage.strIconName;
     }
 
     public void OnClickItem(GameObject go)
@@ -60,7 +52,7 @@ public class CUIStageItem_New : MonoBehaviour
             CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.UI_NotPassPreStage), true);
             return;
         }
-        BattleScene.ReadyStageID = m_nStageID;
+        BattleScene.ReadyStageID = m_stStage.nID;
         BattleScene.m_emBattleType = BattleScene.EM_BattleType.EM_BattleType_PVE;
         BattleScene.nBuyLifeCount = 3;
         CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_PVEReadyStart, true);

@@ -10,10 +10,7 @@ public class CUISupplyBoards : MonoBehaviour
 
     public void InitSupplys(CPlayerInfo.EM_SupplyBattleType emType)
     {
-        while (m_uiGrid.GetItemCount() > 0)
-        {
-            m_uiGrid.RemoveByIdx(0, true);
-        }
+        m_uiGrid.CleanUp();
         foreach (CTBLInfo.ST_Supply supply in CTBLInfo.Inst.GetSupplysByType(emType))
         {
             GameObject obj = Instantiate(m_uiSlotRoot.objTarget) as GameObject;

@@ -80,14 +80,7 @@ public class Server
     {
         if (m_strUrl == null)
         {
-            TextAsset txt = Resources.Load("Config/Server") as TextAsset;
-            if (txt == null)
-            {
-                Debug.LogError("Config/Server missing");
-                CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.Common_ServerDisconnect), true);
-                return;
-            }
-            m_strUrl = txt.text.Trim();
+            m_strUrl = (Resources.Load("Config/Server") as TextAsset).text.Trim();
         }
         if (m_objPoller == null)
         {
@@ -193,17 +186,13 @@ public class Server
             {
                 sb.Append("null");
             }
-            else if (o is bool)
+            else if (o is int)
             {
-                sb.Append((bool)o ? "true" : "false");
+                sb.Append(((int)o).ToString(CultureInfo.InvariantCulture));
             }
-            else if (o is float || o is double)
+            else if (o is float)
             {
-                sb.Append(((System.IFormattable)o).ToString("R", CultureInfo.InvariantCulture));
-            }
-            else if (o is int || o is long)
-            {
-                sb.Append(System.Convert.ToString(o, CultureInfo.InvariantCulture));
+                sb.Append(((float)o).ToString("R", CultureInfo.InvariantCulture));
             }
             else
             {

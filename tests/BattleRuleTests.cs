@@ -11,19 +11,23 @@ public class BattleRuleTests
     // What CMNGlobalUpdate does each frame for a battle: the scene manager and the timers.
     class Driver : MonoBehaviour
     {
-        public static string Load;
         void Update()
         {
-            if (Load != null) { CSceneMgr.Instance.LoadScene(Load); Load = null; }
             CSceneMgr.Instance.Update();
             CTimeCtrlManager.Instance.Update();
         }
     }
     static GameObject s_driver;
 
-    static void Step(int frames) { for (int i = 0; i < frames; i++) Host.Frame(); }
+    internal static void Step(int frames) { for (int i = 0; i < frames; i++) Host.Frame(); }
 
-    static CTankBase StartStage(int stage, int gunLevel = 1, params int[] supplies)
+    internal static List<CTankBase> Enemies() { return new List<CTankBase>(CTankManager.Instance.Enemys.Values); }
+
+    /// <summary>
+    /// The role (tank 1 at level 1, the four starting equips with the gun at gunLevel, the given supplies), the battle
+    /// scenes and the driver; also for PvpRuleTests.
+    /// </summary>
+    internal static void SetUp(int gunLevel, params int[] supplies)
     {
         CTBLInfo.Inst.Init();
         CPlayerInfo.Instance.AddNewTank(1, 1);
@@ -32,20 +36,24 @@ public class BattleRuleTests
         CPlayerInfo.Instance.m_dicEquips.Clear();
         foreach (int id in new[] { 10101, 10201, 10301, 10401 }) CPlayerInfo.Instance.AddEquip("rule" + id, id, id == 10101 ? gunLevel : 1, 0, true);
         for (int id = 1; id <= 7; id++) CPlayerInfo.Instance.SetSupply(id, Array.IndexOf(supplies, id) >= 0 ? 1 : 0);
-        CSceneMgr.Instance.m_dicSceneInfo["BattleScene"] = new CSceneMgr.ST_SceneInfo { szSceneName = "BattleScene", szSceneScript = "BattleScene" };
+        foreach (string[] s in new[] { new[] { "BattleScene", "BattleScene" }, new[] { "PVPScene", "PVPScene" }, new[] { "RankScene", "TopboardScene" } })
+            CSceneMgr.Instance.m_dicSceneInfo[s[0]] = new CSceneMgr.ST_SceneInfo { szSceneName = s[0], szSceneScript = s[1] };
         if (s_driver == null) { s_driver = new GameObject("RuleDriver"); s_driver.AddComponent<Driver>(); UnityEngine.Object.DontDestroyOnLoad(s_driver); }
         UnityEngine.Time.timeScale = 1f;
         UnityEngine.Random.seed = 1;
+    }
+
+    static CTankBase StartStage(int stage, int gunLevel = 1, params int[] supplies)
+    {
+        SetUp(gunLevel, supplies);
         BattleScene.m_emBattleType = BattleScene.EM_BattleType.EM_BattleType_PVE;
         BattleScene.ReadyStageID = stage;
-        Driver.Load = "BattleScene";
-        Step(80);   // load, then the 2.5 s count-down
+        CSceneMgr.Instance.LoadScene("BattleScene");
+        Step(80);   // the 2.5 s count-down
         Assert.True(BattleScene.Instance.IsStarted());
         Enemies().ForEach(e => e.Stop(100));    // they neither move nor shoot unless a test makes them
         return CTankManager.Instance.Self;
     }
-
-    static List<CTankBase> Enemies() { return new List<CTankBase>(CTankManager.Instance.Enemys.Values); }
 
     static CBullet FireOnce(CTankBase tank)
     {

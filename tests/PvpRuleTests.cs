@@ -1,47 +1,18 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
 using UnityEngine;
+using static BattleRuleTests;
 
 /// <summary>
 /// Rules of the endless, random PVP and arena battles, checked in-process on the scenes loaded the way the game
-/// loads them: tank 1 at level 1 with the four starting equips, frames run by a stand-in of the global update object.
+/// loads them: tank 1 at level 1 with the four starting equips, frames run by a stand-in of the global update object
+/// (BattleRuleTests.SetUp).
 /// </summary>
-public class PvpRuleTests : IDisposable
+public class PvpRuleTests
 {
-    // What CMNGlobalUpdate does each frame for a battle: the scene manager and the timers.
-    class Driver : MonoBehaviour
-    {
-        void Update()
-        {
-            CSceneMgr.Instance.Update();
-            CTimeCtrlManager.Instance.Update();
-        }
-    }
-    readonly GameObject m_driver;
-
     public PvpRuleTests()
     {
-        // One driver steps the scenes: another test class's is put away (it makes a new one when it needs it).
-        foreach (GameObject g in Host.Roots)
-            if (g.name == "RuleDriver")
-                UnityEngine.Object.Destroy(g);
-        m_driver = new GameObject("PvpRuleDriver");
-        m_driver.AddComponent<Driver>();
-        UnityEngine.Object.DontDestroyOnLoad(m_driver);
-
-        CTBLInfo.Inst.Init();
-        CPlayerInfo.Instance.AddNewTank(1, 1);
-        CPlayerInfo.Instance.GetTankInfo(1).nLev = 1;
-        CPlayerInfo.Instance.CurTank = 1;
-        CPlayerInfo.Instance.m_dicEquips.Clear();
-        foreach (int id in new[] { 10101, 10201, 10301, 10401 }) CPlayerInfo.Instance.AddEquip("pvp" + id, id, 1, 0, true);
-        for (int id = 1; id <= 7; id++) CPlayerInfo.Instance.SetSupply(id, 0);
-        foreach (string[] s in new[] { new[] { "BattleScene", "BattleScene" }, new[] { "PVPScene", "PVPScene" }, new[] { "RankScene", "TopboardScene" } })
-            CSceneMgr.Instance.m_dicSceneInfo[s[0]] = new CSceneMgr.ST_SceneInfo { szSceneName = s[0], szSceneScript = s[1] };
-        UnityEngine.Time.timeScale = 1f;
-        UnityEngine.Random.seed = 1;
+        SetUp(1);
         // The rival: tank 1 at level 2 with a level-3 gun II and a level-2 armor II.
         PVPScene.m_nOtherTankID = 1;
         PVPScene.m_nOtherTankLevel = 2;
@@ -50,20 +21,11 @@ public class PvpRuleTests : IDisposable
         TopboardScene.m_nOtherWingmanTankLevel = 1;
     }
 
-    public void Dispose()
-    {
-        UnityEngine.Object.Destroy(m_driver);
-    }
-
-    static void Step(int frames) { for (int i = 0; i < frames; i++) Host.Frame(); }
-
     static void Load(BattleScene.EM_BattleType type, string scene)
     {
         BattleScene.m_emBattleType = type;
         CSceneMgr.Instance.LoadScene(scene);
     }
-
-    static List<CTankBase> Enemies() { return CTankManager.Instance.Enemys.Values.ToList(); }
 
     [Fact]
     public void EndlessWinLoadsTheNextHarderLevel()

@@ -4,18 +4,8 @@ using GameServer;
 
 public class StartTests
 {
-    [Fact]
-    public void BootShowsTheStartScreen()
-    {
-        using (PlayerRun run = new PlayerRun())
-        {
-            string shown = run.Play("show");
-            Assert.Contains("screen Start(Clone)", shown);
-            Assert.Contains("button Start(Clone)/m_uiLoginBtn", shown);
-        }
-    }
-
-    // J1: the music switch turns off and stays off, and the account logged in with fills the inputs, on the next start.
+    // J1: boot shows the start screen; the music switch turns off and stays off, and the account logged in with fills
+    // the inputs, on the next start.
     [Fact]
     public void StartScreenKeepsSwitchesAndAccount()
     {
@@ -23,6 +13,8 @@ public class StartTests
         {
             run.Veteran("keeper");
             string first = run.Play("click m_uiButtonMusic\nshow\n" + PlayerRun.Login("keeper"));
+            Assert.Contains("screen Start(Clone)", first);
+            Assert.Contains("button Start(Clone)/m_uiLoginBtn", first);
             Assert.Contains("sprite Start(Clone)/Anchor/Panel/m_uiButtonMusic music color 0.5,0.5,0.5\n", first);
             Assert.Contains("sprite Start(Clone)/Anchor/Panel/m_uiButtonAudio sound\n", first);
 

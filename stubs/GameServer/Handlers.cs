@@ -27,9 +27,9 @@ namespace GameServer
                 },
                 ["role_init"] = (p, a) =>
                 {
-                    if (S(a, 0).Length == 0) return Ok("isSuccess", 0);
+                    if (S(a, 0).Length == 0) return Code(0, "isSuccess");
                     p.NickName = S(a, 0); p.Avatar = S(a, 1);
-                    return Ok("isSuccess", 1);
+                    return Code(1, "isSuccess");
                 },
                 ["role_guideStep"] = (p, a) => { p.GuideStep = I(a, 0); p.GuideSteps.Add(p.GuideStep); return Code(1); },
                 ["role_costSP"] = (p, a) =>
@@ -59,9 +59,9 @@ namespace GameServer
                 ["tank_lvupByCash"] = (p, a) => LvUpTank(p, I(a, 0), true),
                 ["tank_toggle"] = (p, a) =>
                 {
-                    if (!p.Tanks.ContainsKey(I(a, 0))) return Ok("isSuccess", 0);
+                    if (!p.Tanks.ContainsKey(I(a, 0))) return Code(0, "isSuccess");
                     p.CurTank = I(a, 0);
-                    return Ok("isSuccess", 1);
+                    return Code(1, "isSuccess");
                 },
 
                 // Equipment
@@ -132,7 +132,7 @@ namespace GameServer
                 // Used supplies ("3,7,") are spent one each; a supply the player does not have is a battle result error.
                 ["supply_cost"] = (p, a) =>
                 {
-                    List<int> used = S(a, 0).Split(',').Where(s => int.TryParse(s, out _)).Select(int.Parse).ToList();
+                    List<int> used = S(a, 0).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
                     if (used.GroupBy(id => id).Any(g => Num(p.Supplys, g.Key) < g.Count())) return Code(0);
                     used.ForEach(id => p.Supplys[id]--);
                     return new JsonObject { ["code"] = 1, ["supplys"] = Arr(used.Distinct().Select(id => (JsonNode)new JsonObject { ["supplyID"] = id, ["num"] = p.Supplys[id] })) };
@@ -144,7 +144,7 @@ namespace GameServer
                 {
                     PlayerRecord o = Store.ById(S(a, 0));
                     bool win = I(a, 2) == 1;
-                    int coin = (win ? Fixed.TopWinCoin : Fixed.TopLoseCoin) * Math.Max(1, I(a, 3));
+                    int coin = (win ? Fixed.TopWinCoin : Fixed.TopLoseCoin) * I(a, 3);
                     p.Coin += coin;
                     if (o != null)
                     {
@@ -153,9 +153,9 @@ namespace GameServer
                         p.History.Insert(0, new Fight { AWin = win, AttackerID = p.PlayerID, Before = pBefore, After = p.TopNum, Other = o });
                         o.History.Insert(0, new Fight { AWin = win, AttackerID = p.PlayerID, Before = oBefore, After = o.TopNum, Other = p });
                     }
-                    return new JsonObject { ["code"] = 1, ["coin"] = coin, ["cash"] = 0, ["fightCount"] = p.TopCount };
+                    return new JsonObject { ["code"] = 1, ["coin"] = coin, ["cash"] = 0 };
                 },
-                ["fight_costCash"] = (p, a) => Bal(p, "code", Pay(p, 0, Math.Max(0, I(a, 0))) ? 1 : 0),
+                ["fight_costCash"] = (p, a) => Bal(p, "code", Pay(p, 0, I(a, 0)) ? 1 : 0),
 
                 // Chapters and auto-battle
                 ["chapter_getInfo"] = (p, a) =>
@@ -228,7 +228,7 @@ namespace GameServer
                 ["crusade_win"] = (p, a) =>
                 {
                     bool won = p.CrusadeFighting;
-                    int coin = won ? Fixed.CrusadeCoin * p.CrusadeID * Math.Max(1, I(a, 0)) : 0, cash = won ? Fixed.CrusadeCash : 0;
+                    int coin = won ? Fixed.CrusadeCoin * p.CrusadeID * I(a, 0) : 0, cash = won ? Fixed.CrusadeCash : 0;
                     if (won) { Give(p, coin, cash); p.CrusadeFighting = false; p.CrusadeID++; }
                     JsonObject r = Bal(p, "code", won ? 1 : 0);
                     r["coin"] = coin; r["cash"] = cash;
@@ -334,7 +334,7 @@ namespace GameServer
                     if (ok)
                     {
                         p.FriendPoint += Fixed.FriendPointPerSp;
-                        o.Mails.Add(new Mail { Tid = Store.NewId(), Tab = "2", Icon = p.Avatar, Title = "Stamina", Content = p.NickName + " sent you stamina.", Created = Store.Clock(), Sp = 1 });
+                        o.Mails.Add(new Mail { Tid = Store.NewId(), Tab = "2", Icon = p.Avatar, Title = "Stamina", Content = p.NickName + " sent you stamina.", Created = DateTime.UtcNow, Sp = 1 });
                     }
                     return new JsonObject { ["code"] = ok ? 1 : 0, ["friendPoint"] = p.FriendPoint };
                 },
@@ -347,7 +347,7 @@ namespace GameServer
                         lists[tab] = Arr(p.Mails.Where(m => m.Tab == tab).Reverse().Select(m => (JsonNode)new JsonObject
                         {
                             ["tid"] = m.Tid, ["icon"] = m.Icon, ["title"] = m.Title, ["content"] = m.Content, ["state"] = m.Received ? 1 : 0,
-                            ["createTime"] = (int)Math.Min(int.MaxValue, (Store.Clock() - m.Created).TotalMilliseconds),
+                            ["createTime"] = Store.Ms(DateTime.UtcNow - m.Created),
                         }));
                     return new JsonObject { ["mailList"] = lists };
                 },
@@ -379,7 +379,7 @@ namespace GameServer
                     ["shopItems"] = Arr(Fixed.Shop.Select(i => (JsonNode)new JsonObject
                     {
                         ["itemID"] = i.ItemID, ["pageNum"] = i.Page, ["priceType"] = i.PriceType, ["price"] = i.Price, ["name"] = i.Name, ["icon"] = "",
-                        ["cd"] = i.Page == 1 ? (int)Math.Max(0, Math.Min(int.MaxValue, (FreeDraw(p, i) - Store.Clock()).TotalMilliseconds)) : 0,
+                        ["cd"] = i.Page == 1 ? Store.Ms(FreeDraw(p, i) - DateTime.UtcNow) : 0,
                     })),
                 },
                 // A lucky draw is free when its countdown is over; real-money items are never sold here.
@@ -387,9 +387,9 @@ namespace GameServer
                 {
                     ShopItem i = Fixed.Shop.FirstOrDefault(x => x.ItemID == I(a, 0));
                     if (i == null || i.PriceType == 3) return Bal(p, "code", 0);
-                    if (i.Page == 1 && FreeDraw(p, i) <= Store.Clock()) p.FreeDrawAt[i.ItemID] = Store.Clock().AddMilliseconds(Fixed.ShopFreeCdMs);
+                    if (i.Page == 1 && FreeDraw(p, i) <= DateTime.UtcNow) p.FreeDrawAt[i.ItemID] = DateTime.UtcNow.AddMilliseconds(Fixed.ShopFreeCdMs);
                     else if (!Pay(p, i.PriceType == 1 ? i.Price : 0, i.PriceType == 2 ? i.Price : 0)) return Bal(p, "code", 2);
-                    JsonObject income = Give(p, i.Coin, i.Cash);
+                    JsonObject income = Give(p, i.Coin);
                     if (i.EquipID > 0) income["equips"] = new JsonArray(EquipJson(Store.AddEquip(p, i.EquipID, false)));
                     JsonObject r = Bal(p, "code", 1);
                     r["income"] = income;
@@ -401,15 +401,16 @@ namespace GameServer
                 ["dailyOL_getReward"] = (p, a) =>
                 {
                     bool claim = I(a, 0) == 1, ready = Store.OLLeft(p) == 0;
-                    JsonObject r = Bal(p, "code", 0);
+                    JsonObject r = Code(0);
                     if (claim && ready)
                     {
                         // A chest offer shows its contents and credits nothing until dailyOL_buyReward.
                         p.OLChest = ++p.OLClaims % Fixed.OLChestEvery == 0;
                         JsonObject income = p.OLChest ? new JsonObject { ["coin"] = Fixed.OLChestCoin } : Give(p, Fixed.OLGiftCoin);
-                        r = new JsonObject { ["code"] = 1, ["income"] = income, ["price"] = p.OLChest ? Fixed.OLChestCash : 0, ["itemID"] = p.OLChest ? Fixed.OLChestItem : 0, ["nowCoin"] = p.Coin, ["nowCash"] = p.Cash };
+                        r = Bal(p, "code", 1);
+                        r["income"] = income; r["price"] = p.OLChest ? Fixed.OLChestCash : 0; r["itemID"] = p.OLChest ? Fixed.OLChestItem : 0;
                     }
-                    if (!claim || ready) p.OLNext = Store.Clock().AddMilliseconds(Fixed.OLTimeMs);
+                    if (!claim || ready) p.OLNext = DateTime.UtcNow.AddMilliseconds(Fixed.OLTimeMs);
                     r["dailyOLRewardTime"] = Store.OLLeft(p);
                     return r;
                 },
@@ -432,8 +433,8 @@ namespace GameServer
                     var r = new JsonObject
                     {
                         ["isPayToday"] = p.Paid ? 1 : 0, ["dailyBuyCount"] = p.BuyGiftTaken ? 0 : 1, ["dailyPayBuyPrice"] = Fixed.BuyGiftPrice,
-                        ["dailyPayGift"] = Reward(Fixed.PayGiftCoin, 0), ["dailyPayBuy"] = Reward(Fixed.BuyGiftCoin, 0),
-                        ["firstReward"] = Reward(0, Fixed.FirstRewardCash), ["totalReward"] = p.TotalRewardTaken ? new JsonObject() : Reward(0, Fixed.TotalRewardCash),
+                        ["dailyPayBuy"] = Reward(Fixed.BuyGiftCoin, 0),
+                        ["totalReward"] = p.TotalRewardTaken ? new JsonObject() : Reward(0, Fixed.TotalRewardCash),
                         ["totalPay"] = p.TotalRewardTaken ? 0 : Fixed.TotalPayNeed,
                     };
                     if (p.Paid)
@@ -468,8 +469,6 @@ namespace GameServer
         // ---- helpers -------------------------------------------------------------------------
 
         JsonObject Bal(PlayerRecord p, string key, int code) { return new JsonObject { [key] = code, ["nowCoin"] = p.Coin, ["nowCash"] = p.Cash }; }
-
-        static JsonObject Ok(string key, int code) { return new JsonObject { [key] = code }; }
 
         JsonObject SpInfo(PlayerRecord p, JsonObject r)
         {

@@ -59,7 +59,7 @@ namespace GameServer
         }
 
         /// <summary>One request: [cmd, args…] for the login commands, [cmd, playerID, sessionID, args…] otherwise.</summary>
-        public JsonObject Handle(string body)
+        JsonObject Handle(string body)
         {
             try
             {
@@ -83,7 +83,7 @@ namespace GameServer
                                 return Login(Store.Find(key) ?? Store.Register(key, ""), 0);
                         }
                         PlayerRecord me = Store.ById(S(a, 1));
-                        if (me == null || me.SessionID == null || me.SessionID != S(a, 2)) return Code(-1);
+                        if (me == null || me.SessionID != S(a, 2)) return Code(-1);
                         Store.Touch(me);
                         Func<PlayerRecord, JsonElement[], JsonObject> h;
                         if (!m_handlers.TryGetValue(cmd, out h)) return Code(0);
@@ -112,15 +112,12 @@ namespace GameServer
 
         static double D(JsonElement[] a, int i)
         {
-            double v;
-            if (i >= a.Length) return 0;
-            if (a[i].ValueKind == JsonValueKind.Number) return a[i].GetDouble();
-            return double.TryParse(S(a, i), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : 0;
+            return i < a.Length && a[i].ValueKind == JsonValueKind.Number ? a[i].GetDouble() : 0;
         }
 
         static int I(JsonElement[] a, int i) { return (int)D(a, i); }
 
-        static JsonObject Code(int code) { return new JsonObject { ["code"] = code }; }
+        static JsonObject Code(int code, string key = "code") { return new JsonObject { [key] = code }; }
 
         static JsonArray Arr(IEnumerable<JsonNode> items) { return new JsonArray(items.ToArray()); }
     }

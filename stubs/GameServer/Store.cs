@@ -38,7 +38,7 @@ namespace GameServer
             new ShopItem { ItemID = 1, Page = 1, PriceType = 1, Price = 100, EquipID = 10401, Name = "Lucky draw" },
             new ShopItem { ItemID = 2, Page = 1, PriceType = 2, Price = 20, EquipID = 10101, Name = "Lucky draw" },
             new ShopItem { ItemID = 11, Page = 2, PriceType = 2, Price = 10, Coin = 1000, Name = "1000 coins" },
-            new ShopItem { ItemID = 21, Page = 3, PriceType = 3, Price = 6, Cash = 60, Name = "60 diamonds" },
+            new ShopItem { ItemID = 21, Page = 3, PriceType = 3, Price = 6, Name = "60 diamonds" },
         };
         public static readonly (string Title, string SecondTitle, string Text, int Type, int Tag)[] Notices =
         {
@@ -48,7 +48,7 @@ namespace GameServer
         public const int PayGiftCoin = 500, BuyGiftPrice = 50, BuyGiftCoin = 1000, FirstRewardCash = 100, TotalRewardCash = 200, TotalPayNeed = 100;
     }
 
-    public class ShopItem { public int ItemID, Page, PriceType, Price, Coin, Cash, EquipID; public string Name; }
+    public class ShopItem { public int ItemID, Page, PriceType, Price, Coin, EquipID; public string Name; }
 
     public class Equip { public string Tid; public int EquipID, Level = 1, Exp; public bool Active; }
 
@@ -86,7 +86,6 @@ namespace GameServer
     public class Store
     {
         public readonly List<PlayerRecord> Players = new List<PlayerRecord>();
-        public Func<DateTime> Clock = () => DateTime.UtcNow;
 
         /// <summary>A new account with the starting record; null if the account name is taken.</summary>
         public PlayerRecord Register(string account, string password, string nickName = "", string avatar = "")
@@ -94,7 +93,7 @@ namespace GameServer
             lock (this)
             {
                 if (Find(account) != null) return null;
-                DateTime now = Clock();
+                DateTime now = DateTime.UtcNow;
                 var p = new PlayerRecord { Account = account, Password = password, PlayerID = Guid.NewGuid().ToString(), NickName = nickName, Avatar = avatar,
                     SpTime = now, OLNext = now.AddMilliseconds(Fixed.OLTimeMs), Day = now.Date, RecSpCount = Fixed.RecSpPerDay, TopCount = Fixed.TopFights };
                 foreach (int id in Fixed.StartEquips) AddEquip(p, id, true).Level = id == Fixed.StartEquips[3] ? Fixed.StartEngineLevel : 1;
@@ -125,7 +124,7 @@ namespace GameServer
         /// <summary>Daily counters roll over; SP regenerates one point per RecoverTimeSp seconds up to MaxSp.</summary>
         internal void Touch(PlayerRecord p)
         {
-            DateTime now = Clock();
+            DateTime now = DateTime.UtcNow;
             if (p.Day != now.Date)
             {
                 p.Day = now.Date;
@@ -144,12 +143,18 @@ namespace GameServer
         /// <summary>Milliseconds since the last SP point (0 when full).</summary>
         internal int LastSpRecover(PlayerRecord p)
         {
-            return p.Sp >= Fixed.MaxSp ? 0 : (int)Math.Min(int.MaxValue, (Clock() - p.SpTime).TotalMilliseconds);
+            return p.Sp >= Fixed.MaxSp ? 0 : Ms(DateTime.UtcNow - p.SpTime);
         }
 
         internal int OLLeft(PlayerRecord p)
         {
-            return (int)Math.Max(0, Math.Min(int.MaxValue, (p.OLNext - Clock()).TotalMilliseconds));
+            return Ms(p.OLNext - DateTime.UtcNow);
+        }
+
+        /// <summary>A time span as the int milliseconds the client reads, never below 0.</summary>
+        internal static int Ms(TimeSpan t)
+        {
+            return (int)Math.Max(0, Math.Min(int.MaxValue, t.TotalMilliseconds));
         }
     }
 }

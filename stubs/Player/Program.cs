@@ -88,15 +88,13 @@ static class Program
         }
     }
 
-    // Runs frames until no server request has been out for a few frames; each frame first waits for the answers
-    // to the requests out, so no game time passes during a round trip and a script plays the same every time.
+    // Runs frames until no server request has been out for a few frames.
     static void Settle()
     {
         int quiet = 0;
         for (int n = 0; (n < MinFrames || quiet < QuietFrames) && n < MaxFrames && !Host.QuitRequested; n++)
         {
-            Host.WaitForRequests();
-            Host.Frame();
+            Step();
             quiet = Host.PendingRequests > 0 ? 0 : quiet + 1;
         }
     }
@@ -104,7 +102,15 @@ static class Program
     static void Frames(int count)
     {
         for (int n = 0; n < count && !Host.QuitRequested; n++)
-            Host.Frame();
+            Step();
+    }
+
+    // One frame, after the answers to the requests out: no game time passes during a round trip, so a script
+    // plays the same every time.
+    static void Step()
+    {
+        Host.WaitForRequests();
+        Host.Frame();
     }
 
     static void Run(string line)
@@ -206,7 +212,7 @@ static class Program
     {
         string[] parts = path.Split('/');
         List<GameObject> found = new List<GameObject>();
-        foreach (GameObject root in Host.Roots.ToArray())
+        foreach (GameObject root in Host.Roots)
             Collect(root, parts, found);
         if (found.Count == 0)
             throw new CommandError("no active object " + path);
@@ -217,7 +223,7 @@ static class Program
 
     static void Collect(GameObject go, string[] parts, List<GameObject> found)
     {
-        if (go == null || !go.activeSelf)
+        if (!go.activeSelf)
             return;
         Transform t = go.transform;
         int i = parts.Length - 1;
@@ -235,9 +241,9 @@ static class Program
     // Each active screen (a root with UIRoot) and its active widgets; in a battle, the score and the tanks.
     static void Show()
     {
-        foreach (GameObject root in Host.Roots.ToArray())
+        foreach (GameObject root in Host.Roots)
         {
-            if (root == null || !root.activeSelf || root.GetComponent<UIRoot>() == null)
+            if (!root.activeSelf || root.GetComponent<UIRoot>() == null)
                 continue;
             Console.WriteLine("screen " + root.name);
             ShowTree(root, root.name);
@@ -245,8 +251,8 @@ static class Program
         if (BattleScene.Instance != null)
         {
             Console.WriteLine("battle score " + BattleScene.Instance.Score);
-            foreach (GameObject root in Host.Roots.ToArray())
-                if (root != null && root.activeSelf)
+            foreach (GameObject root in Host.Roots)
+                if (root.activeSelf)
                     foreach (CTankBase tank in root.GetComponentsInChildren<CTankBase>(false))
                         Console.WriteLine("  tank " + tank.name + " " + tank.m_emType + " hp " + Num(tank.m_fHP) + "/" + Num(tank.m_fMaxHP));
         }
@@ -273,7 +279,7 @@ static class Program
         for (int c = 0; c < go.transform.childCount; c++)
         {
             GameObject child = go.transform.GetChild(c).gameObject;
-            if (child != null && child.activeSelf)
+            if (child.activeSelf)
                 ShowTree(child, path + "/" + child.name);
         }
     }

@@ -66,7 +66,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() where T : Component
         {
             List<Component> list = new List<Component>();
-            Collect(typeof(T), false, list, true);
+            if (activeInHierarchy)
+                Collect(typeof(T), false, list, true);
             return list.Count > 0 ? (T)list[0] : null;
         }
 
@@ -76,14 +77,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
         {
             List<Component> list = new List<Component>();
-            Collect(typeof(T), includeInactive, list, false);
+            if (includeInactive || activeInHierarchy)
+                Collect(typeof(T), includeInactive, list, false);
             return list.ConvertAll(c => (T)c).ToArray();
         }
 
+        // Below an object that counts: its children that are active, or all with includeInactive.
         private void Collect(Type type, bool includeInactive, List<Component> list, bool firstOnly)
         {
-            if (!includeInactive && !activeInHierarchy)
-                return;
             foreach (Component c in m_components)
             {
                 if (!type.IsInstanceOfType(c))
@@ -92,8 +93,10 @@ namespace UnityEngine
                 if (firstOnly)
                     return;
             }
-            foreach (Transform child in m_transform.m_children.ToArray())
+            foreach (Transform child in m_transform.m_children)
             {
+                if (!includeInactive && !child.m_gameObject.m_activeSelf)
+                    continue;
                 child.m_gameObject.Collect(type, includeInactive, list, firstOnly);
                 if (firstOnly && list.Count > 0)
                     return;
@@ -101,18 +104,6 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-
-        // By type name (game, NGUI or engine type), as the scene manager creates scene scripts.
-        public Component AddComponent(string className)
-        {
-            Type t = ViewLoader.FindComponentType(className);
-            if (t == null)
-            {
-                Debug.LogError("AddComponent: no component type named " + className);
-                return null;
-            }
-            return AddComponent(t);
-        }
 
         public Component AddComponent(Type componentType)
         {
@@ -125,7 +116,6 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
         // Calls the method (0 or 1 parameter, private too) on every component of this object, disabled ones too.
         public void SendMessage(string methodName, object value, SendMessageOptions options)

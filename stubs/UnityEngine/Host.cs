@@ -29,7 +29,7 @@ namespace UnityEngine
         public static Vector3 PointerPosition { get; set; }
 
         // Layer names by index, read from Assets/Layers.txt (`index name` a line).
-        public static string[] LayerNames { get { if (s_layers == null) s_layers = LoadLayers(); return s_layers; } }
+        internal static string[] LayerNames { get { if (s_layers == null) s_layers = LoadLayers(); return s_layers; } }
         private static string[] s_layers;
 
         // Folder holding Resources/ and Scenes/: from the current directory, then the program's folder, upwards.
@@ -41,7 +41,6 @@ namespace UnityEngine
                     s_assetsPath = FindAssets(Directory.GetCurrentDirectory()) ?? FindAssets(AppContext.BaseDirectory);
                 return s_assetsPath;
             }
-            set { s_assetsPath = value; s_layers = null; }
         }
 
         private static string FindAssets(string dir)
@@ -55,18 +54,10 @@ namespace UnityEngine
         private static string[] LoadLayers()
         {
             string[] names = new string[32];
-            for (int i = 0; i < 32; i++)
-                names[i] = "";
-            string file = AssetsPath == null ? null : Path.Combine(AssetsPath, "Layers.txt");
-            if (file != null && File.Exists(file))
+            foreach (string line in File.ReadAllLines(Path.Combine(AssetsPath, "Layers.txt")))
             {
-                foreach (string line in File.ReadAllLines(file))
-                {
-                    string[] p = line.Trim().Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                    int i;
-                    if (p.Length == 2 && int.TryParse(p[0], out i) && i >= 0 && i < 32)
-                        names[i] = p[1].Trim();
-                }
+                string[] p = line.Split(' ');
+                names[int.Parse(p[0])] = p[1];
             }
             return names;
         }
@@ -107,22 +98,13 @@ namespace UnityEngine
                 if (i < 0)
                     return go;
             }
-            foreach (Transform c in go.transform.m_children.ToArray())
+            foreach (Transform c in go.transform.m_children)
             {
                 GameObject g = Search(c.gameObject, parts);
                 if (g != null)
                     return g;
             }
             return null;
-        }
-
-        // The slash path of an object from its root.
-        public static string PathOf(GameObject go)
-        {
-            string p = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent)
-                p = t.name + "/" + p;
-            return p;
         }
 
         // One frame: Start for new behaviours, Update, Invoke timers, physics, LateUpdate, then destroys and a level load.
@@ -135,7 +117,7 @@ namespace UnityEngine
                 Input.NextFrame();
                 foreach (MonoBehaviour b in LiveBehaviours())
                 {
-                    if (!b.m_started && b.m_awoken && b.isActiveAndEnabled && !b.m_destroyed)
+                    if (!b.m_started && b.m_awoken && b.isActiveAndEnabled)
                     {
                         b.m_started = true;
                         Call(b, "Start", null);
@@ -167,7 +149,7 @@ namespace UnityEngine
         private static void RunPhase(string message)
         {
             foreach (MonoBehaviour b in LiveBehaviours())
-                if (b.m_started && b.isActiveAndEnabled && !b.m_destroyed)
+                if (b.m_started && b.isActiveAndEnabled)
                     Call(b, message, null);
         }
 
@@ -176,36 +158,21 @@ namespace UnityEngine
         {
             List<MonoBehaviour> list = new List<MonoBehaviour>();
             foreach (GameObject root in Roots)
-                Gather(root, list);
+                list.AddRange(root.GetComponentsInChildren<MonoBehaviour>());
             return list;
-        }
-
-        private static void Gather(GameObject go, List<MonoBehaviour> list)
-        {
-            if (!go.m_activeSelf)
-                return;
-            foreach (Component c in go.m_components)
-                if (c is MonoBehaviour)
-                    list.Add((MonoBehaviour)c);
-            foreach (Transform t in go.transform.m_children)
-                Gather(t.gameObject, list);
         }
 
         // Awake for behaviours of an object that is (now) active, and of its active children.
         internal static void AwakeTree(GameObject go)
         {
-            if (!go.activeInHierarchy)
-                return;
-            List<MonoBehaviour> list = new List<MonoBehaviour>();
-            Gather(go, list);
-            foreach (MonoBehaviour b in list)
+            foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>())
                 if (b.gameObject.activeInHierarchy)
                     AwakeOne(b);
         }
 
         internal static void AwakeOne(MonoBehaviour b)
         {
-            if (b.m_awoken || b.m_destroyed)
+            if (b.m_awoken)
                 return;
             b.m_awoken = true;
             Call(b, "Awake", null);
@@ -244,19 +211,18 @@ namespace UnityEngine
             GameObject go = o as GameObject;
             if (go != null)
             {
-                List<GameObject> all = new List<GameObject>();
-                CollectTree(go, all);
-                foreach (GameObject g in all)
-                    foreach (Component c in g.m_components.ToArray())
+                Transform[] all = go.GetComponentsInChildren<Transform>(true);
+                foreach (Transform t in all)
+                    foreach (Component c in t.m_gameObject.m_components.ToArray())
                         if (c is MonoBehaviour && ((MonoBehaviour)c).m_awoken && !c.m_destroyed)
                             Call(c, "OnDestroy", null);
                 go.transform.SetParentRaw(null);
                 s_roots.Remove(go);
-                foreach (GameObject g in all)
+                foreach (Transform t in all)
                 {
-                    foreach (Component c in g.m_components)
+                    foreach (Component c in t.m_gameObject.m_components)
                         c.m_destroyed = true;
-                    g.m_destroyed = true;
+                    t.m_gameObject.m_destroyed = true;
                 }
                 return;
             }
@@ -272,21 +238,9 @@ namespace UnityEngine
             o.m_destroyed = true;
         }
 
-        private static void CollectTree(GameObject go, List<GameObject> all)
-        {
-            all.Add(go);
-            foreach (Transform t in go.transform.m_children)
-                CollectTree(t.gameObject, all);
-        }
-
         internal static void AddInvoke(MonoBehaviour b, string method, float t)
         {
             s_timers.Add(new Timer { due = Time.time + t, owner = b, method = method });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour b, string method)
-        {
-            s_timers.RemoveAll(x => x.owner == (object)b && (method == null || x.method == method));
         }
 
         private static void RunTimers()
@@ -321,11 +275,11 @@ namespace UnityEngine
         }
 
         // Calls a message on a component if it has one; an exception is logged and the frame goes on.
-        internal static bool Call(Component c, string name, object arg)
+        internal static void Call(Component c, string name, object arg)
         {
             MethodInfo m = FindMethod(c.GetType(), name);
             if (m == null)
-                return false;
+                return;
             try
             {
                 m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null);
@@ -338,7 +292,6 @@ namespace UnityEngine
             {
                 Debug.LogError(c.GetType().Name + "." + name + ": " + e.Message);
             }
-            return true;
         }
     }
 }

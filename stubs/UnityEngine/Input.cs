@@ -55,21 +55,14 @@ namespace UnityEngine
             s_released.Clear();
         }
 
-        public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
-
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static float GetAxisRaw(string axisName)
         {
             float v;
             return s_axes.TryGetValue(axisName, out v) ? v : 0f;
         }
-
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
         public static Vector3 mousePosition { get { return Host.PointerPosition; } }
 

@@ -10,8 +10,6 @@ namespace UnityEngine
     // Log lines go to standard error and to the handler the game registered.
     public static class Debug
     {
-        [ThreadStatic] private static bool s_inCallback;
-
         public static void Log(object message) { Write(message, LogType.Log, ""); }
         public static void LogWarning(object message) { Write(message, LogType.Warning, ""); }
         public static void LogError(object message) { Write(message, LogType.Error, ""); }
@@ -22,12 +20,8 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             Console.Error.WriteLine(type == LogType.Log ? text : type + ": " + text + (stack.Length > 0 ? "\n" + stack : ""));
-            Application.LogCallback cb = Application.s_logCallback;
-            if (cb == null || s_inCallback)
-                return;
-            s_inCallback = true;
-            try { cb(text, stack, type); }
-            finally { s_inCallback = false; }
+            if (Application.s_logCallback != null)
+                Application.s_logCallback(text, stack, type);
         }
     }
 
@@ -65,7 +59,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
 
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override bool Equals(object o) { return o is Object ? this == (Object)o : (o == null && IsNull(this)); }
         public override int GetHashCode() { return base.GetHashCode(); }
 
@@ -36,14 +35,11 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
-            if (go != null)
-            {
-                Transform t = go.transform;
-                while (t.m_parent != null)
-                    t = t.m_parent;
-                t.m_gameObject.m_keepOnLoad = true;
-            }
+            GameObject go = target as GameObject ?? ((Component)target).gameObject;
+            Transform t = go.transform;
+            while (t.m_parent != null)
+                t = t.m_parent;
+            t.m_gameObject.m_keepOnLoad = true;
         }
 
         public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
@@ -60,11 +56,9 @@ namespace UnityEngine
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
             Component comp = original as Component;
-            GameObject src = comp != null ? comp.gameObject : original as GameObject;
-            if (src == null)
-                return original.CloneAsset();
+            GameObject src = comp != null ? comp.gameObject : (GameObject)original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            GameObject copy = CloneTree(src, null, map);
+            GameObject copy = CloneTree(src, map);
             copy.name = src.name + "(Clone)";
             if (place)
             {
@@ -75,19 +69,11 @@ namespace UnityEngine
             return comp != null ? map[comp] : copy;
         }
 
-        // Art placeholders (textures, clips, materials) are copied field by field.
-        internal Object CloneAsset()
-        {
-            Object o = (Object)MemberwiseClone();
-            o.name = name + "(Clone)";
-            return o;
-        }
-
-        // Builds the copy (inactive until its objects and fields are in place), then remaps the fields.
-        private static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
+        // Builds the copy's objects and components (not awoken yet), then copies and remaps the fields.
+        private static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             List<KeyValuePair<Component, Component>> made = new List<KeyValuePair<Component, Component>>();
-            GameObject root = CopyObjects(src, parent, map, made);
+            GameObject root = CopyObjects(src, null, map, made);
             foreach (KeyValuePair<Component, Component> p in made)
                 CopyFields(p.Key, p.Value, map);
             return root;

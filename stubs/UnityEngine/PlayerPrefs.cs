@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    // File format: one `key<TAB>value` a line, with \ , tab and newline escaped as \\ \t \n. Saved on every Set.
+    // File format: one `key<TAB>value` a line, with \ , tab, newline and return escaped as \\ \t \n \r. Written by Save.
     public static class PlayerPrefs
     {
         private static Dictionary<string, string> s_values;
@@ -40,34 +40,20 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
-
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             string v;
             return Values.TryGetValue(key, out v) ? v : defaultValue;
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue)
         {
             int i;
             return int.TryParse(GetString(key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : defaultValue;
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            float f;
-            return float.TryParse(GetString(key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : defaultValue;
-        }
-
-        public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
+        public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static void SetInt(string key, int value) { SetString(key, value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { SetString(key, value.ToString("R", CultureInfo.InvariantCulture)); }
 
         public static void Save()
         {

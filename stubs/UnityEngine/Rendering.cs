@@ -11,14 +11,14 @@ namespace UnityEngine
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
-        // The first active, enabled camera tagged MainCamera or named "Main Camera".
+        // The first active, enabled camera tagged MainCamera.
         public static Camera main
         {
             get
             {
                 foreach (GameObject root in Host.Roots)
                     foreach (Camera c in root.GetComponentsInChildren<Camera>(false))
-                        if (c.enabled && (c.tag == "MainCamera" || c.name == "Main Camera"))
+                        if (c.enabled && c.tag == "MainCamera")
                             return c;
                 return null;
             }
@@ -59,7 +59,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material m_material;
-        public bool enabled = true;
 
         // This renderer's own material, made on first use.
         public Material material
@@ -97,25 +96,18 @@ namespace UnityEngine
         public void SetTrigger(string name) { triggers.Add(name); }
     }
 
-    public class AudioClip : Object
-    {
-        public float length;    // seconds
-    }
+    public class AudioClip : Object { }
 
-    // Plays in simulated unscaled time: playing until Stop, or until a non-looping clip's length has passed.
+    // No sound is output: a looping source plays until Stop, a one-shot one is over at once.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool loop;
         private bool m_playing;
-        private float m_start;
 
-        public bool isPlaying
-        {
-            get { return m_playing && (loop || (clip != null && Time.unscaledTime - m_start < clip.length)); }
-        }
+        public bool isPlaying { get { return m_playing && loop; } }
 
-        public void Play() { m_playing = true; m_start = Time.unscaledTime; }
+        public void Play() { m_playing = true; }
         public void Stop() { m_playing = false; }
         public void PlayOneShot(AudioClip c) { }   // no sound is output here; a one-shot leaves no state
     }

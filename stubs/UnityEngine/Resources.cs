@@ -46,7 +46,7 @@ namespace UnityEngine
                     o = new Texture2D();
                     break;
                 case ".wav": case ".mp3": case ".ogg":
-                    o = new AudioClip { length = WavLength(file) };
+                    o = new AudioClip();
                     break;
                 case ".mat":
                     o = new Material();
@@ -69,30 +69,19 @@ namespace UnityEngine
             for (int i = 0; i < parts.Length - 1 && dir != null; i++)
             {
                 string next = null;
-                if (Directory.Exists(dir))
-                    foreach (string d in Directory.GetDirectories(dir))
-                        if (string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase))
-                            next = d;
+                foreach (string d in Directory.GetDirectories(dir))
+                    if (string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase))
+                        next = d;
                 dir = next;
             }
-            if (dir == null || parts.Length == 0 || !Directory.Exists(dir))
+            if (dir == null || parts.Length == 0)
                 return null;
             string found = null;
             foreach (string f in Directory.GetFiles(dir))
                 if (string.Equals(Path.GetFileNameWithoutExtension(f), parts[parts.Length - 1], StringComparison.OrdinalIgnoreCase)
-                    && !f.EndsWith(".meta") && (found == null || f.EndsWith(".prefab")))
+                    && (found == null || f.EndsWith(".prefab")))
                     found = f;
             return found;
-        }
-
-        // Seconds of a PCM wave file from its header (byte rate at offset 28); 0 for other formats.
-        private static float WavLength(string file)
-        {
-            byte[] b = File.ReadAllBytes(file);
-            if (b.Length < 44 || b[0] != 'R' || b[8] != 'W')
-                return 0f;
-            int rate = BitConverter.ToInt32(b, 28);
-            return rate > 0 ? (b.Length - 44f) / rate : 0f;
         }
     }
 }

@@ -18,8 +18,15 @@ public class UICamera : MonoBehaviour
     {
         get
         {
-            UICamera ui = First();
-            return ui != null ? ui.GetComponent<Camera>() : null;
+            foreach (GameObject root in Host.Roots)
+            {
+                if (!root.activeSelf)
+                    continue;
+                UICamera[] cams = root.GetComponentsInChildren<UICamera>(false);
+                if (cams.Length > 0)
+                    return cams[0].GetComponent<Camera>();
+            }
+            return null;
         }
     }
 
@@ -28,30 +35,16 @@ public class UICamera : MonoBehaviour
         get { return mainCamera; }
     }
 
-    private static UICamera First()
-    {
-        foreach (GameObject root in Host.Roots)
-        {
-            if (root == null || !root.activeSelf)
-                continue;
-            UICamera[] cams = root.GetComponentsInChildren<UICamera>(false);
-            if (cams.Length > 0)
-                return cams[0];
-        }
-        return null;
-    }
-
     // Casts from well in front of the screen point along the UI camera's view (+Z) into the colliders on the
     // UI camera's layer; the nearest (the top screen's) wins.
     public static bool Raycast(Vector3 inPos, out RaycastHit hit)
     {
         hit = new RaycastHit();
-        UICamera ui = First();
-        Camera cam = ui != null ? ui.GetComponent<Camera>() : null;
+        Camera cam = mainCamera;
         if (cam == null)
             return false;
         Vector3 p = cam.ScreenToWorldPoint(new Vector3(inPos.x, inPos.y, 0f));
         Vector3 origin = new Vector3(p.x, p.y, p.z - 10000f);
-        return Physics.Raycast(origin, Vector3.forward, out hit, 20000f, 1 << ui.gameObject.layer);
+        return Physics.Raycast(origin, Vector3.forward, out hit, 20000f, 1 << cam.gameObject.layer);
     }
 }

@@ -4,14 +4,12 @@ using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
-    private GameObject mTweenTarget;
     private bool mEnabled = true;
 
-    // The object whose widget shows the button; the button's own unless one was given.
+    // The object whose widget shows the button: the button's own.
     public GameObject tweenTarget
     {
-        get { return mTweenTarget != null ? mTweenTarget : gameObject; }
-        set { mTweenTarget = value; }
+        get { return gameObject; }
     }
 
     // A disabled button turns its collider off, so pointer rays (and the Player's clicks) pass it by.
@@ -34,12 +32,9 @@ public class UIButton : MonoBehaviour
 
 public class UIImageButton : MonoBehaviour
 {
-    private UISprite mTarget;
-
     public UISprite target
     {
-        get { return mTarget != null ? mTarget : GetComponentInChildren<UISprite>(); }
-        set { mTarget = value; }
+        get { return GetComponentInChildren<UISprite>(); }
     }
 }
 
@@ -86,15 +81,13 @@ public class UIToggle : MonoBehaviour
 // A bar from 0 to 1: the foreground widget's width follows the value.
 public class UISlider : MonoBehaviour
 {
-    private Transform mForeground;
     private float mValue = 1f;
     private int mFullWidth = -1;
 
-    // The child named "foreground" unless one was given.
+    // The child named "foreground".
     public Transform foreground
     {
-        get { return mForeground != null ? mForeground : transform.FindChild("foreground"); }
-        set { mForeground = value; }
+        get { return transform.FindChild("foreground"); }
     }
 
     public float value
@@ -123,13 +116,11 @@ public class UIInput : MonoBehaviour
 {
     public bool selected;
 
-    private UILabel mLabel;
     private string mValue;
 
     public UILabel label
     {
-        get { return mLabel != null ? mLabel : GetComponentInChildren<UILabel>(); }
-        set { mLabel = value; }
+        get { return GetComponentInChildren<UILabel>(); }
     }
 
     public string value
@@ -150,11 +141,9 @@ public class UIEventListener : MonoBehaviour
 {
     public delegate void VoidDelegate(GameObject go);
     public delegate void BoolDelegate(GameObject go, bool state);
-    public delegate void VectorDelegate(GameObject go, Vector2 delta);
 
     public VoidDelegate onClick;
     public BoolDelegate onPress;
-    public VectorDelegate onDrag;
 
     public static UIEventListener Get(GameObject go)
     {
@@ -174,11 +163,5 @@ public class UIEventListener : MonoBehaviour
     {
         if (onPress != null)
             onPress(gameObject, isPressed);
-    }
-
-    void OnDrag(Vector2 delta)
-    {
-        if (onDrag != null)
-            onDrag(gameObject, delta);
     }
 }

@@ -4,7 +4,6 @@ using UnityEngine;
 public class UIPanel : MonoBehaviour
 {
     public Vector3 mOriginPos;  // the project's saved panel position (CUIManager)
-    public float alpha = 1f;
     public Vector2 clipSize;    // clip rectangle centred on the panel's starting spot; zero: no clipping
 
     private bool mStarted;
@@ -45,13 +44,7 @@ public class UIRoot : MonoBehaviour
 
 public class UIAnchor : MonoBehaviour
 {
-    private Camera mCamera;
-
-    public Camera uiCamera
-    {
-        get { return mCamera; }
-        set { mCamera = value; }
-    }
+    public Camera uiCamera { get; set; }     // a property, so a view's binder leaves it alone
 }
 
 // Scrolls its panel by moving the panel's transform; scale locks the axes that may move.
@@ -111,17 +104,15 @@ public class UIDraggablePanel : MonoBehaviour
 
 public class UIDragPanelContents : MonoBehaviour
 {
-    private UIDraggablePanel mPanel;
-
-    // The nearest draggable panel above this object unless one was given.
+    // The nearest draggable panel above this object.
     public UIDraggablePanel draggablePanel
     {
         get
         {
-            for (Transform t = transform; mPanel == null && t != null; t = t.parent)
-                mPanel = t.GetComponent<UIDraggablePanel>();
-            return mPanel;
+            UIDraggablePanel p = null;
+            for (Transform t = transform; p == null && t != null; t = t.parent)
+                p = t.GetComponent<UIDraggablePanel>();
+            return p;
         }
-        set { mPanel = value; }
     }
 }

@@ -40,12 +40,11 @@ public class EventDelegate
 // Moves a factor from 0 to 1 (or back) over duration seconds after delay and applies it each frame.
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once, PingPong }
 
     public Style style = Style.Once;
     public float duration = 1f;
     public float delay;
-    public bool ignoreTimeScale = true;     // UI tweens keep running while the game is paused
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     private float mFactor;
@@ -53,14 +52,9 @@ public abstract class UITweener : MonoBehaviour
     private bool mStarted;
     private float mWait;
 
-    public float factor
-    {
-        get { return mFactor; }
-    }
-
     protected void Update()     // protected: found by reflection on the subclasses
     {
-        float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+        float dt = Time.unscaledDeltaTime;     // UI tweens keep running while the game is paused
         if (!mStarted)
         {
             mStarted = true;
@@ -77,9 +71,7 @@ public abstract class UITweener : MonoBehaviour
         bool finished = false;
         if (mFactor > 1f || mFactor < 0f)
         {
-            if (style == Style.Loop)
-                mFactor -= Mathf.Floor(mFactor);
-            else if (style == Style.PingPong)
+            if (style == Style.PingPong)
             {
                 mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
                 mDirection = -mDirection;
@@ -175,7 +167,7 @@ public class TweenScale : UITweener
     }
 }
 
-// Fades the widget on its object, or else its panel.
+// Fades the widget on its object.
 public class TweenAlpha : UITweener
 {
     public float from = 1f;
@@ -183,16 +175,9 @@ public class TweenAlpha : UITweener
 
     protected override void Apply(float f)
     {
-        float a = Mathf.Lerp(from, to, f);
         UIWidget w = GetComponent<UIWidget>();
         if (w != null)
-            w.alpha = a;
-        else
-        {
-            UIPanel p = GetComponent<UIPanel>();
-            if (p != null)
-                p.alpha = a;
-        }
+            w.color.a = Mathf.Lerp(from, to, f);
     }
 }
 
@@ -205,6 +190,6 @@ public class TweenColor : UITweener
     {
         UIWidget w = GetComponent<UIWidget>();
         if (w != null)
-            w.color = new Color(Mathf.Lerp(from.r, to.r, f), Mathf.Lerp(from.g, to.g, f), Mathf.Lerp(from.b, to.b, f), Mathf.Lerp(from.a, to.a, f));
+            w.color = Color.Lerp(from, to, f);
     }
 }

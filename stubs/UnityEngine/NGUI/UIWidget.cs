@@ -9,12 +9,6 @@ public class UIWidget : MonoBehaviour
     public int height = 100;
     public Color color = Color.white;
 
-    public float alpha
-    {
-        get { return color.a; }
-        set { color.a = value; }
-    }
-
     // Whole-pixel position at scale one; sizes come from the art, which is not here.
     public void MakePixelPerfect()
     {
@@ -33,14 +27,9 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-    private UIAtlas mAtlas;     // a property, so a view's binder leaves it alone
     public string spriteName = "";
 
-    public UIAtlas atlas
-    {
-        get { return mAtlas; }
-        set { mAtlas = value; }
-    }
+    public UIAtlas atlas { get; set; }     // a property, so a view's binder leaves it alone
 }
 
 public class UILabel : UIWidget

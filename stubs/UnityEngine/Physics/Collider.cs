@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's colliders (Collider, BoxCollider, SphereCollider, CharacterController, PhysicMaterial): axis-aligned boxes.
+// Stand-in for the Unity engine's colliders (Collider, BoxCollider, CharacterController, PhysicMaterial): axis-aligned boxes.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -31,16 +31,6 @@ namespace UnityEngine
 
         protected override Vector3 LocalCenter() { return center; }
         protected override Vector3 LocalSize() { return size; }
-    }
-
-    // A sphere is treated as the box around it.
-    public class SphereCollider : Collider
-    {
-        public float radius = 0.5f;
-        public Vector3 center;
-
-        protected override Vector3 LocalCenter() { return center; }
-        protected override Vector3 LocalSize() { return Vector3.one * (2f * radius); }
     }
 
     // A collider that makes its object take part in overlap tests without a Rigidbody. The game moves

@@ -49,8 +49,8 @@ namespace UnityEngine
         {
             List<Collider> list = new List<Collider>();
             foreach (GameObject root in Host.Roots)
-                foreach (Collider c in root.GetComponentsInChildren<Collider>(true))
-                    if (c.enabled && c.gameObject.activeInHierarchy)
+                foreach (Collider c in root.GetComponentsInChildren<Collider>())
+                    if (c.enabled)
                         list.Add(c);
             return list;
         }
@@ -96,13 +96,13 @@ namespace UnityEngine
         // OnCollisionEnter / OnTriggerEnter when an overlap starts and OnTriggerExit when a trigger pair parts
         // (also when one side is disabled or destroyed). A pair needs a Rigidbody or a CharacterController on
         // at least one side. Nothing happens while game time is paused.
-        public static void Simulate(float dt)
+        internal static void Simulate(float dt)
         {
             if (dt <= 0f)
                 return;
             foreach (GameObject root in Host.Roots)
-                foreach (Rigidbody rb in root.GetComponentsInChildren<Rigidbody>(true))
-                    if (!rb.isKinematic && rb.gameObject.activeInHierarchy)
+                foreach (Rigidbody rb in root.GetComponentsInChildren<Rigidbody>())
+                    if (!rb.isKinematic)
                         rb.transform.position = rb.transform.position + rb.velocity * dt;
 
             List<Collider> cols = LiveColliders();
@@ -177,7 +177,7 @@ namespace UnityEngine
 
         private static void Send(Collider to, string message, object arg)
         {
-            if (to != null && to.gameObject.activeInHierarchy)
+            if (to != null)
                 to.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
     }

@@ -9,13 +9,13 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f;
         public bool isKinematic;    // set in a view: not moved, forces ignored, still a body for overlap tests
 
+        // An impulse on a body of mass 1 changes its velocity by the force.
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (!isKinematic)
-                velocity = velocity + force * (1f / mass);
+                velocity = velocity + force;
         }
     }
 }
