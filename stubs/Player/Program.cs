@@ -210,32 +210,12 @@ static class Program
     // (last-made) one when several match.
     static GameObject Find(string path)
     {
-        string[] parts = path.Split('/');
-        List<GameObject> found = new List<GameObject>();
-        foreach (GameObject root in Host.Roots)
-            Collect(root, parts, found);
+        List<GameObject> found = Host.FindAll(path);
         if (found.Count == 0)
             throw new CommandError("no active object " + path);
         if (found.Count > 1)
             Console.Error.WriteLine("note: " + found.Count + " objects match " + path + "; using the last");
         return found[found.Count - 1];
-    }
-
-    static void Collect(GameObject go, string[] parts, List<GameObject> found)
-    {
-        if (!go.activeSelf)
-            return;
-        Transform t = go.transform;
-        int i = parts.Length - 1;
-        while (i >= 0 && t != null && t.name == parts[i])
-        {
-            i--;
-            t = t.parent;
-        }
-        if (i < 0)
-            found.Add(go);
-        for (int c = 0; c < go.transform.childCount; c++)
-            Collect(go.transform.GetChild(c).gameObject, parts, found);
     }
 
     // Each active screen (a root with UIRoot) and its active widgets; in a battle, the score and the tanks.

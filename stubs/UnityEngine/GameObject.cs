@@ -127,6 +127,10 @@ namespace UnityEngine
         }
 
         // An active object by name, or by a slash path ending in it.
-        public static GameObject Find(string name) { return Host.Resolve(name); }
+        public static GameObject Find(string name)
+        {
+            List<GameObject> found = Host.FindAll(name);
+            return found.Count > 0 ? found[0] : null;
+        }
     }
 }

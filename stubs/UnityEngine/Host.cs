@@ -72,39 +72,28 @@ namespace UnityEngine
         public static int PendingRequests { get { return WWW.Pending; } }
         public static void WaitForRequests() { WWW.WaitAll(); }
 
-        // An active object by name, or by a slash path whose last names match its own and its parents' names.
-        public static GameObject Resolve(string path)
+        // The active objects, in tree order, named like the path, or whose own and parents' names match its slash parts.
+        public static List<GameObject> FindAll(string path)
         {
             string[] parts = path.Trim('/').Split('/');
+            List<GameObject> found = new List<GameObject>();
             foreach (GameObject root in Roots)
-            {
-                GameObject g = Search(root, parts);
-                if (g != null)
-                    return g;
-            }
-            return null;
+                Collect(root, parts, found);
+            return found;
         }
 
-        private static GameObject Search(GameObject go, string[] parts)
+        private static void Collect(GameObject go, string[] parts, List<GameObject> found)
         {
-            if (!go.activeInHierarchy)
-                return null;
-            if (go.name == parts[parts.Length - 1])
-            {
-                Transform t = go.transform;
-                int i = parts.Length - 1;
-                for (; i >= 0 && t != null && t.name == parts[i]; i--)
-                    t = t.parent;
-                if (i < 0)
-                    return go;
-            }
+            if (!go.activeSelf)
+                return;
+            Transform t = go.transform;
+            int i = parts.Length - 1;
+            for (; i >= 0 && t != null && t.name == parts[i]; i--)
+                t = t.parent;
+            if (i < 0)
+                found.Add(go);
             foreach (Transform c in go.transform.m_children)
-            {
-                GameObject g = Search(c.gameObject, parts);
-                if (g != null)
-                    return g;
-            }
-            return null;
+                Collect(c.gameObject, parts, found);
         }
 
         // One frame: Start for new behaviours, Update, Invoke timers, physics, LateUpdate, then destroys and a level load.
