@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The logged-in role: currencies, SP, tanks, equipment, bag props and supplies. Init loads it
 /// with role_getInfo; the replies of other commands patch it through the members below. The
-/// Money, Gold, SP and Icon setters call m_dlgBaseInfo so every view of them redraws.
+/// Money, Gold, SP, Icon and CurTank setters call m_dlgBaseInfo so every view of them redraws.
 /// </summary>
 public class CPlayerInfo
 {
@@ -160,7 +160,7 @@ public class CPlayerInfo
     public int CurTank
     {
         get { return m_nCurTankID; }
-        set { m_nCurTankID = value; }
+        set { m_nCurTankID = value; m_dlgBaseInfo(); }
     }
 
     public int StageProgress

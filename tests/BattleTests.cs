@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// PVE from the main board's entry: chapter select, stage detail, the battle on stage 1, pause, result and defeat offers.
@@ -76,15 +77,21 @@ public class BattleTests
     }
 
     [Fact]
-    public void PauseSavesControlAndViewAndExitsToTheStageSelect()
+    public void TheStickSteersThenPauseSavesControlAndViewAndExits()
     {
         using (PlayerRun run = new PlayerRun())
         {
             run.Veteran("pvepause");
-            string shown = run.PlayAs("pvepause", Stage1 + "wait 2.5\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
+            // The on-screen stick in its default mode: held and pushed right, the tank drives right.
+            string shown = run.PlayAs("pvepause", Stage1 + "wait 2.5\nshow\npress m_uiRocker\nkey Mouse0 down\ndrag m_uiRocker 100 0\nwait 0.5\n"
+                + "key Mouse0 up\nrelease m_uiRocker\nshow\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
                 + "click m_uiReturn\nshow\nkey X down\nkey X up\nclick m_uiExit\nshow");
             Assert.Contains("m_uiCtrl/m_uiLabelCtrl \"定点摇杆\"", shown);
             Assert.Contains("m_uiView/m_uiLabelView \"画质：低\"", shown);
+            Regex self = new Regex("EM_TankType_Self hp \\S+ at (\\S+),(\\S+)");
+            MatchCollection at = self.Matches(shown);
+            Assert.True(float.Parse(at[1].Groups[1].Value) > float.Parse(at[0].Groups[1].Value) + 0.5f, at[0].Value + " then " + at[1].Value);
+            Assert.Equal(at[0].Groups[2].Value, at[1].Groups[2].Value);
             string returned = From(shown, "screen UISimRock");
             Assert.DoesNotContain("screen Pause(Clone)", returned);
             Assert.Contains("battle score", returned);
@@ -99,33 +106,42 @@ public class BattleTests
     }
 
     [Fact]
-    public void ChapterSelectLocksByProgressAndHandsOutStarRewards()
+    public void ChapterSelectPagesLocksByProgressAndHandsOutStarRewards()
     {
         using (PlayerRun run = new PlayerRun())
         {
             var p = run.Veteran("pvechapter");
-            p.Stage = 2;
+            p.Stage = 3;
             p.Stars[1] = new[] { 1, 1, 1 };
+            p.Stars[2] = new[] { 1, 1, 1 };
+            p.ChapterRewards[1] = 1;
             p.Sp = 0;
-            string shown = run.PlayAs("pvechapter", "click m_uiButtonPVE\nshow\nclick Stage3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
-                + "click m_btnWatchReward\nshow\nclick CharRewrad(Clone)/Anchor/Panel/m_btnClose\n"
-                + "click m_btnReceive\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nclick m_btnReceive\n"
+            string shown = run.PlayAs("pvechapter", "click m_uiButtonPVE\nshow\nclick m_uiButtonRight\nshow\nclick Stage4\nshow\n"
+                + "click Msg(Clone)/m_uiCloseBtn\nclick m_uiButtonLeft\nclick m_btnWatchReward\nshow\nclick CharRewrad(Clone)/Anchor/Panel/m_btnClose\n"
+                + "click m_btnReceive\nclick IncomeShow(Clone)/Anchor/Panel/m_uiBox\nwait 1\nshow\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nshow\nclick m_btnReceive\n"
                 + "click PVEReady(Clone)/Anchor/Panel/m_btnAutoWar\nclick AutoWar(Clone)/Anchor/Panel/m_btnAutoWar\nshow\n"
                 + "click Msg(Clone)/Anchor/Panel/m_uiOkBtn\nclick AutoWar(Clone)/Anchor/Panel/m_btnAutoWar\nshow");
-            string first = shown.Substring(0, shown.IndexOf("screen Msg(Clone)"));
-            Assert.Contains("Stage1/m_objStars/Star3 star", first);
-            Assert.DoesNotContain("Stage2/m_objLock", first);
-            Assert.Contains("Stage3/m_objLock lock", first);
-            Assert.Contains("m_txtStar \"3/3\"", first);
-            Assert.Contains("label Msg(Clone)/m_uiTextLabel \"请先通过上一关\"", shown);
-            Assert.Contains("m_StarNum \"9\"", From(shown, "screen CharRewrad(Clone)"));
-            Assert.Contains("m_txtStar \"3/6\"", shown);
+            string[] s = shown.Split("screen Billboard(Clone)");
+            Assert.Contains("m_uiLabelChapterTitle \"第1章 新兵训练\"", s[1]);
+            Assert.Contains("Stage1/m_objStars/Star3 star", s[1]);
+            Assert.DoesNotContain("Stage3/m_objLock", s[1]);
+            Assert.Contains("m_txtStar \"6/6\"", s[1]);
+            Assert.Contains("m_uiLabelChapterTitle \"第2章 钢铁防线\"", s[2]);      // paged right
+            Assert.Contains("Stage4/m_uiLabelStage \"2-1\"", s[2]);
+            Assert.Contains("Stage4/m_objLock lock", s[2]);
+            Assert.Contains("m_txtStar \"0/3\"", s[2]);
+            Assert.Contains("label Msg(Clone)/m_uiTextLabel \"请先通过上一关\"", s[3]);
+            Assert.Contains("m_uiLabelChapterTitle \"第1章 新兵训练\"", s[4]);      // and back
+            Assert.Contains("m_StarNum \"9\"", s[4]);
+            Assert.Contains("m_pItem/m_uiName \"火炮I×1\"", s[5]);                  // the second step: an equip
+            Assert.Contains("m_txtStar \"6/9\"", s[6]);
             Assert.Contains("command error: click m_btnReceive: disabled", run.Errors);  // too few stars for the next reward
-            Assert.Contains("label AutoWar(Clone)/Anchor/Panel/m_coin \"*30\"", shown);
+            Assert.Contains("label AutoWar(Clone)/Anchor/Panel/m_coin \"*60\"", shown);
             Assert.Contains("\"体力不足，是否购买体力？\"", shown);
             p = run.Server.Store.Find("pvechapter");
-            Assert.Equal(1, p.ChapterRewards[1]);
-            Assert.Equal(1000 + 500 + 30, p.Coin);
+            Assert.Equal(2, p.ChapterRewards[1]);
+            Assert.Single(p.Equips.Values, e => e.EquipID == 10101 && !e.Active);   // beside the one worn
+            Assert.Equal(1000 + 60, p.Coin);
             Assert.Equal(190, p.Cash);
             Assert.Equal(4, p.Sp);
         }
@@ -149,14 +165,16 @@ public class BattleTests
             Assert.Contains("m_enemyCount/Count1 \"*3\"", detail);
             Assert.Contains("m_uiLabelTarget/Target2 \"90秒内通关\"", detail);
             Assert.Contains("m_uiLabelName \"双倍金币 X1\"", detail);
+            Assert.Contains("m_uiButtonBuy/m_uiLabelPrice \"20\"", detail);    // TBL/supply: 20 diamonds
+            Assert.Contains("m_uiPriceIcon NewTK34", detail);
             Assert.Contains("\"体力不足，是否购买体力？\"", shown);
             Assert.Matches("sprite PVEReadyStart\\(Clone\\)/Anchor/Panel/tweenColor combat color", shown);    // combat 180 < 300 flashes
             Assert.Contains("screen CombatPoor(Clone)", shown);
             Assert.Contains("tank Tank01(Clone) EM_TankType_Self hp 137.5/137.5", From(shown, "battle score"));   // forced in at half strength
             p = run.Server.Store.Find("pvedetail");
             Assert.Equal(1, p.Supplys[7]);
-            Assert.Equal(800, p.Coin);
-            Assert.Equal(190, p.Cash);
+            Assert.Equal(1000, p.Coin);
+            Assert.Equal(200 - 20 - 10, p.Cash);                // the supply, then stamina
             Assert.Equal(4, p.Sp);
         }
     }

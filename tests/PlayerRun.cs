@@ -12,7 +12,7 @@ using GameServer;
 public sealed class PlayerRun : IDisposable
 {
     public static readonly string Root = FindRoot();
-    public readonly StandInServer Server = new StandInServer();
+    public readonly StandInServer Server = new StandInServer(Path.Combine(Root, "Assets/Resources/TBL"));
     public readonly string PrefsDir = Directory.CreateTempSubdirectory("prefs").FullName;
     public string Output = "";
     public string Errors = "";

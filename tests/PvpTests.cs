@@ -35,17 +35,18 @@ public class PvpTests
             // Floor 3 is locked (best 5 < 10); the double-coin supply is bought; floor 2 starts at level 15: won (its two
             // enemies shot), then level 16 is lost and the offered life refused.
             string shown = run.PlayAs("endless", "click m_uiButtonEndless\nclick Floor3\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
-                + "click m_uiRankBtn\nshow\nclick EndlessRank(Clone)/Anchor/Panel/m_uiBtnClose\nclick SupplySlot(Clone)/m_uiButtonBuy\n"
+                + "click m_uiRankBtn\nshow\nclick EndlessRank(Clone)/Anchor/Panel/m_uiBtnClose\nclick SupplySlot(Clone)[7]/m_uiButtonBuy\n"
                 + "click Floor2\nclick m_uiStartBtn\nwait 2.5\nshow\n" + Repeat(Shot, 6) + "show\nwait 4\nshow\nwait 60\nshow\n"
-                + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\nshow\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
+                + "click MsgBoxForCharge(Clone)/Anchor/Panel/m_uiCancelBtn\nshow\nclick m_uiReceivePVEButton\n"
+                + "click IncomeShow(Clone)/Anchor/Panel/m_uiBox\nwait 1\nshow\nclick IncomeShow(Clone)/Anchor/Panel/m_uiOkBtn\nclick BattleResult(Clone)/Anchor/Panel/m_uiButton\nshow");
             string ready = Part(shown, "screen EndlessReady(Clone)", 1);
             Assert.Contains("m_uiMax \"最高纪录：第5关\"", ready);
             Assert.Contains("m_uiToggles/Floor1 on", ready);
-            Assert.Contains("SupplySlot(Clone)/m_uiLabelName \"双倍金币\"", ready);
+            Assert.Contains("SupplySlot(Clone)[7]/m_uiLabelName \"双倍金币\"", ready);
             Assert.Contains("label Msg(Clone)/m_uiTextLabel \"通过第10关后解锁\"", shown);
             string rank = Part(shown, "screen EndlessRank(Clone)", 1);
-            Assert.Contains("EndlessRankItem(Clone)/m_uiLabelName \"Bravo\"", rank);
-            Assert.Contains("EndlessRankItem(Clone)/m_uiLabelLevel \"最高关卡：7\"", rank);
+            Assert.Contains("EndlessRankItem(Clone)[1]/m_uiLabelName \"Bravo\"", rank);
+            Assert.Contains("EndlessRankItem(Clone)[1]/m_uiLabelLevel \"最高关卡：7\"", rank);
             Assert.Contains("selfRankItem/m_uiLabelRank \"2\"", rank);
 
             Assert.Contains("EM_TankType_Enemy hp 200/200", Part(shown, "battle score", 1));
@@ -59,12 +60,16 @@ public class PvpTests
             string result = Part(shown, "screen BattleResult(Clone)", 1);
             Assert.Contains("m_objLose lose", result);
             Assert.Contains("m_goScore/m_uiLabelMoney \"120\"", result);  // level 6 reached
+            Assert.Contains("m_uiPVEBox box", result);                   // a level cleared: the reward box
+            Assert.Contains("m_pItem(Clone)[2]/m_uiName \"铁拳零件×1\"", shown);    // after the level's coins
             Assert.Contains("m_uiMax \"最高纪录：第6关\"", Last(shown, "screen EndlessReady(Clone)"));
 
             Assert.Equal(6, p.EndlessMaxLevel);
             Assert.Equal(4, p.Sp);                          // one run, one stamina
-            Assert.Equal(1000 - 200 + 240, p.Coin);         // the supply, then the level's coins doubled by it
+            Assert.Equal(1000 + 240, p.Coin);               // the level's coins, doubled by the supply
+            Assert.Equal(200 - 20, p.Cash);                 // TBL/supply: the double-coin supply costs 20 diamonds
             Assert.Equal(0, p.Supplys[7]);
+            Assert.Equal(1, p.Prop(101));
         }
     }
 
@@ -82,7 +87,7 @@ public class PvpTests
             string ready = Part(shown, "screen RandomReady(Clone)", 1);
             Assert.Contains("m_uiLabelCoin \"100\"", ready);
             Assert.Contains("m_uiLabelCash \"10\"", ready);
-            Assert.Contains("RandomReadyItem(Clone)/m_uiLabelName \"Bravo\"", ready);
+            Assert.Contains("RandomReadyItem(Clone)[1]/m_uiLabelName \"Bravo\"", ready);
             Assert.Contains("EM_TankType_Enemy hp 250/250", Part(shown, "battle score", 1));  // Bravo's tank with its armor
             string result = Part(shown, "screen BattleResult(Clone)", 1);
             Assert.Contains("m_objWin win", result);
@@ -99,7 +104,7 @@ public class PvpTests
             p.Sp = 0;
             shown = run.PlayAs("crusade", "click m_uiButtonRandomPVP\nshow\nclick m_uiButtonStart\nshow\nclick Msg(Clone)/m_uiCloseBtn\n"
                 + "click m_uiButtonStart\nshow");
-            Assert.Contains("RandomReadyItem(Clone)/m_uiLabelName \"宝箱\"", shown);
+            Assert.Contains("RandomReadyItem(Clone)[2]/m_uiLabelName \"宝箱\"", shown);
             Assert.Contains("m_uiLabelCoin \"500\"", Part(shown, "screen RandomReady(Clone)", 1));
             Assert.Matches("label Msg\\(Clone\\)/m_uiTextLabel \"获得：.*金币:500", shown);
             Assert.Contains("label Msg(Clone)/m_uiTextLabel \"体力不足\"", shown);
@@ -131,7 +136,7 @@ public class PvpTests
             Assert.Contains("m_uiLabelHighestRank \"历史最高排名：3\"", rules);
             Assert.Contains("m_uiRankReward \"每日排名第1至10名可获得奖励\"", rules);
             Assert.Contains("m_uiRewardMoney \"500\"", rules);
-            Assert.Contains("PVPRankListSlot(Clone)/m_uiLabelName \"Alpha\"", Part(shown, "screen PVPRankList(Clone)", 1));
+            Assert.Contains("PVPRankListSlot(Clone)[3]/m_uiLabelName \"Alpha\"", Part(shown, "screen PVPRankList(Clone)", 1));
 
             string battle = Part(shown, "screen UIScoreboard", 1);
             Assert.Contains("m_uiLeftLabel \"20\"", battle);

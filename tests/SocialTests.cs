@@ -175,7 +175,7 @@ public class SocialTests
             PlayerRecord a = run.Veteran("alfa", "Alfa");
             string shown = run.PlayAs("alfa", "click m_uiButtonShop\nshow\nclick m_uiBuyBtn\nwait 1\nshow\nclick m_uiOkBtn\nshow\n"
                 + "click PageCoin\nclick m_uiBuyBtn\nwait 1\nshow\nclick m_uiOkBtn\nclick PageCash\nclick m_uiBuyBtn\nshow");
-            Assert.Contains("GridLucky/ShopItem(Clone)/m_uiLabelCD \"免费抽取\"", shown);
+            Assert.Contains("GridLucky/ShopItem(Clone)[2]/m_uiLabelCD \"免费抽取\"", shown);
             Assert.Contains("m_pItem/m_uiName \"火炮I×1\"", shown);             // the second draw, free
             Assert.Contains("m_uiLabelCD \"23:59:5", shown);                      // now counting down
             Assert.Contains("GridCoin/ShopItem(Clone)/m_uiLabelName \"1000 coins\"", shown);
@@ -204,7 +204,7 @@ public class SocialTests
 
             a.Cash = 200;
             shown = run.PlayAs("alfa", "click m_uiSpriteTankIcon\nclick btn_TankBag\nshow");
-            Assert.Contains("TankSlot(Clone)/m_uiLabelName \"飓风\"", shown);
+            Assert.Contains("TankSlot(Clone)[2]/m_uiLabelName \"飓风\"", shown);
             Assert.DoesNotContain("screen KikiGifts", shown);
             Assert.Equal(1, a.Tanks[4]);
             Assert.Equal(50, a.Cash);

@@ -78,13 +78,13 @@ public class StartTests
             string shown = run.PlayAs("rookie", "click m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "type m_uiInputName abcdefg\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "type m_uiInputName abc\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
-                + "click m_uiGridIcon/CreateCharSlot(Clone)\ntype m_uiInputName 管理员\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
+                + "click m_uiGridIcon/CreateCharSlot(Clone)[1]\ntype m_uiInputName 管理员\nclick m_uiButtonOK\nshow\nclick m_uiCloseBtn\n"
                 + "click m_uiButtonRandomName\nshow\nclick m_uiButtonOK\nshow");
             PlayerRun.InOrder(shown, Msg(CStringMgr.CONTENT.UI_RegsiterNameErr), Msg(CStringMgr.CONTENT.UI_RegsiterNameErr2),
                 Msg(CStringMgr.CONTENT.UI_ChooseIcon), Msg(CStringMgr.CONTENT.UI_BanString));
             PlayerRecord rookie = run.Server.Store.Find("rookie");
             Assert.Contains("input CreateChar(Clone)/m_uiInputName \"" + rookie.NickName + "\"", shown);
-            Assert.Equal("Head02", rookie.Avatar);
+            Assert.Equal("Head01", rookie.Avatar);                                      // the first icon, not the last
             Assert.Contains("battle score", shown);
             Assert.Equal(5, Regex.Matches(shown, "screen CreateChar\\(Clone\\)").Count);
 

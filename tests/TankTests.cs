@@ -26,9 +26,13 @@ public class TankTests
             Assert.False(p.Tanks.ContainsKey(4));
 
             p.Props[104] = 10;
-            shown = run.PlayAs("tankbag", OpenBag + "click m_uiButtonRight\nclick m_uiButtonBuy\nshow\nclick m_objBox\nclick m_uiButtonGo\nshow");
+            shown = run.PlayAs("tankbag", OpenBag + "click m_uiButtonRight\nclick m_uiButtonBuy\nshow\nclick m_objBox\nclick m_uiButtonGo\nshow\n"
+                + "click m_uiButtonReturn\nshow");
             Assert.Contains("screen TankShow(Clone)", shown);
             Assert.Contains("m_uiLabelTankGo \"出战中\"", shown);
+            string board = shown.Substring(shown.LastIndexOf("screen MainBoard(Clone)"));    // redrawn for the new tank
+            Assert.Contains("m_uiSpriteTankIcon TankIcon04", board);
+            Assert.Contains("\\n280\"", board);                            // its combat
             Assert.Equal(1, p.Tanks[4]);
             Assert.Equal(4, p.CurTank);
             Assert.Equal(0, p.Prop(104));
@@ -82,7 +86,7 @@ public class TankTests
             Assert.Equal(50, p.Coin);
 
             b.Level = 5;
-            p.Equips["gunm"] = new Equip { Tid = "gunm", EquipID = 10101 };
+            p.Equips["gunm"] = new Equip { Tid = "gunm", EquipID = 10102 };      // TBL/Equip provideExp 100
             p.Coin = 1000;
             // At max level the bag slot's level-up button opens the equipment screen straight at compose.
             shown = run.PlayAs("tankequip", OpenBag + "click Gun/m_uiButtonLvUp\nclick m_uiOKBtn\nshow\n"
@@ -90,8 +94,8 @@ public class TankTests
             Assert.Contains("m_uiButtonCompose \"升级\"", shown);          // at max level compose replaces level-up
             Assert.Contains("m_uiLabelCount \"已选择：0\"", shown);          // OK with nothing ticked stays silent
             Assert.DoesNotContain("screen Msg", shown);
-            Assert.Contains("m_uiLabelExp \"50/100\"", shown);
-            Assert.Equal(50, b.Exp);
+            Assert.Contains("m_uiLabelExp \"100/100\"", shown);
+            Assert.Equal(100, b.Exp);
             Assert.Equal(10101, b.EquipID);
             Assert.False(p.Equips.ContainsKey("gunm"));
         }

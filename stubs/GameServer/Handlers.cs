@@ -92,14 +92,14 @@ namespace GameServer
                     e.Active = true;
                     return new JsonObject { ["code"] = 1, ["equipOffTIDs"] = Arr(off.Select(x => (JsonNode)x.Tid)) };
                 },
-                // Materials add ComposeExp each; no material means the main item moves to its next tier.
+                // Materials add their provideExp (TBL/Equip) each; no material means the main item moves to its next tier.
                 ["equip_compose"] = (p, a) =>
                 {
                     Equip main = GetEquip(p, S(a, 0));
                     string[] mats = S(a, 1).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     if (main == null || mats.Any(t => t == main.Tid || !p.Equips.ContainsKey(t))) return Code(2);
                     if (mats.Length == 0) { main.EquipID++; main.Level = 1; main.Exp = 0; }
-                    main.Exp += Fixed.ComposeExp * mats.Length;
+                    main.Exp += mats.Sum(t => Tables.Int(m_tables.Row("Equip", p.Equips[t].EquipID), "provideExp"));
                     foreach (string t in mats) p.Equips.Remove(t);
                     return new JsonObject
                     {
@@ -109,10 +109,13 @@ namespace GameServer
                 },
 
                 // Supplies and battle items
+                // A supply costs its TBL/supply price, in coins where isCoin is 1 and in diamonds otherwise.
                 ["supply_buy"] = (p, a) =>
                 {
                     int id = I(a, 0);
-                    if (!Pay(p, Fixed.SupplyCoin, 0)) return Bal(p, "code", 2);
+                    Dictionary<string, string> s = m_tables.Row("supply", id);
+                    int price = Tables.Int(s, "price");
+                    if (!(Tables.Int(s, "isCoin") == 1 ? Pay(p, price, 0) : Pay(p, 0, price))) return Bal(p, "code", 2);
                     p.Supplys[id] = Num(p.Supplys, id) + 1;
                     JsonObject r = Bal(p, "code", 1);
                     r["supplyInfo"] = new JsonObject { ["supplyID"] = id, ["num"] = p.Supplys[id] };
@@ -171,13 +174,16 @@ namespace GameServer
                         })),
                     };
                 },
+                // The steps of the chapter's TBL/Chapter Reward column, "stars,item#count;…", taken in order.
                 ["chapter_getReward"] = (p, a) =>
                 {
                     int c = I(a, 0), taken = Num(p.ChapterRewards, c);
-                    if (taken >= Fixed.ChapterRewardSteps) return Code(2);
-                    if (ChapterStars(p, c) < Fixed.ChapterStarStep * (taken + 1)) return Code(3);
+                    string[] steps = m_tables.Row("Chapter", c)["Reward"].Split(';');
+                    if (taken >= steps.Length) return Code(2);
+                    string[] step = steps[taken].Split(',', '#');
+                    if (ChapterStars(p, c) < int.Parse(step[0])) return Code(3);
                     p.ChapterRewards[c] = taken + 1;
-                    return new JsonObject { ["code"] = 1, ["income"] = Give(p, Fixed.ChapterRewardCoin) };
+                    return new JsonObject { ["code"] = 1, ["income"] = AddItem(p, step[1], int.Parse(step[2]), Give(p, 0)) };
                 },
                 ["star_getInfo"] = (p, a) => new JsonObject { ["star"] = AllStars(p), ["coin"] = AllStars(p) * Fixed.StarWarCoin },
                 ["star_war"] = (p, a) =>
@@ -492,6 +498,25 @@ namespace GameServer
             return new JsonObject { ["coin"] = coin, ["cash"] = cash, ["sp"] = sp };
         }
 
+        /// <summary>Credits n of a table's reward item ("coin", "cash", "sp", an equip id or a bag prop id) and lists it in the income.</summary>
+        static JsonObject AddItem(PlayerRecord p, string item, int n, JsonObject income)
+        {
+            int id;
+            if (!int.TryParse(item, out id))
+            {
+                Give(p, item == "coin" ? n : 0, item == "cash" ? n : 0, item == "sp" ? n : 0);
+                income[item] = (int)income[item] + n;
+            }
+            else if (id > 10000 && id / 100000 == 0)     // the ids the client reads as equipment
+                income["equips"] = Arr(Enumerable.Range(0, n).Select(k => EquipJson(Store.AddEquip(p, id, false))));
+            else
+            {
+                p.Props[id] = p.Prop(id) + n;
+                income["props"] = new JsonArray(new JsonObject { ["propID"] = id, ["num"] = n });
+            }
+            return income;
+        }
+
         static JsonObject Reward(int coin, int cash) { return new JsonObject { ["obj"] = new JsonArray(), ["coin"] = coin, ["cash"] = cash }; }
 
         static int Num(Dictionary<int, int> d, int key) { int n; return d.TryGetValue(key, out n) ? n : 0; }
@@ -569,6 +594,14 @@ namespace GameServer
             }
             JsonObject income = Give(p, (int)(coin * coinRate), cash);
             income["obj"] = new JsonArray();
+            if (endless && win)
+            {
+                // The reward box: one piece of a TBL/bagprop row, by the level reached.
+                List<Dictionary<string, string>> props = m_tables.Rows("bagprop");
+                int id = Tables.Int(props[level % props.Count], "id");
+                AddItem(p, id.ToString(), 1, income);
+                income["obj"] = new JsonArray(new JsonArray(id, 1));
+            }
             return new JsonObject
             {
                 ["coin"] = coin, ["cash"] = cash, ["lastSpRecover"] = Store.LastSpRecover(p), ["income"] = income,
@@ -576,9 +609,12 @@ namespace GameServer
             };
         }
 
-        static IEnumerable<int> ChapterStages(int chapter) { return Enumerable.Range((chapter - 1) * Fixed.StagesPerChapter + 1, Fixed.StagesPerChapter); }
+        IEnumerable<int> ChapterStages(int chapter)
+        {
+            return m_tables.Rows("Stage").Where(r => Tables.Int(r, "Chapter") == chapter).OrderBy(r => Tables.Int(r, "Stage")).Select(r => Tables.Int(r, "id"));
+        }
 
-        static int ChapterStars(PlayerRecord p, int chapter) { return ChapterStages(chapter).Where(p.Stars.ContainsKey).Sum(id => p.Stars[id].Sum()); }
+        int ChapterStars(PlayerRecord p, int chapter) { return ChapterStages(chapter).Where(p.Stars.ContainsKey).Sum(id => p.Stars[id].Sum()); }
 
         static int AllStars(PlayerRecord p) { return p.Stars.Values.Sum(s => s.Sum()); }
 

@@ -16,8 +16,10 @@ namespace GameServer
         public Store Store { get; } = new Store();
         HttpListener m_listener;
         readonly Dictionary<string, Func<PlayerRecord, JsonElement[], JsonObject>> m_handlers;
+        readonly Tables m_tables;
 
-        public StandInServer() { m_handlers = Handlers(); }
+        /// <summary>tableFolder is the game's TBL folder (Assets/Resources/TBL).</summary>
+        public StandInServer(string tableFolder) { m_tables = new Tables(tableFolder); m_handlers = Handlers(); }
 
         /// <summary>Listens on the prefix (e.g. http://127.0.0.1:17300/) on a background thread.</summary>
         public void Start(string url)

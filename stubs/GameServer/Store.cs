@@ -1,11 +1,11 @@
-// Stand-in for the game server: the in-memory player records and every fixed number the replies need.
+// Stand-in for the game server: the in-memory player records and the fixed numbers the replies need beside the tables.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace GameServer
 {
-    /// <summary>All fixed numbers of the stand-in. Prices and rewards of its own are only these.</summary>
+    /// <summary>The fixed numbers of the stand-in; supply prices, chapter rewards and equipment exp come from the tables.</summary>
     public static class Fixed
     {
         public const int StartCoin = 1000, StartCash = 200, StartSp = 5, StartStage = 1, StartTank = 1, StartGuideStep = 1;
@@ -20,10 +20,10 @@ namespace GameServer
         // A tank's parts are bag prop PartsPropBase + tank id (TBL/Tank DebrisType). Prices are those of tank 1.
         public const int PartsPropBase = 100, TankBuyParts = 10, TankBuyCash = 100, TankLvUpParts = 10, TankLvUpCash = 100, TankMaxLevel = 3;
         public static readonly Dictionary<int, int> TankOfferCash = new Dictionary<int, int> { [1] = 80, [4] = 150 };  // TBL/PlayerTank costCash
-        public const int EquipLvUpCoin = 100, EquipLvUpCoinAdt = 50, EquipMaxLevel = 10, EquipSellCoin = 50, ComposeExp = 50;   // a level costs Coin + Adt * (level - 1)
-        public const int SupplyCoin = 200, BattleItemCoin = 100, BattleItemCash = 10;
+        public const int EquipLvUpCoin = 100, EquipLvUpCoinAdt = 50, EquipMaxLevel = 10, EquipSellCoin = 50;   // a level costs Coin + Adt * (level - 1)
+        public const int BattleItemCoin = 100, BattleItemCash = 10;
         public const int StageCoin = 100, StageCash = 5, EndlessLevelCoin = 20;
-        public const int StagesPerChapter = 3, ChapterStarStep = 3, ChapterRewardSteps = 3, ChapterRewardCoin = 500, StarWarCoin = 10;
+        public const int StarWarCoin = 10;
         public const int CrusadeSteps = 5, CrusadeCoin = 100, CrusadeCash = 10, CrusadeReviveCash = 20;
         public const int TopFights = 5, TopWinCoin = 100, TopLoseCoin = 20, TopRivals = 3;
         public const int TopRewardMin = 1, TopRewardMax = 10, TopRewardCoin = 500, TopRewardCash = 50;

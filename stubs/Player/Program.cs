@@ -33,7 +33,7 @@ static class Program
         GameServer.StandInServer server = null;
         if (!Answers(url))
         {
-            server = new GameServer.StandInServer();
+            server = new GameServer.StandInServer(Path.Combine(Host.AssetsPath, "Resources", "TBL"));
             server.Start(url);
         }
         try
@@ -218,7 +218,7 @@ static class Program
         return found[found.Count - 1];
     }
 
-    // Each active screen (a root with UIRoot) and its active widgets; in a battle, the score and the tanks.
+    // Each active screen (a root with UIRoot) and its active widgets; in a battle, the score and the tanks on the ground (x,z).
     static void Show()
     {
         foreach (GameObject root in Host.Roots)
@@ -226,7 +226,7 @@ static class Program
             if (!root.activeSelf || root.GetComponent<UIRoot>() == null)
                 continue;
             Console.WriteLine("screen " + root.name);
-            ShowTree(root, root.name);
+            ShowTree(root, Part(root));
         }
         if (BattleScene.Instance != null)
         {
@@ -234,7 +234,8 @@ static class Program
             foreach (GameObject root in Host.Roots)
                 if (root.activeSelf)
                     foreach (CTankBase tank in root.GetComponentsInChildren<CTankBase>(false))
-                        Console.WriteLine("  tank " + tank.name + " " + tank.m_emType + " hp " + Num(tank.m_fHP) + "/" + Num(tank.m_fMaxHP));
+                        Console.WriteLine("  tank " + tank.name + " " + tank.m_emType + " hp " + Num(tank.m_fHP) + "/" + Num(tank.m_fMaxHP)
+                            + " at " + Num(tank.transform.position.x) + "," + Num(tank.transform.position.z));
         }
         Console.Out.Flush();
     }
@@ -260,8 +261,15 @@ static class Program
         {
             GameObject child = go.transform.GetChild(c).gameObject;
             if (child.activeSelf)
-                ShowTree(child, path + "/" + child.name);
+                ShowTree(child, path + "/" + Part(child));
         }
+    }
+
+    // An object's path part: its name, with its place NAME[N] when active siblings share the name.
+    static string Part(GameObject go)
+    {
+        List<GameObject> same = Host.SameNamed(go);
+        return same.Count > 1 ? go.name + "[" + (same.IndexOf(go) + 1) + "]" : go.name;
     }
 
     // A widget tinted other than white (a switched-off toggle, say) shows its colour.

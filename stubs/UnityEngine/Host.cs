@@ -72,7 +72,7 @@ namespace UnityEngine
         public static int PendingRequests { get { return WWW.Pending; } }
         public static void WaitForRequests() { WWW.WaitAll(); }
 
-        // The active objects, in tree order, named like the path, or whose own and parents' names match its slash parts.
+        // The active objects, in tree order, named like the path, or whose own and parents' names match its slash parts (NAME[N] too).
         public static List<GameObject> FindAll(string path)
         {
             string[] parts = path.Trim('/').Split('/');
@@ -88,12 +88,27 @@ namespace UnityEngine
                 return;
             Transform t = go.transform;
             int i = parts.Length - 1;
-            for (; i >= 0 && t != null && t.name == parts[i]; i--)
+            for (; i >= 0 && t != null && Matches(t, parts[i]); i--)
                 t = t.parent;
             if (i < 0)
                 found.Add(go);
             foreach (Transform c in go.transform.m_children)
                 Collect(c.gameObject, parts, found);
+        }
+
+        // A path part is the name, or NAME[N] for the N-th active object of that name among its siblings.
+        private static bool Matches(Transform t, string part)
+        {
+            return t.name == part || (part.EndsWith("]", StringComparison.Ordinal)
+                && part == t.name + "[" + (SameNamed(t.gameObject).IndexOf(t.gameObject) + 1) + "]");
+        }
+
+        // The active siblings (the roots, for a root) named like the object, itself too, in child order.
+        public static List<GameObject> SameNamed(GameObject go)
+        {
+            Transform p = go.transform.parent;
+            List<GameObject> all = p == null ? Roots : p.m_children.ConvertAll(c => c.gameObject);
+            return all.FindAll(g => g.activeSelf && g.name == go.name);
         }
 
         // One frame: Start for new behaviours, Update, Invoke timers, physics, LateUpdate, then destroys and a level load.
