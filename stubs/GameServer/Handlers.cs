@@ -585,9 +585,11 @@ namespace GameServer
             }
             else if (win)
             {
+                // The stage's TBL/Stage Quest1Money and Quest1Gold; a stage passed before pays a tenth of the coins.
                 bool first = level >= p.Stage;
-                coin = first ? Fixed.StageCoin : Fixed.StageCoin / 10;
-                cash = first ? Fixed.StageCash : 0;
+                Dictionary<string, string> stage = m_tables.Row("Stage", level);
+                coin = first ? Tables.Int(stage, "Quest1Money") : Tables.Int(stage, "Quest1Money") / 10;
+                cash = first ? Tables.Int(stage, "Quest1Gold") : 0;
                 if (first) p.Stage = level + 1;
                 int[] s = p.Stars.ContainsKey(level) ? p.Stars[level] : (p.Stars[level] = new int[3]);
                 for (int j = 0; j < 3; j++) s[j] = Math.Max(s[j], stars[j] == 1 ? 1 : 0);

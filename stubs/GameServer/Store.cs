@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace GameServer
 {
-    /// <summary>The fixed numbers of the stand-in; supply prices, chapter rewards and equipment exp come from the tables.</summary>
+    /// <summary>The fixed numbers of the stand-in; supply prices, stage and chapter rewards and equipment exp come from the tables.</summary>
     public static class Fixed
     {
         public const int StartCoin = 1000, StartCash = 200, StartSp = 5, StartStage = 1, StartTank = 1, StartGuideStep = 1;
@@ -22,7 +22,7 @@ namespace GameServer
         public static readonly Dictionary<int, int> TankOfferCash = new Dictionary<int, int> { [1] = 80, [4] = 150 };  // TBL/PlayerTank costCash
         public const int EquipLvUpCoin = 100, EquipLvUpCoinAdt = 50, EquipMaxLevel = 10, EquipSellCoin = 50;   // a level costs Coin + Adt * (level - 1)
         public const int BattleItemCoin = 100, BattleItemCash = 10;
-        public const int StageCoin = 100, StageCash = 5, EndlessLevelCoin = 20;
+        public const int EndlessLevelCoin = 20;
         public const int StarWarCoin = 10;
         public const int CrusadeSteps = 5, CrusadeCoin = 100, CrusadeCash = 10, CrusadeReviveCash = 20;
         public const int TopFights = 5, TopWinCoin = 100, TopLoseCoin = 20, TopRivals = 3;
