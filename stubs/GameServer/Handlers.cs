@@ -588,7 +588,7 @@ namespace GameServer
                 // The stage's TBL/Stage Quest1Money and Quest1Gold; a stage passed before pays a tenth of the coins.
                 bool first = level >= p.Stage;
                 Dictionary<string, string> stage = m_tables.Row("Stage", level);
-                coin = first ? Tables.Int(stage, "Quest1Money") : Tables.Int(stage, "Quest1Money") / 10;
+                coin = Tables.Int(stage, "Quest1Money") / (first ? 1 : 10);
                 cash = first ? Tables.Int(stage, "Quest1Gold") : 0;
                 if (first) p.Stage = level + 1;
                 int[] s = p.Stars.ContainsKey(level) ? p.Stars[level] : (p.Stars[level] = new int[3]);
