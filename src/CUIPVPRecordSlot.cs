@@ -27,8 +27,9 @@ public class CUIPVPRecordSlot : MonoBehaviour
 
     public void SetData(JSONNode json)
     {
-        // Counts as a win only when side A won and the local player is side A.
-        bool bIsWin = json["isAWin"].AsInt == 1 && json["playerID"].Value.Equals(CPlayerInfo.Instance.PlayerID);
+        // Counts as a win when side A won and the local player is side A, or side A lost and the
+        // local player is side B.
+        bool bIsWin = (json["isAWin"].AsInt == 1) == json["playerID"].Value.Equals(CPlayerInfo.Instance.PlayerID);
         // A win shows the rank after the match, a loss the rank before it.
         int nRank = bIsWin ? json["afterTopNum"].AsInt : json["beforeTopNum"].AsInt;
         m_objWinBoard.SetActive(bIsWin);

@@ -152,6 +152,9 @@ public class PvpTests
             string record = Part(shown, "screen PVPRecord(Clone)", 1);
             Assert.Contains("PVPRecordSlot(Clone)/m_uiLabelName \"Charlie\"", record);
             Assert.Contains("m_uiLabelRankLerp \"[ff0000]↓3\"", record);
+            record = Part(run.PlayAs("arenacharlie", "click m_uiButtonPVP\nclick m_uiButtonRecord\nshow"), "screen PVPRecord(Clone)", 1);
+            Assert.Contains("m_uiLabelRankLerp \"[00ffff]↑2\"", record);      // Charlie held off Alpha: a win
+            Assert.Contains("m_objWinBoard win", record);
             Assert.Equal(4, p.TopCount);
             Assert.Equal(1020, p.Coin);
             Assert.Single(p.History);
