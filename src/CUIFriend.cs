@@ -162,6 +162,8 @@ public class CUIFriend : CUIBase {
                 item = Instantiate(m_uiTabItem) as CUIFriendItem;
             }
             else {
+                // A reused row takes its position as its grid id, the id SetData gives it below.
+                m_uiGrid.GetItemByIdx(i).id = i;
                 item = m_uiGrid.GetItemByIdx(i).ele.GetComponent<CUIFriendItem>();
             }
 			item.SetData(tab, jsonList[i], i);

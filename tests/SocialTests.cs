@@ -33,6 +33,16 @@ public class SocialTests
             Assert.Contains(a.Mails, m => m.Tab == "2" && m.Sp == 1);
             Assert.Empty(a.Friends);
             Assert.Empty(b.Friends);
+
+            // A delete, a redraw after sending stamina, then a delete of the second row: that row goes.
+            PlayerRecord c = run.Veteran("charlie", "Charlie"), d = run.Veteran("delta", "Delta");
+            foreach (PlayerRecord f in new[] { a, b, d }) { c.Friends.Add(f.PlayerID); f.Friends.Add(c.PlayerID); }
+            const string Row = "click FriendItem(Clone)[{0}]/m_uiGroup1/m_uiButton{1}\n";
+            shown = run.PlayAs("charlie", "click m_uiButtonFriend\n" + string.Format(Row, 1, "Delete") + "click m_uiOkBtn\n"
+                + string.Format(Row, 1, "SendSP") + string.Format(Row, 2, "Delete") + "click m_uiOkBtn\nshow");
+            Assert.Contains("FriendItem(Clone)/m_uiLabelName \"Bravo\"", shown);
+            Assert.DoesNotContain("\"Delta\"", shown);
+            Assert.Equal(new[] { b.PlayerID }, c.Friends);
         }
     }
 
