@@ -179,7 +179,7 @@ public class CUIManager
             GameObject temp = Resources.Load(stInfo.strPath) as GameObject;
 
             // Once a prefab is cached, even as null, it is never loaded again until ClearUIRes.
-            uiPrefabSp = temp.GetComponent<CUIBase>();
+            uiPrefabSp = temp != null ? temp.GetComponent<CUIBase>() : null;
             m_dicResUI.Add(type, uiPrefabSp);
 
         }
@@ -258,6 +258,7 @@ public class CUIManager
             MonoBehaviour.Destroy( id.gameObject );
         }
         m_dicUI.Clear();
+        m_dicVisibelUI.Clear();
     }
 
     public void ClearUIRes()
@@ -510,10 +511,9 @@ public class CUIManager
         UIPanel[] panels = anchors[0].GetComponentsInChildren<UIPanel>(true);
         foreach (UIPanel item in panels)
         {
-            // Unlike InitUIDepth, this leaves out the layer offset, so it places the screen as if
-            // it were on layer 0.
-            item.transform.position = new Vector3(item.transform.position.x, item.transform.position.y, item.mOriginPos.z - nIdx * UIZPOSLERP);
-            SetWidgetsDepth(item.gameObject, nIdx * UIDEPTHLERP);
+            // Same offsets as InitUIDepth, the layer's included.
+            item.transform.position = new Vector3(item.transform.position.x, item.transform.position.y, item.mOriginPos.z - nIdx * UIZPOSLERP - (pUI.nUILayer * UILAYERZPOSLERP));
+            SetWidgetsDepth(item.gameObject, (nIdx * UIDEPTHLERP) + (pUI.nUILayer * UILAYERLERP));
         }
     }
 }
