@@ -69,33 +69,37 @@ public class CUIMsgBox : CUIBase
     void OnOkBtn(GameObject go)
     {
         CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Msg, false);
-        if (s_dlgCallback != null)
-        {
-            s_dlgCallback(true);
-        }
-        // The callback is cleared after it runs so a later close cannot invoke it twice.
+        // The callback is cleared before it runs, so a later close cannot invoke it twice and a
+        // dialog that it shows keeps its own callback.
+        CloseDlg dlg = s_dlgCallback;
         s_dlgCallback = null;
+        if (dlg != null)
+        {
+            dlg(true);
+        }
     }
 
     void OnCancelBtn(GameObject go)
     {
         CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Msg, false);
-        if (s_dlgCallback != null)
-        {
-            s_dlgCallback(false);
-        }
+        CloseDlg dlg = s_dlgCallback;
         s_dlgCallback = null;
+        if (dlg != null)
+        {
+            dlg(false);
+        }
     }
 
     void OnCloseBtn(GameObject go)
     {
         CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Msg, false);
-        if (s_dlgCallback != null)
+        CloseDlg dlg = s_dlgCallback;
+        s_dlgCallback = null;
+        if (dlg != null)
         {
             // Closing with the close button reports false, the same as Cancel.
-            s_dlgCallback(false);
+            dlg(false);
         }
-        s_dlgCallback = null;
     }
 
     public delegate void CloseDlg(bool isOK);
