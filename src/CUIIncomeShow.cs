@@ -77,15 +77,19 @@ public class CUIIncomeShow : CUIBase
             return;
         }
 
-        // Counts reward entries to pick the layout. Coin and cash count once each when positive,
-        // and each equip, prop or supply entry adds one. For example, 500 coin plus two props
-        // gives 3, so the grid is used.
+        // Counts reward entries to pick the layout. Coin, cash and SP count once each when
+        // positive, and each equip, prop or supply entry adds one. For example, 500 coin plus two
+        // props gives 3, so the grid is used.
         int nNum = 0;
         if (income.nCoin > 0)
         {
             ++nNum;
         }
         if (income.nCash > 0)
+        {
+            ++nNum;
+        }
+        if (income.nSP > 0)
         {
             ++nNum;
         }
@@ -174,6 +178,10 @@ public class CUIIncomeShow : CUIBase
             {
                 m_pItem.SetData(201, CStringMgr.GetSString(CStringMgr.CONTENT.Common_Diamond), income.nCash);
             }
+            else if(income.nSP > 0)
+            {
+                m_pItem.SetData(202, CStringMgr.GetSString(CStringMgr.CONTENT.Common_Sp), income.nSP);
+            }
             else if(income.listEquips.Count > 0)
             {
                 JSONNode node = income.listEquips[0];
@@ -221,6 +229,7 @@ public class CUIIncomeShow : CUIBase
             m_uiBoxCover.delay = 0;
             m_uiBoxCover.Reset();
             m_uiBoxCover.Play();
+            m_uiBoxCover.onFinished.Clear();
             m_uiBoxCover.onFinished.Add(new EventDelegate(() =>
             {
                 m_uiBox.SetActive(false);

@@ -1,7 +1,10 @@
 using SimpleJSON;
 using UnityEngine;
 
-/// <summary>Rules under the social screens, called in-process: income packing and the mail age text.</summary>
+/// <summary>
+/// Rules under the social screens, called in-process: income packing and showing, the mail age text, and the message
+/// box and screen manager under them.
+/// </summary>
 public class SocialRuleTests
 {
     public SocialRuleTests() { CTBLInfo.Inst.Init(); }
@@ -33,6 +36,51 @@ public class SocialRuleTests
         string[] lines = income.ToString().Split('\n');
         Assert.Equal(new[] { "金币:100", "钻石:5", "铁拳零件×3" }, lines[..3]);
         Assert.Equal(5, lines.Length);
+    }
+
+    [Fact]
+    public void IncomeShowCountsStamina()
+    {
+        CUIIncomeShow Open(string income)
+        {
+            CUIIncomeShow.Show(CIncomeManager.unpackIncome(income));
+            for (int i = 0; i < 30; i++) Host.Frame();     // the box opens in 0.5 s
+            return CUIManager.Inst.GetUIComponent<CUIIncomeShow>(CUIManager.EM_UIList.EM_UIList_IncomeShow);
+        }
+        CUIIncomeShow show = Open("sp#2");
+        Assert.True(show.m_uiSinglePanel.activeSelf);
+        Assert.Equal("体力×2", show.m_pItem.m_uiName.text);
+        show = Open("coin#100;sp#2");
+        Assert.True(show.m_uiMultiPanel.activeSelf);
+        Assert.Equal(2, show.m_uiGrid.GetItemCount());
+    }
+
+    [Fact]
+    public void AFollowUpDialogReportsItsChoice()
+    {
+        bool? second = null;
+        CUIMsgBox.Show("first", true, ok => CUIMsgBox.Show("second", true, ok2 => second = ok2));
+        Host.Frame();   // Start hooks the buttons
+        CUIMsgBox box = CUIManager.Inst.GetUIComponent<CUIMsgBox>(CUIManager.EM_UIList.EM_UIList_Msg);
+        UIEventListener.Get(box.m_uiOkBtn.gameObject).onClick(box.m_uiOkBtn.gameObject);
+        UIEventListener.Get(box.m_uiOkBtn.gameObject).onClick(box.m_uiOkBtn.gameObject);
+        Assert.True(second);
+    }
+
+    [Fact]
+    public void ScreenManagerKeepsTheLayerAndForgetsClearedScreens()
+    {
+        CUIMsgBox.Show("layer 2");
+        CUIMsgBox box = CUIManager.Inst.GetUIComponent<CUIMsgBox>(CUIManager.EM_UIList.EM_UIList_Msg);
+        int depth = box.m_uiOkBtnDes.depth;
+        CUIManager.Inst.RefreshUIDepth(box);
+        Assert.Equal(depth, box.m_uiOkBtnDes.depth);
+
+        CUIManager.Inst.ClearUI();
+        Host.Frame();
+        CUIMsgBox.Show("after the clear");
+        box = CUIManager.Inst.GetUIComponent<CUIMsgBox>(CUIManager.EM_UIList.EM_UIList_Msg);
+        Assert.Equal(box.m_uiOkBtnDes.OriginDepth + 2 * 5000, box.m_uiOkBtnDes.depth);     // first in layer 2
     }
 
     [Fact]
