@@ -110,8 +110,8 @@ public class CUIOLPresentPay : CUIBase
             m_uiBoxCover.delay = 0.0f;
             m_uiBoxCover.Reset();
             m_uiBoxCover.Play();
-            // Add appends a new handler on every open and nothing here removes it, so each later
-            // finish runs every handler added so far and lists the rewards again.
+            // Cleared first so that each open runs one handler, not one for every earlier open.
+            m_uiBoxCover.onFinished.Clear();
             m_uiBoxCover.onFinished.Add( new EventDelegate( delegate() { 
                 NGUITools.SetActive( m_uiPanelIncome.gameObject, true );
                 NGUITools.SetActive( m_uiPanelBox.gameObject, false );
