@@ -230,7 +230,7 @@ public class CUIBattleResult : CUIBase
                 CPlayerInfo.Instance.m_pBaseInfo.nEndlessMaxLevel = json["roleInfo"]["endlessMaxLevel"].AsInt;
                 CPlayerInfo.Instance.m_pBaseInfo.nMoney = json["roleInfo"]["coin"].AsInt;
                 CPlayerInfo.Instance.m_pBaseInfo.nGold = json["roleInfo"]["cash"].AsInt;
-                CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = json["lastSpRecover"].AsInt;
+                CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = (long)json["lastSpRecover"].AsDouble;
                 CPlayerInfo.Instance.SP = json["roleInfo"]["sp"].AsInt;
                 if (CPlayerInfo.Instance.m_dlgBaseInfo != null)
                 {

@@ -62,7 +62,7 @@ public class CUICombatPoor : CUIBase
 							{
 								CPlayerInfo.Instance.m_pBaseInfo.nMoney = json2["nowCoin"].AsInt;
 							 	CPlayerInfo.Instance.m_pBaseInfo.nGold = json2["nowCash"].AsInt;
-								CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = json2["lastSpRecover"].AsInt;
+								CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = (long)json2["lastSpRecover"].AsDouble;
 								CPlayerInfo.Instance.SP = json2["sp"].AsInt;
 								CPlayerInfo.Instance.m_dlgBaseInfo();
 							}

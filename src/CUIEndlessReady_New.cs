@@ -102,9 +102,9 @@ public class CUIEndlessReady_New : CUIBase
 
                                 CPlayerInfo.Instance.m_pBaseInfo.nMoney = json2["nowCoin"].AsInt;
                                 CPlayerInfo.Instance.m_pBaseInfo.nGold = json2["nowCash"].AsInt;
-                                // This reads lastSpRecover with AsInt, while the cost-SP path
-                                // reads it with AsDouble and casts to long.
-                                CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = json2["lastSpRecover"].AsInt;
+                                // Read as a double and cast to long, like the cost-SP path, so a
+                                // value beyond int range is kept.
+                                CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = (long)json2["lastSpRecover"].AsDouble;
                                 CPlayerInfo.Instance.SP = json2["sp"].AsInt;
                                 // Fires the base-info delegate so that registered views, including
                                 // m_uiBaseInfo, redraw the new coin, cash and stamina.

@@ -114,7 +114,7 @@ public class CUIMainBoard_BaseInfo : MonoBehaviour
                         int nCostGold = CPlayerInfo.Instance.m_pBaseInfo.nGold;
                         CPlayerInfo.Instance.m_pBaseInfo.nMoney = json["nowCoin"].AsInt;
                         CPlayerInfo.Instance.m_pBaseInfo.nGold = json["nowCash"].AsInt;
-                        CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = json["lastSpRecover"].AsInt;
+                        CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = (long)json["lastSpRecover"].AsDouble;
                         CPlayerInfo.Instance.SP = json["sp"].AsInt;
                         // Calls the registered base-info delegate so all panels redraw from the
                         // new totals.

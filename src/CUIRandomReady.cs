@@ -69,7 +69,7 @@ public class CUIRandomReady : CUIBase
                             PVPScene.m_jsonEnemyEquips = json["equips"].AsArray;
                             // SP and recovery time are applied before the scene loads so the
                             // header shows the cost already spent.
-                            CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = json["lastSpRecover"].AsInt;
+                            CPlayerInfo.Instance.m_pBaseInfo.lLastSpRecover = (long)json["lastSpRecover"].AsDouble;
                             CPlayerInfo.Instance.SP = json["sp"].AsInt;
                             CPlayerInfo.Instance.m_dlgBaseInfo();
                             CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_RandomReady, false);
