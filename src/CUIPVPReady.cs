@@ -28,6 +28,8 @@ public class CUIPVPReady : CUIBase
 
     public override void LoadComplete(System.Object obj)
     {
+        // No opponent until this load's reply names one.
+        m_strOtherPlayerID = null;
         Server.Instance.SendToPlayer("crusade_fight", null, delegate(JSONNode json)
         {
             // code 0 means no fight is possible; the preview stays unfilled.
@@ -74,10 +76,14 @@ public class CUIPVPReady : CUIBase
 
     /// <summary>
     /// Opponent data is copied into static PVPScene fields before loading the scene so it is
-    /// available there; if no reply has filled them they are still at their defaults.
+    /// available there; until a reply names an opponent the button does nothing.
     /// </summary>
     void OnFightBtn(GameObject go)
     {
+        if (m_strOtherPlayerID == null)
+        {
+            return;
+        }
         BattleScene.m_emBattleType = BattleScene.EM_BattleType.EM_BattleType_Random;
         PVPScene.m_strOtherPlayerID = m_strOtherPlayerID;
         PVPScene.m_nOtherTankID = m_nOtherTankID;
