@@ -98,7 +98,7 @@ public class CIncomeManager
     {
         CIncomeObj income = new CIncomeObj();
 
-        string[] totalFields = incomeStr.Split(';');
+        string[] totalFields = incomeStr.Split(new char[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
         foreach (string field in totalFields)
         {
             if (field.StartsWith("coin#"))
@@ -119,8 +119,8 @@ public class CIncomeManager
             }
             else
             {
-                // Any other field must be "id#count" with whole numbers, or Parse throws; an empty
-                // field, as from a trailing ';', also ends up here.
+                // Any other field must be "id#count" with whole numbers, or Parse throws; empty
+                // fields, as from a trailing ';', are dropped by the split.
                 string[] content = field.Split('#');
                 if(!income.dicObjs.ContainsKey(int.Parse(content[0])))
                 {
