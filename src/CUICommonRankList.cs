@@ -32,6 +32,11 @@ public class CUICommonRankList : CUIBase
     #region EVENT
     private void OnTabChange(GameObject obj)
     {
+        // Nothing to show before the first friend list arrives; its reply draws the tab.
+        if (friendList == null)
+        {
+            return;
+        }
         if (m_uiTogglePK.value)
         {
             ShowList(friendList, CUIMainBoard_List.EM_TabType.EM_PK);

@@ -95,6 +95,10 @@ public class CUIFriend : CUIBase {
 
 	void OnTabChange(GameObject obj)
 	{
+		// Nothing to show before the first friend list arrives; its reply draws the tab.
+		if (friendList == null) {
+			return;
+		}
         NGUITools.SetActive(m_uiTab1, m_uiToggleTab1.value);
         NGUITools.SetActive(m_uiTab2, m_uiToggleTab2.value);
         NGUITools.SetActive(m_uiTab3, m_uiToggleTab3.value);

@@ -107,6 +107,11 @@ public class CUIMail : CUIBase
 
     private void OnTabChange(GameObject obj)
     {
+        // Nothing to show before the first mail list arrives; its reply draws the tab.
+        if (mailList == null)
+        {
+            return;
+        }
         if(m_uiToggleTab1.value)
         {
             ShowItems(mailList[1.ToString()].AsArray, EM_Tab.EM_Tab1);
