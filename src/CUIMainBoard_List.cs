@@ -150,10 +150,11 @@ public class CUIMainBoard_List : MonoBehaviour
     }
 
     /// <summary>
-    /// bReset is not read here.
+    /// bReset is kept for GridRepositionOver, which scrolls the list back to the top.
     /// </summary>
     public void Init(bool bReset = false)
     {
+        m_bReset = bReset;
         CGlobalTools.MainCanReceive(m_objMailTip);
         CGlobalTools.HasFriendRequest(m_objFriendTip);
         CGlobalTools.HasFreeDraw(m_objShopTip);
