@@ -89,6 +89,14 @@ public class CUIPVEReadyStart : CUIBase
                     m_Star[i].SetActive(pReq[i] == 1);
                 }
             }
+            else
+            {
+                // A stage with no entry shows no stars, not the previous stage's.
+                for (int i = 0; i < this.m_Star.Length; i++ )
+                {
+                    m_Star[i].SetActive(false);
+                }
+            }
             // Target labels are indexed by target position, so a stage needs no more targets than
             // there are labels; an unknown target ID leaves its label unchanged.
             for ( int i=0; i<stStageInfo.aryTarget.Length; ++i )
