@@ -65,8 +65,8 @@ public class CUICreateChar : CUIBase
 			InitIcon();
 
 		}
-		// m_nCurSelIcon is not reset here, so an earlier choice still passes the icon check even
-		// though the marker is hidden.
+		// The choice is dropped with the marker, so OK asks for an icon again.
+		m_nCurSelIcon = 0;
 		NGUITools.SetActive( m_objSelectBoard , false );
 	}
 
@@ -104,14 +104,16 @@ public class CUICreateChar : CUIBase
 		var stIconInfo = CTBLInfo.Inst.GetPlayerIcon( m_nCurSelIcon );
 		if( stIconInfo != null )
 		{
+			// The name sent is the one kept locally, whatever the field holds when the reply comes.
+			string strName = m_uiInputName.value;
 			// The server receives the sprite name, not the icon ID.
-			Server.Instance.SendToPlayer( "role_init" , new object[]{ m_uiInputName.value , stIconInfo.szIcon }  ,delegate( JSONNode json )
+			Server.Instance.SendToPlayer( "role_init" , new object[]{ strName , stIconInfo.szIcon }  ,delegate( JSONNode json )
 			{
 				int nRst = json["isSuccess"].AsInt;
 				if( 1 == nRst ) 
 				{
 					// Local name and icon are set only after the server confirms success.
-					CPlayerInfo.Instance.Name = m_uiInputName.value;
+					CPlayerInfo.Instance.Name = strName;
 					CPlayerInfo.Instance.Icon = stIconInfo.szIcon;
 					
 					CUIManager.Inst.SetUIVisible( CUIManager.EM_UIList.EM_UIList_CreateChar , false );
