@@ -90,8 +90,8 @@ public class CUIFriendItem : MonoBehaviour {
                 Server.Instance.SendToPlayer("friend_delete", new object[] {
                     m_strFriendID
                 }, delegate(JSONNode json) {
-                    // The row is dropped without checking the reply code.
-                    if (m_dlgDelete != null) {
+                    // The row is dropped only when the server confirms the deletion.
+                    if (json["code"].AsInt == 1 && m_dlgDelete != null) {
                         m_dlgDelete(this);
                     }
                 });
