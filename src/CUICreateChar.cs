@@ -104,7 +104,8 @@ public class CUICreateChar : CUIBase
 		var stIconInfo = CTBLInfo.Inst.GetPlayerIcon( m_nCurSelIcon );
 		if( stIconInfo != null )
 		{
-			// The name sent is the one kept locally, whatever the field holds when the reply comes.
+			// The name sent is kept, so the local name is the registered one even if the field changes
+			// before the reply.
 			string strName = m_uiInputName.value;
 			// The server receives the sprite name, not the icon ID.
 			Server.Instance.SendToPlayer( "role_init" , new object[]{ strName , stIconInfo.szIcon }  ,delegate( JSONNode json )
