@@ -366,10 +366,10 @@ public partial class BattleScene : CSceneBase
         terScript.InitData(terrain.nID);
         if (slotInfo == null)
         {
-            // Without slot info the grid index comes from the world position. Position.y is used
-            // for nYIdx, and it is 0 for every call with a slot-less position shown here.
+            // Without slot info the grid index comes from the world position: grid Y is world z,
+            // as in the slot-based positions.
             terScript.nXIdx = (int)position.x;
-            terScript.nYIdx = (int)position.y;
+            terScript.nYIdx = (int)position.z;
         }
         else
         {
@@ -505,10 +505,11 @@ public partial class BattleScene : CSceneBase
         foreach (CTerrainBase item in readyRemove)
         {
             // Each piece around the base is replaced in place by the stage's nSteady terrain,
-            // marked self-protecting, and the old piece is destroyed.
+            // marked self-protecting. The old piece is destroyed first, so clearing its cell does
+            // not clear the new piece's.
+            item.Destory();
             CTerrainBase script = AddTerrain(terrainInfo, item.transform.position);
             script.bSelfProtect = true;
-            item.Destory();
         }
     }
 

@@ -111,6 +111,24 @@ public class BattleRuleTests
     }
 
     [Fact]
+    public void WallsAroundTheBaseHoldTheirCells()
+    {
+        // Stage 1, the base at 0,-6. The steady prop: steel walls around it, after 30 s the stage's walls again.
+        StartStage(1);
+        CTerrainManager grid = CTerrainManager.Instance;
+        BattleScene.Instance.ClearSteady();
+        BattleScene.Instance.MakeSteady(30f, 3);
+        Step(1);
+        Assert.False(grid.IsEmptyTerrain(1, -5));
+        Assert.True(grid.IsEmptyTerrain(0, 0));
+        UnityEngine.Time.timeScale = 50f;
+        Step(20);
+        UnityEngine.Time.timeScale = 1f;
+        Assert.False(grid.IsEmptyTerrain(-1, -6));
+        Assert.True(grid.IsEmptyTerrain(0, 0));
+    }
+
+    [Fact]
     public void KillsWithinFiveSecondsChainIntoACombo()
     {
         // TBL/Combo: the 1st kill of a chain scores 10, the 2nd 20.
