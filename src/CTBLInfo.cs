@@ -1196,8 +1196,9 @@ private 	int m_nMaxCombo = 0;
 		}
 	}
 	/// <summary>
-	/// The draw is an integer in [0, nMax), and the first entry whose running total is at least
-	/// that draw is returned. When the table is empty, this returns null.
+	/// The draw is an integer in [0, nMax), and the first entry whose running total is above
+	/// that draw is returned, so each entry wins as many draws as its weight. When the table is
+	/// empty, this returns null.
 	/// </summary>
 	public ST_PVPEnemy GetPVPEnemy()
 	{
@@ -1209,7 +1210,7 @@ private 	int m_nMaxCombo = 0;
 		int nRound = UnityEngine.Random.Range(0, nMax);
 		foreach (ST_PVPEnemy st in m_dicPvpEnemys.Values)
 		{
-			if(st.nWeight >= nRound)
+			if(st.nWeight > nRound)
 				return st;
 		}
 		return null;

@@ -75,6 +75,8 @@ public class PvpRuleTests
         Assert.Equal(rival.m_fMaxHP, rival.m_fHP);
         Assert.Equal(55 + 38, rival.m_nAtk);
         Assert.Equal(3, Enemies().Count);   // the stage's limit: two helpers and the rival
+        // Helpers are drawn from TBL/PVPEnemys by weight: tank 1 weighs 3, tank 4 weighs 1.
+        Assert.Contains(4, Enumerable.Range(0, 40).Select(i => CTBLInfo.Inst.GetPVPEnemy().nEnemyID));
 
         // The rival comes back 3 s after each death; the third one ends the match.
         for (int death = 1; death <= 2; death++)
