@@ -17,6 +17,7 @@ public class CUIPause : CUIBase
     void Start()
     {
         UIEventListener.Get(m_uiReturn.gameObject).onClick = OnClickReturn;
+        UIEventListener.Get(m_uiRestart.gameObject).onClick = OnClickRestart;
         UIEventListener.Get(m_uiCtrl.gameObject).onClick = OnClickCtrl;
         UIEventListener.Get(m_uiView.gameObject).onClick = OnClickView;
         UIEventListener.Get(m_uiExit.gameObject).onClick = OnClickExit;

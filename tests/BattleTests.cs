@@ -84,7 +84,7 @@ public class BattleTests
             run.Veteran("pvepause");
             // The on-screen stick in its default mode: held and pushed right, the tank drives right.
             string shown = run.PlayAs("pvepause", Stage1 + "wait 2.5\nshow\npress m_uiRocker\nkey Mouse0 down\ndrag m_uiRocker 100 0\nwait 0.5\n"
-                + "key Mouse0 up\nrelease m_uiRocker\nshow\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
+                + "key Mouse0 up\nrelease m_uiRocker\nshow\nclick m_objPause\nclick m_uiRestart\nwait 2.5\nshow\nclick m_objPause\nclick m_uiCtrl\nclick m_uiView\nshow\n"
                 + "click m_uiReturn\nshow\nkey X down\nkey X up\nclick m_uiExit\nshow");
             Assert.Contains("m_uiCtrl/m_uiLabelCtrl \"定点摇杆\"", shown);
             Assert.Contains("m_uiView/m_uiLabelView \"画质：低\"", shown);
@@ -92,6 +92,9 @@ public class BattleTests
             MatchCollection at = self.Matches(shown);
             Assert.True(float.Parse(at[1].Groups[1].Value) > float.Parse(at[0].Groups[1].Value) + 0.5f, at[0].Value + " then " + at[1].Value);
             Assert.Equal(at[0].Groups[2].Value, at[1].Groups[2].Value);
+            // Restart from the pause screen: the stage again, the tank back at its start.
+            Assert.Equal(at[0].Value, at[2].Value);
+            Assert.DoesNotContain("screen Pause(Clone)", shown.Substring(at[1].Index, at[2].Index - at[1].Index));
             string returned = From(shown, "screen UISimRock");
             Assert.DoesNotContain("screen Pause(Clone)", returned);
             Assert.Contains("battle score", returned);
