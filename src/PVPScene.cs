@@ -161,17 +161,6 @@ public class PVPScene : BattleScene
             }
         }
 
-		// Fills all but one slot with helpers, leaving room for the rival's main tank within the
-		// stage's enemy limit. An index error follows if the stage has no terrain 51 points,
-		// because the empty-list fallback below runs only after this loop.
-		for (int i = 0; i < m_nMaxEnemy-1 ; i++) {
-            CTBLInfo.ST_PVPEnemy pvp = CTBLInfo.Inst.GetPVPEnemy();
-            pvp.nLevel = m_nWingmanLevel;
-            Vector3 pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
-			CTankManager.Instance.AddEnemy( pvp, pos, CTankBase.EM_TankType.EM_TankType_Enemy, new CTankBase.DeadCallback(EnemyDeadOpenFlag),false);
-		}
-		// Further helpers come only after one dies, since EnemyDeadOpenFlag reopens refreshing.
-		m_bRefreshOpen = false;
         // Falls back to the origin so the random picks below and in Update2RefreshTank never index
         // an empty list.
         if (m_listBasePos.Count <= 0)
@@ -182,6 +171,16 @@ public class PVPScene : BattleScene
         {
             m_listRefreshPos.Add(Vector3.zero);
         }
+		// Fills all but one slot with helpers, leaving room for the rival's main tank within the
+		// stage's enemy limit.
+		for (int i = 0; i < m_nMaxEnemy-1 ; i++) {
+            CTBLInfo.ST_PVPEnemy pvp = CTBLInfo.Inst.GetPVPEnemy();
+            pvp.nLevel = m_nWingmanLevel;
+            Vector3 pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
+			CTankManager.Instance.AddEnemy( pvp, pos, CTankBase.EM_TankType.EM_TankType_Enemy, new CTankBase.DeadCallback(EnemyDeadOpenFlag),false);
+		}
+		// Further helpers come only after one dies, since EnemyDeadOpenFlag reopens refreshing.
+		m_bRefreshOpen = false;
         CTankManager.Instance.InitSelfTank(m_listBasePos[Random.Range(0,m_listBasePos.Count)], -1, 1f, null);
 
         Score = 0;

@@ -146,20 +146,6 @@ public class TopboardScene : PVPScene
         int nWingmanLev = (pGunEquip != null ? pGunEquip.nLevel : 0) +
             (pHullEquip != null ? pHullEquip.nLevel : 0) + (pReloadEquip != null ? pReloadEquip.nLevel : 0);
         nWingmanLev = (int)Mathf.Floor(nWingmanLev / 7.5f);
-        Vector3 pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
-        // Runs before the empty-list fallbacks below, so a stage without terrain 51 or 52 points
-        // fails here.
-        Vector3 friendPos = m_listRefreshFriendPos[Random.Range(0, m_listRefreshFriendPos.Count)];
-        // Two friendly wingmen spawn at the same friendly point; the position picked for them is
-        // not used.
-        CTankManager.Instance.AddEnemy(pTankInfo.nWingman, nWingmanLev, friendPos, CTankBase.EM_TankType.EM_TankType_Self, new CTankBase.DeadCallback(EnemyDeadDlg));
-        pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
-        CTankManager.Instance.AddEnemy(pTankInfo.nWingman, nWingmanLev, friendPos, CTankBase.EM_TankType.EM_TankType_Self, new CTankBase.DeadCallback(EnemyDeadDlg));
-        pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
-        CTankManager.Instance.AddEnemy(m_nOtherWingmanTankID, m_nOtherWingmanTankLevel, pos, CTankBase.EM_TankType.EM_TankType_Enemy, new CTankBase.DeadCallback(EnemyDeadDlg));
-        pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
-        CTankManager.Instance.AddEnemy(m_nOtherWingmanTankID, m_nOtherWingmanTankLevel, pos, CTankBase.EM_TankType.EM_TankType_Enemy, new CTankBase.DeadCallback(EnemyDeadDlg));
-
         if (m_listBasePos.Count <= 0)
         {
             m_listBasePos.Add(Vector3.zero);
@@ -172,6 +158,18 @@ public class TopboardScene : PVPScene
         {
             m_listRefreshFriendPos.Add(Vector3.zero);
         }
+        Vector3 pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
+        Vector3 friendPos = m_listRefreshFriendPos[Random.Range(0, m_listRefreshFriendPos.Count)];
+        // Two friendly wingmen spawn at the same friendly point; the position picked for them is
+        // not used.
+        CTankManager.Instance.AddEnemy(pTankInfo.nWingman, nWingmanLev, friendPos, CTankBase.EM_TankType.EM_TankType_Self, new CTankBase.DeadCallback(EnemyDeadDlg));
+        pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
+        CTankManager.Instance.AddEnemy(pTankInfo.nWingman, nWingmanLev, friendPos, CTankBase.EM_TankType.EM_TankType_Self, new CTankBase.DeadCallback(EnemyDeadDlg));
+        pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
+        CTankManager.Instance.AddEnemy(m_nOtherWingmanTankID, m_nOtherWingmanTankLevel, pos, CTankBase.EM_TankType.EM_TankType_Enemy, new CTankBase.DeadCallback(EnemyDeadDlg));
+        pos = m_listRefreshPos[Random.Range(0, m_listRefreshPos.Count)];
+        CTankManager.Instance.AddEnemy(m_nOtherWingmanTankID, m_nOtherWingmanTankLevel, pos, CTankBase.EM_TankType.EM_TankType_Enemy, new CTankBase.DeadCallback(EnemyDeadDlg));
+
         // The player's own tank also reports deaths here, so each player death costs side A a
         // point and respawns the player.
         CTankManager.Instance.InitSelfTank(m_listBasePos[Random.Range(0, m_listBasePos.Count)], -1, 1f, new CTankBase.DeadCallback(EnemyDeadDlg));

@@ -27,6 +27,16 @@ public class PvpRuleTests
         CSceneMgr.Instance.LoadScene(scene);
     }
 
+    // Loads the scene on the PVP stage without its refresh points (terrain 51 and 52): everyone comes in at the origin.
+    static void LoadWithoutRefreshPoints(BattleScene.EM_BattleType type, string scene)
+    {
+        CTBLInfo.ST_Stage stage = CTBLInfo.Inst.GetPVPStage();
+        CTBLInfo.ST_StageTerrain[] terrains = stage.arrStageTerrains;
+        stage.arrStageTerrains = terrains.Where(t => t.nTerrainID != 51 && t.nTerrainID != 52).ToArray();
+        try { Load(type, scene); Step(70); }
+        finally { stage.arrStageTerrains = terrains; }
+    }
+
     [Fact]
     public void EndlessWinLoadsTheNextHarderLevel()
     {
@@ -66,6 +76,9 @@ public class PvpRuleTests
     [Fact]
     public void RivalTankCarriesItsEquipmentAndFallsForGoodAfterThreeDeaths()
     {
+        LoadWithoutRefreshPoints(BattleScene.EM_BattleType.EM_BattleType_Random, "PVPScene");
+        Assert.Equal(3, Enemies().Count);
+
         // Level 2: HP 200 + 20, damage 50 + 5. Gun II at level 3: +30 + 4 * 2 attack; armor II at level 2: +150 + 20 HP.
         Load(BattleScene.EM_BattleType.EM_BattleType_Random, "PVPScene");
         Step(70);
@@ -98,6 +111,9 @@ public class PvpRuleTests
     [Fact]
     public void ArenaScoresEveryDeathAndCountsDownTwoMinutes()
     {
+        LoadWithoutRefreshPoints(BattleScene.EM_BattleType.EM_BattleType_TopBoard, "RankScene");
+        Assert.Equal(5, Enemies().Count);   // the wingmen of both sides and the rival
+
         Load(BattleScene.EM_BattleType.EM_BattleType_TopBoard, "RankScene");
         Step(70);
         TopboardScene arena = TopboardScene.Instance;
