@@ -70,11 +70,18 @@ public class CUISimPosTip : MonoBehaviour
         if (!_bInScreen && CTankManager.Instance.Self != null)
         {
             Vector3 _v1 = Camera.main.WorldToViewportPoint(CTankManager.Instance.Self.transform.position);
-            // The arrow goes on the top line (0.93) when the target is above the player tank in
-            // the viewport, and on the bottom line (0.07) otherwise.
+            // The arrow goes where the line from the player tank to the target crosses the top line
+            // (0.93) when the target is above the player tank in the viewport, else the bottom
+            // line (0.07).
             Vector3 aStart = new Vector3(0, _v3.y > _v1.y ? 0.93f : 0.07f, 0);
             Vector3 bStart = new Vector3(resolution.width, _v3.y > _v1.y ? 0.93f : 0.07f, 0);
             intersection = GetIntersection(_v1, _v3, aStart, bStart);
+            // A target off to the side reaches a side line first, at 7% or 93% of viewport width.
+            if (!(intersection.x >= 0.07f && intersection.x <= 0.93f))
+            {
+                Vector3 side = new Vector3(_v3.x > _v1.x ? 0.93f : 0.07f, 0, 0);
+                intersection = GetIntersection(_v1, _v3, side, side + Vector3.up);
+            }
         }
         return _bInScreen;
         

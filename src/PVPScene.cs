@@ -302,11 +302,17 @@ public class PVPScene : BattleScene
         if (!inside)
         {
             Vector3 source = Camera.main.WorldToViewportPoint(CTankManager.Instance.Self.transform.position);
-            // The arrow sits on a horizontal line at 93% or 7% of viewport height, depending on
-            // whether the rival is above or below the player.
+            // The arrow sits where the line from the player to the rival crosses a horizontal line
+            // at 93% or 7% of viewport height, depending on whether the rival is above or below.
             Vector3 LB = new Vector3(0, viewportPos.y > source.y ? 0.93f : 0.07f, 0);
             Vector3 RB = new Vector3(ru.width, viewportPos.y > source.y ? 0.93f : 0.07f, 0);
             intersection = GetIntersection(source, viewportPos, LB, RB);         
+            // A rival off to the side reaches a side line first, at 7% or 93% of viewport width.
+            if (!(intersection.x >= 0.07f && intersection.x <= 0.93f))
+            {
+                Vector3 side = new Vector3(viewportPos.x > source.x ? 0.93f : 0.07f, 0, 0);
+                intersection = GetIntersection(source, viewportPos, side, side + Vector3.up);
+            }
         }
 
         return inside;
