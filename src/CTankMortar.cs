@@ -169,6 +169,13 @@ public class CTankMortar : CTankBase {
         }
         m_listBullets.Add(script);
     }
+    public override void Dead(bool real = false) {
+        // The radar is not parented to the tank, so the charge is cleared before the base death
+        // handling, as the other tanks do.
+        ClearStorage();
+        base.Dead(real);
+    }
+
     void ClearStorage() {
         if (objCurStorageMissile != null) {
             Destroy(objCurStorageMissile);
