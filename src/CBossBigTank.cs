@@ -88,10 +88,10 @@ public class CBossBigTank : CBossTrain {
 				// length fDistance.
 				if (Physics.Raycast(rayPosition, dir, out hit, fDistance + 1f*(j/3), (int)nlayerMask))
 				{
-					if(hit.collider != null)
+					if(hit.collider != null && !TerrainCheck(hit))
 					{
-						// The first collider hit decides the result; later probes are not tried.
-						return TerrainCheck(hit);
+						// A blocking hit ends the check; after a passable one the later probes are tried.
+						return false;
 					}
 				}
 			}

@@ -1012,14 +1012,13 @@ public class CTankBase : MonoBehaviour
 			// This value is computed but never read.
 			bool    b = (moveDir.x > 0 && moveDir.y > 0);
 			Vector3		rayPoint	= transform.position + Vector3.up * 0.2f + off_x + off_z;
-			// Only the first hit decides the result. A blocking hit on any origin ends the check
-			// at once, and a passable terrain or enemy hit also returns, so later origins are not
-			// tested.
+			// A blocking hit on any origin ends the check at once; a passable terrain or enemy hit
+			// lets the later origins be tested.
 			if (Physics.Raycast(rayPoint, moveDir, out objHit, fDistance, mask))
 			{
-				if(objHit.collider != null)
+				if(objHit.collider != null && !TerrainCheck(objHit))
 				{
-					return TerrainCheck(objHit);
+					return false;
 				}
 			}
 		}
