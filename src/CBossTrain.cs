@@ -133,6 +133,7 @@ public class CBossTrain : CTankBase {
 					continue;
 				GameObject tmp = Instantiate(m_objTip, m_pTowers[i].m_TipPos.position, Quaternion.identity) as GameObject;
 				tmp.transform.parent = m_pTowers[i].m_TipPos;
+				m_listTips.Add(tmp);
 			}
 		}
 		else

@@ -174,7 +174,8 @@ public class CBulletMissile : CBullet
                 }
             }
             CTerrainManager.ST_TerrainPos pPos = CTerrainManager.Instance.GetRandomEmptyPos(); //随机位置
-            return new Vector3(pPos.nX, fMaxHigh, pPos.nY);
+            // With no empty cell either, the missile comes down where it is.
+            return pPos != null ? new Vector3(pPos.nX, fMaxHigh, pPos.nY) : transform.localPosition;
         }
     }
 }

@@ -149,9 +149,9 @@ public class CBulletMortar : CBullet
                     //产生地面提示.
                     if (transfTarget != null)
                     {
-                        // The ground marker only appears when a target transform exists, and it is
-                        // placed from a fresh target read rather than m_vDownTargetPos.
-                        CreateSign(GetTargetPos());
+                        // The ground marker only appears when a target transform exists, and it
+                        // marks where the shell comes down.
+                        CreateSign(m_vDownTargetPos);
                     }
                     emState = EM_STATE.FLYDOWN;
                     //重置一下速度，在自身移动的时候使用m_fSpeed值.

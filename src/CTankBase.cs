@@ -1086,10 +1086,9 @@ public class CTankBase : MonoBehaviour
 	protected virtual void    CheckBorder()
 	{
 		float		fX	= transform.position.x;
-		float		fY	= transform.position.y;
+		float		fY	= transform.position.z;
 
-		// Despite its name, fY holds the y position. The clamped values are never written back, so
-		// only the redirect takes effect.
+		// fY is the grid Y, the world z. The clamped position is written back before the redirect.
 		if (System.Math.Abs(fX) > 6.0f || System.Math.Abs(fY) > 6.0f)
 		{
 			fX	= Mathf.Max(-6.0f, fX);
@@ -1097,6 +1096,7 @@ public class CTankBase : MonoBehaviour
 
 			fY	= Mathf.Max(-6.0f, fY);
 			fY	= Mathf.Min( 6.0f, fY);
+			transform.position = new Vector3(fX, transform.position.y, fY);
 			Direction(-2);
 			m_vCantMoveDir = m_vDirection;
 		}

@@ -57,12 +57,13 @@ public class CTerrainManager
 
     private CTerrainManager() { }
 
+    // Set before the instance below, whose grid is built with it.
+    public static TerrainPosCompare posComparer = new TerrainPosCompare();
+
     /// <summary>
     /// Single shared instance, created when the class is first used.
     /// </summary>
     private static CTerrainManager _instance = new CTerrainManager();
-
-    public static TerrainPosCompare posComparer = new TerrainPosCompare();
 
     public static CTerrainManager Instance
     {

@@ -64,6 +64,8 @@ using UnityEngine;
 				{
 					NGUITools.SetActive(uiEventActvie.gameObject, false);
 				}
+				// Cleared with the pointer, so input after the switch comes back shows it again.
+				bTipActive = false;
 				return;
 			}
 

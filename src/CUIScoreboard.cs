@@ -14,8 +14,9 @@ public class CUIScoreboard : CUIBase {
     {
         m_uiLeftLabel.text = aValue.ToString();
         m_uiRightLabel.text = bValue.ToString();
-        m_uiProgressLeft.value = (float)aValue / (float)(aValue + bValue);
-        m_uiProgressRight.value = (float)bValue / (float)(aValue + bValue);
+        // Both at zero leaves both bars empty.
+        m_uiProgressLeft.value = (float)aValue / (float)Mathf.Max(1, aValue + bValue);
+        m_uiProgressRight.value = (float)bValue / (float)Mathf.Max(1, aValue + bValue);
     }
 
     /// <summary>
