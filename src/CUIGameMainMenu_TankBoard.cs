@@ -204,9 +204,10 @@ public class CUIGameMainMenu_TankBoard : MonoBehaviour {
 	/// </summary>
 	public void OnClickAction(GameObject go)
 	{
+		int nActionTankID = nCurTankID;
 		if (CPlayerInfo.Instance.HasTank(nCurTankID))
 		{
-			Server.Instance.SendToPlayer("tank_lvup", new object[]{nCurTankID}, delegate(JSONNode json){
+			Server.Instance.SendToPlayer("tank_lvup", new object[]{nActionTankID}, delegate(JSONNode json){
 				int isSuccess = json["isSuccess"].AsInt;
 				switch(isSuccess)
 				{
@@ -219,11 +220,11 @@ public class CUIGameMainMenu_TankBoard : MonoBehaviour {
 					CPlayerInfo.Instance.m_dlgBaseInfo();
 					// The local level goes up before RefreshTankInfo so the bars and cost show the
 					// new level.
-					CPlayerInfo.Instance.TankLvUp(nCurTankID, 1);
+					CPlayerInfo.Instance.TankLvUp(nActionTankID, 1);
 					bSave = true;
 					RefreshTankInfo(nCurTankID, true);
 
-					GameObject ele = m_uiGridTankSelect.GetItem(nCurTankID).ele;
+					GameObject ele = m_uiGridTankSelect.GetItem(nActionTankID).ele;
 					CUITankSlot slot = ele.GetComponent<CUITankSlot>();
 					GameObject effect = Resources.Load("Effects/UI/Eff_LvUp") as GameObject;
 					GameObject eff = Instantiate(effect) as GameObject;
@@ -253,7 +254,7 @@ public class CUIGameMainMenu_TankBoard : MonoBehaviour {
 		}
 		else
 		{
-			Server.Instance.SendToPlayer("tank_buy", new object[]{nCurTankID}, delegate(JSONNode json){
+			Server.Instance.SendToPlayer("tank_buy", new object[]{nActionTankID}, delegate(JSONNode json){
 				int isSuccess = json["isSuccess"].AsInt;
 				switch(isSuccess)
 				{
@@ -263,7 +264,7 @@ public class CUIGameMainMenu_TankBoard : MonoBehaviour {
 					CPlayerInfo.Instance.m_pBaseInfo.nGold = json["nowCash"].AsInt;
 					CPlayerInfo.Instance.m_dlgBaseInfo();
 					
-					CPlayerInfo.Instance.AddNewTank(nCurTankID, 1);
+					CPlayerInfo.Instance.AddNewTank(nActionTankID, 1);
 					// Selecting straight after the buy works because AddNewTank has already made
 					// HasTank true for this id.
 					SetCurTankID(nCurTankID);
@@ -359,7 +360,7 @@ public class CUIGameMainMenu_TankBoard : MonoBehaviour {
 				{
 				case 1:
 				{
-					CPlayerInfo.Instance.CurTank = nCurTankID;
+					CPlayerInfo.Instance.CurTank = nID;
 					Debug.Log(CPlayerInfo.Instance.CurTank);
 				}
 					break;

@@ -508,11 +508,11 @@ public class CUITankBag : CUIBase {
         {
             if (CPlayerInfo.Instance.HasTank(nCurTankID))
             {
-
-                Server.Instance.SendToPlayer("tank_toggle", new object[]{nCurTankID}, (JSONNode json)=>{
+                int nGoTankID = nCurTankID;
+                Server.Instance.SendToPlayer("tank_toggle", new object[]{nGoTankID}, (JSONNode json)=>{
                     if (json["isSuccess"].AsInt == 1)
                     {
-                        CPlayerInfo.Instance.CurTank = nCurTankID;
+                        CPlayerInfo.Instance.CurTank = nGoTankID;
                         Debug.Log(CPlayerInfo.Instance.CurTank);
                         RefreshTankInfo(nCurTankID);
                         CEffectMgr.Instance.CreateClickEff(m_uiButtonGo.transform, true);
@@ -536,8 +536,9 @@ public class CUITankBag : CUIBase {
     {
         string szBuy = bDiamond ? "tank_buyByCash" : "tank_buy";
         Debug.Log(szBuy);
+        int nBuyTankID = nCurTankID;
         // The second argument is always sent as 0.
-        Server.Instance.SendToPlayer(szBuy, new object[] { nCurTankID, 0 }, (JSONNode json) =>
+        Server.Instance.SendToPlayer(szBuy, new object[] { nBuyTankID, 0 }, (JSONNode json) =>
         {
             switch (json["isSuccess"].AsInt)
             {
@@ -554,13 +555,13 @@ public class CUITankBag : CUIBase {
 
                         // The new tank is added at level 1 before the refresh, so the buttons
                         // switch to the owned layout.
-                        CPlayerInfo.Instance.AddNewTank(nCurTankID, 1);
+                        CPlayerInfo.Instance.AddNewTank(nBuyTankID, 1);
 
                         RefreshTankInfo(nCurTankID);
 
                         CEffectMgr.Instance.CreateTankUnLock(m_uiButtonGo.transform);
 
-                        CTBLInfo.ST_Tank stTank = CTBLInfo.Inst.GetTank(nCurTankID, 1);
+                        CTBLInfo.ST_Tank stTank = CTBLInfo.Inst.GetTank(nBuyTankID, 1);
                         CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_TankShow, true, OnLoadSpecialOver, stTank);
                         break;
                     }
