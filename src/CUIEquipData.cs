@@ -48,20 +48,21 @@ public class CUIEquipData : MonoBehaviour
         // Equipped items cannot be sold; the button does nothing for them.
         if(m_pCurItem != null && !m_pCurItem.m_pEquipInfo.bIsActive)
         {
+            string strTID = m_pCurItem.m_pEquipInfo.strTID;
             CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.UI_EquipSellOKOrCancel), true, (bool isOk) =>
             {
                 if (isOk)
                 {
-                    // The callback reads m_pCurItem when the reply arrives; if another item was
-                    // selected meanwhile, that item is removed instead.
-                    Server.Instance.SendToPlayer("equip_sell", new object[] { m_pCurItem.m_pEquipInfo.strTID }, (JSONNode json) =>
+                    // The item asked for is removed, even if another one is selected before the
+                    // reply arrives.
+                    Server.Instance.SendToPlayer("equip_sell", new object[] { strTID }, (JSONNode json) =>
                     {
                         if (json["code"].AsInt == 1)
                         {
-                            CPlayerInfo.Instance.m_dicEquips.Remove(m_pCurItem.m_pEquipInfo.strTID);
+                            CPlayerInfo.Instance.m_dicEquips.Remove(strTID);
                             CPlayerInfo.Instance.m_pBaseInfo.nMoney = json["nowCoin"].AsInt;
                             CPlayerInfo.Instance.m_dlgBaseInfo();
-                            CPlayerInfo.Instance.m_dicEquips.Remove(m_pCurItem.m_pEquipInfo.strTID);
+                            CPlayerInfo.Instance.m_dicEquips.Remove(strTID);
                             // The as cast gives null if the screen is not a CUIEquip, and the next
                             // line then throws.
                             CUIEquip ui = CUIManager.Inst.GetUI(CUIManager.EM_UIList.EM_UIList_Equip) as CUIEquip;
@@ -143,12 +144,13 @@ public class CUIEquipData : MonoBehaviour
         //点击已经装备的项时不触发
         if (m_pCurItem != null && !m_pCurItem.m_pEquipInfo.bIsActive)
         {
-            Server.Instance.SendToPlayer("equip_toggle", new object[] { m_pCurItem.m_pEquipInfo.strTID }, (JSONNode json) =>
+            CPlayerInfo.ST_EquipInfo pEquipInfo = m_pCurItem.m_pEquipInfo;
+            Server.Instance.SendToPlayer("equip_toggle", new object[] { pEquipInfo.strTID }, (JSONNode json) =>
             {
                 if (json["code"].AsInt == 1)
                 {
                     //刷新自身
-                    m_pCurItem.m_pEquipInfo.bIsActive = true;
+                    pEquipInfo.bIsActive = true;
 
                     //刷新全体
                     JSONArray jOffTIds=json["equipOffTIDs"].AsArray;
@@ -163,7 +165,7 @@ public class CUIEquipData : MonoBehaviour
                     // Other screens listen here to redraw the slot for this equipment type.
                     if (CPlayerInfo.Instance.m_dlgEquipChange != null)
                     {
-                        CPlayerInfo.Instance.m_dlgEquipChange(m_pCurItem.m_pEquipInfo.emType);
+                        CPlayerInfo.Instance.m_dlgEquipChange(pEquipInfo.emType);
                     }
 
 		    CUIKikiGifts.bHide = true;
@@ -186,15 +188,16 @@ public class CUIEquipData : MonoBehaviour
     {
         if (m_pCurItem != null)
         {
-            Server.Instance.SendToPlayer("equip_lvup", new object[] { m_pCurItem.m_pEquipInfo.strTID }, (JSONNode json) =>
+            CPlayerInfo.ST_EquipInfo pEquipInfo = m_pCurItem.m_pEquipInfo;
+            Server.Instance.SendToPlayer("equip_lvup", new object[] { pEquipInfo.strTID }, (JSONNode json) =>
             {
                 switch (json["code"].AsInt)
                 {
                     case 1:
                         // Both the list item's info and the player's stored equipment are updated,
                         // because they may be separate objects.
-                        m_pCurItem.m_pEquipInfo.nLevel = json["nowLevel"].AsInt;
-                        CPlayerInfo.Instance.GetEquip(m_pCurItem.m_pEquipInfo.strTID).nLevel = m_pCurItem.m_pEquipInfo.nLevel;
+                        pEquipInfo.nLevel = json["nowLevel"].AsInt;
+                        CPlayerInfo.Instance.GetEquip(pEquipInfo.strTID).nLevel = pEquipInfo.nLevel;
                         RefreshFromItem(m_pCurItem);
                         CPlayerInfo.Instance.m_pBaseInfo.nMoney = json["nowCoin"].AsInt;
                         CPlayerInfo.Instance.m_dlgBaseInfo();
@@ -210,8 +213,8 @@ public class CUIEquipData : MonoBehaviour
                     case 0:
                         //装备已满级，不能进行升级
                         CUIMsgBox.Show(CStringMgr.GetSString(CStringMgr.CONTENT.UI_EquipMaxLv), 0);
-                        CTBLInfo.ST_Equip pEquip = CTBLInfo.Inst.GetEquip(m_pCurItem.m_pEquipInfo.nEquipID);
-                        m_pCurItem.m_pEquipInfo.nLevel = pEquip.nMaxLevel;
+                        CTBLInfo.ST_Equip pEquip = CTBLInfo.Inst.GetEquip(pEquipInfo.nEquipID);
+                        pEquipInfo.nLevel = pEquip.nMaxLevel;
                         RefreshFromItem(m_pCurItem);
                         break;
                 }
