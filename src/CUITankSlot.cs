@@ -55,7 +55,7 @@ public class CUITankSlot : MonoBehaviour
             GameObject pTank = Instantiate(Resources.Load(pInfo.strMaterial)) as GameObject;
             // The preview must not collide with anything, so every collider in the model is turned
             // off.
-            Collider[] objCodis = pTank.GetComponentsInChildren<Collider>();
+            Collider[] objCodis = pTank.GetComponentsInChildren<Collider>(true);
             foreach (Collider codi in objCodis)
             {
                 codi.enabled = false;
@@ -68,7 +68,7 @@ public class CUITankSlot : MonoBehaviour
             // The whole hierarchy is moved to the root's layer so that every part renders with
             // whatever draws the root.
             pTank.layer = m_tranTankRoot.gameObject.layer;
-            Transform[] objTrans = pTank.GetComponentsInChildren<Transform>();
+            Transform[] objTrans = pTank.GetComponentsInChildren<Transform>(true);
             foreach (Transform tran in objTrans)
             {
                 tran.gameObject.layer = m_tranTankRoot.gameObject.layer;
