@@ -59,9 +59,9 @@ public class CUIGameMainMenu : CUIBase
 #region Base Fuctions
 	public void SwitchType( EM_Type type )
 	{
-		// If this is called twice with tank select, the previous type becomes tank select and
-		// return can no longer leave it.
-		m_emPreType = m_emCurType;
+		// A repeated type keeps the previous one, so return still leaves tank select.
+		if( type != m_emCurType )
+			m_emPreType = m_emCurType;
 		m_emCurType = type;
 		
 		switch( m_emCurType )
