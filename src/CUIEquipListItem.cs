@@ -32,7 +32,7 @@ public class CUIEquipListItem : MonoBehaviour {
     }
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
         UIEventListener.Get(gameObject).onClick += OnClickThis;
         // The border starts hidden. Select toggles it, and it is shown only for the slot the list
         // marks as current.
