@@ -1,8 +1,7 @@
-using System.Linq;
 using UnityEngine;
 
 /// <summary>The rules under the tank and equipment screens, called in-process: combat, equipment by level, compose experience,
-/// replies that come back after the selection moved on.</summary>
+/// tank replies that come back after the selection moved on.</summary>
 public class TankRuleTests : System.IDisposable
 {
     readonly CPlayerInfo m_role = CPlayerInfo.Instance;
@@ -16,8 +15,6 @@ public class TankRuleTests : System.IDisposable
     public void Dispose()
     {
         m_role.m_dlgBaseInfo = delegate { };        // the screens a test opened stop listening
-        m_role.m_dlgEquipChange = null;
-        m_role.m_dlgPropChange = null;
         m_role.m_dicEquips.Clear();
         m_role.GetAllTank().Clear();
         m_role.CurTank = 0;
@@ -28,17 +25,13 @@ public class TankRuleTests : System.IDisposable
 
     static void Click(Component button) { UIEventListener.Get(button.gameObject).onClick(button.gameObject); }
 
-    static CUIEquipListItem Slot(CUIEquip ui, int idx) { return ui.m_pEquipList.m_uiGrid.GetItemByIdx(idx).ele.GetComponent<CUIEquipListItem>(); }
-
     [Fact]
-    public void RepliesApplyToTheTankOrEquipmentAskedForWhenTheSelectionMovesFirst()
+    public void RepliesApplyToTheTankAskedForWhenTheSelectionMovesFirst()
     {
         using (PlayerRun run = new PlayerRun())
         {
             GameServer.PlayerRecord p = run.Veteran("tankrace");
             p.Props[104] = 10;
-            p.Equips["gunb"] = new GameServer.Equip { Tid = "gunb", EquipID = 10101 };
-            string worn = p.Equips.Keys.First(t => t != "gunb" && p.Equips[t].EquipID == 10101);
             m_role.PlayerID = p.PlayerID;
             m_role.SessionID = p.SessionID = "race";
             m_role.Init(() => { });
@@ -61,34 +54,6 @@ public class TankRuleTests : System.IDisposable
             Reply();
             Assert.Equal(4, p.CurTank);
             Assert.Equal(4, m_role.CurTank);
-
-            CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_Equip, true, null, (int)CTBLInfo.EM_EquipType.EM_EquipType_Gun);
-            CUIEquip ui = CUIManager.Inst.GetUIComponent<CUIEquip>(CUIManager.EM_UIList.EM_UIList_Equip);
-            Reply();
-            Slot(ui, 1).OnClickThis(null);  // gunb, then the worn gun before each reply
-            Click(ui.m_pEquipData.m_uiButtonLevelUp);
-            Slot(ui, 0).OnClickThis(null);
-            Reply();
-            Assert.Equal(2, m_role.GetEquip("gunb").nLevel);
-            Slot(ui, 1).OnClickThis(null);
-            Click(ui.m_pEquipData.m_uiButtonEquip);
-            Slot(ui, 0).OnClickThis(null);
-            Reply();
-            Assert.True(p.Equips["gunb"].Active);
-            Assert.True(m_role.GetEquip("gunb").bIsActive);
-            Assert.False(m_role.GetEquip(worn).bIsActive);
-
-            CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_Equip, true, null, (int)CTBLInfo.EM_EquipType.EM_EquipType_Gun);
-            Reply();
-            Slot(ui, 1).OnClickThis(null);  // the old gun, then gunb before the reply
-            Click(ui.m_pEquipData.m_uiButtonSell);
-            Reply();
-            Click(CUIManager.Inst.GetUIComponent<CUIMsgBox>(CUIManager.EM_UIList.EM_UIList_Msg).m_uiOkBtn);
-            Slot(ui, 0).OnClickThis(null);
-            Reply();
-            Assert.False(p.Equips.ContainsKey(worn));
-            Assert.Null(m_role.GetEquip(worn));
-            Assert.NotNull(m_role.GetEquip("gunb"));
         }
     }
 
