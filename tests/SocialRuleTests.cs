@@ -44,7 +44,7 @@ public class SocialRuleTests
         CUIIncomeShow Open(string income)
         {
             CUIIncomeShow.Show(CIncomeManager.unpackIncome(income));
-            for (int i = 0; i < 30; i++) Host.Frame();     // the box opens in 0.5 s
+            BattleRuleTests.Step(30);     // the box opens in 0.5 s
             return CUIManager.Inst.GetUIComponent<CUIIncomeShow>(CUIManager.EM_UIList.EM_UIList_IncomeShow);
         }
         CUIIncomeShow show = Open("sp#2");
