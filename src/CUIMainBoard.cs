@@ -46,7 +46,7 @@ public class CUIMainBoard : CUIBase
         bFlag = bFlag || CStartHelperMgr.Instance.CheckHelp(CStartHelperMgr.EMSTEP.ENTERBAG);
 
         // Tutorial progress 13 or 14 opens the tank bag and suppresses the gift popups.
-        if (CStartHelperMgr.Instance.nStartHelpProgress >= 13 && CStartHelperMgr.Instance.nStartHelpProgress <= 14)
+        if (CStartHelperMgr.Instance.nStartHelpProgress >= (int)CStartHelperMgr.EMSTEP.HELPEQUIPCHG && CStartHelperMgr.Instance.nStartHelpProgress <= (int)CStartHelperMgr.EMSTEP.HELPEQUIPCLICKLVUP)
         {
             bFlag = true;
             CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_TankBag, true, null, null);

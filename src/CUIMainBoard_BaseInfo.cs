@@ -67,7 +67,7 @@ public class CUIMainBoard_BaseInfo : MonoBehaviour
         // Five hearts is the baseline. Below it, recovery is flagged and Update draws the timer.
         // At exactly five the label reads MAX, and above five it shows the surplus, so 7 gives
         // "+2".
-        int nExtra = nSP - 5;
+        int nExtra = nSP - Constants.MAXSPHEART;
         if (nExtra < 0)
         {
             CPlayerInfo.Instance.bSPRecovery = true;
