@@ -237,8 +237,7 @@ public class CUIEquipData : MonoBehaviour
     {
         if (isOK)
         {
-            // 1 is passed to the shop screen as its load argument.
-            CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_Shop, true, null, 1);
+            CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_Shop, true, null, CUIShop.Page_Coin);
         }
     }
 }
