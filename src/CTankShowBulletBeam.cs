@@ -25,8 +25,8 @@ public class CTankShowBulletBeam : CTankShowBullet {
     }
 
     public void MakeEffectByPos(Vector3 pos) {
-        GameObject gameObject = Instantiate(m_pExplosion, pos, transform.rotation) as GameObject;
+        GameObject explosion = Instantiate(m_pExplosion, pos, transform.rotation) as GameObject;
         // The explosion shares the beam's parent, so it is not destroyed with the beam.
-        gameObject.transform.parent = transform.parent;
+        explosion.transform.parent = transform.parent;
     }
 }
