@@ -22,15 +22,15 @@ public class CUIEquipList : MonoBehaviour {
                     return equipA.emType - equipB.emType;
                 }
                 else {
-                    int ret2 = CompareOther(equipA, equipB);
-                    if (ret2 == 0) {
+                    int nCompareResult = CompareOther(equipA, equipB);
+                    if (nCompareResult == 0) {
                         if (x.nLevel != y.nLevel) {
                             return y.nLevel - x.nLevel;
                         } else {
                             return equipA.nId - equipB.nId;
                         }
                     } else {
-                        return ret2;
+                        return nCompareResult;
                     }
                 }
             }
