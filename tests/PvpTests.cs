@@ -2,7 +2,7 @@ using System.Linq;
 using GameServer;
 
 /// <summary>
-/// Endless mode (J25), random PVP / crusade (J27) and ranked PVP / arena (J26) from the main board's entries, through the
+/// Endless mode, random PVP / crusade and ranked PVP / arena from the main board's entries, through the
 /// Player. The endless floors and the PVP stage put the enemies in a walled lane straight ahead, so firing alone wins.
 /// </summary>
 public class PvpTests
@@ -24,7 +24,7 @@ public class PvpTests
 
 
     [Fact]
-    public void J25_EndlessFloorsRankSuppliesAndARunToTheFirstLoss()
+    public void EndlessFloorsRankSuppliesAndARunToTheFirstLoss()
     {
         using (PlayerRun run = new PlayerRun())
         {
@@ -74,7 +74,7 @@ public class PvpTests
     }
 
     [Fact]
-    public void J27_CrusadeWinTheChestAndNoStamina()
+    public void CrusadeWinTheChestAndNoStamina()
     {
         using (PlayerRun run = new PlayerRun())
         {
@@ -116,7 +116,7 @@ public class PvpTests
     }
 
     [Fact]
-    public void J26_ArenaRivalsRulesRanksAFightToTheTimeLimitAndNoFightsLeft()
+    public void ArenaRivalsRulesRanksAFightToTheTimeLimitAndNoFightsLeft()
     {
         using (PlayerRun run = new PlayerRun())
         {

@@ -3,8 +3,8 @@ using System.Linq;
 using GameServer;
 
 /// <summary>
-/// Friends, ranking, mail, notices, the online present, gifts, recharge rewards, the shop and the random tank offer
-/// (J8-J15, J28), played through the Player from the main board.
+/// Friends, ranking, mail, notices, the online present, gifts, recharge rewards, the shop and the random tank offer,
+/// played through the Player from the main board.
 /// </summary>
 public class SocialTests
 {
@@ -12,7 +12,7 @@ public class SocialTests
 
 
     [Fact]
-    public void J9_FriendsRequestAcceptSendSpDelete()
+    public void FriendsRequestAcceptSendSpDelete()
     {
         using (var run = new PlayerRun())
         {
@@ -47,7 +47,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J8_FriendRankingTabsAndSendSp()
+    public void FriendRankingTabsAndSendSp()
     {
         using (var run = new PlayerRun())
         {
@@ -65,7 +65,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J10_MailTabsReceiveAndNoReceivesLeft()
+    public void MailTabsReceiveAndNoReceivesLeft()
     {
         using (var run = new PlayerRun())
         {
@@ -88,7 +88,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J11_Notices()
+    public void Notices()
     {
         using (var run = new PlayerRun())
         {
@@ -102,7 +102,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J14_OnlinePresentAndPaidChest()
+    public void OnlinePresentAndPaidChest()
     {
         using (var run = new PlayerRun())
         {
@@ -130,7 +130,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J12_DailyGiftsUnpaidGoToTheCashPagePaidGetTheGift()
+    public void DailyGiftsUnpaidGoToTheCashPagePaidGetTheGift()
     {
         using (var run = new PlayerRun())
         {
@@ -152,7 +152,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J13_FirstAndTotalRechargeRewards()
+    public void FirstAndTotalRechargeRewards()
     {
         using (var run = new PlayerRun())
         {
@@ -178,7 +178,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J15_ShopPagesFreeDrawBuyAndUnpaidRecharge()
+    public void ShopPagesFreeDrawBuyAndUnpaidRecharge()
     {
         using (var run = new PlayerRun())
         {
@@ -200,7 +200,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void J28_TankOfferRefusedThenBought()
+    public void TankOfferRefusedThenBought()
     {
         using (var run = new PlayerRun())
         {

@@ -4,7 +4,7 @@ using GameServer;
 
 public class StartTests
 {
-    // J1: boot shows the start screen; the music switch turns off and stays off, and the account logged in with fills
+    // Boot shows the start screen; the music switch turns off and stays off, and the account logged in with fills
     // the inputs, on the next start.
     [Fact]
     public void StartScreenKeepsSwitchesAndAccount()
@@ -25,7 +25,7 @@ public class StartTests
         }
     }
 
-    // J2: CheckText's two refusals, the server's "name taken", then a registration that opens character creation.
+    // CheckText's two refusals, the server's "name taken", then a registration that opens character creation.
     [Fact]
     public void RegisterChecksAndRegisters()
     {
@@ -42,7 +42,7 @@ public class StartTests
         }
     }
 
-    // J3: a wrong password is refused in the message box; the right one reaches the main board.
+    // A wrong password is refused in the message box; the right one reaches the main board.
     [Fact]
     public void LogInRefusesWrongPassword()
     {
@@ -55,7 +55,7 @@ public class StartTests
         }
     }
 
-    // J4: quick login signs in through the SDK and registers the channel user.
+    // Quick login signs in through the SDK and registers the channel user.
     [Fact]
     public void QuickLoginRegistersTheChannelUser()
     {
@@ -67,7 +67,7 @@ public class StartTests
         }
     }
 
-    // J5: the name checks in order, a random name, role_init; a new character goes to the first battle,
+    // The name checks in order, a random name, role_init; a new character goes to the first battle,
     // one whose tutorial is done to the main board.
     [Fact]
     public void CreateCharacterChecksNameAndIcon()
@@ -96,7 +96,7 @@ public class StartTests
         }
     }
 
-    // J6: the top bar and player card, the notice board and gifts opening and closing, buying SP, the online gift button.
+    // The top bar and player card, the notice board and gifts opening and closing, buying SP, the online gift button.
     [Fact]
     public void MainBoardShowsPlayerAndBuysSp()
     {
@@ -131,7 +131,7 @@ public class StartTests
         }
     }
 
-    // J30: on Android, Escape asks through the message box and OK quits.
+    // On Android, Escape asks through the message box and OK quits.
     [Fact]
     public void EscapeAsksAndQuitsOnAndroid()
     {
@@ -143,7 +143,7 @@ public class StartTests
         }
     }
 
-    // J31: the help screen opens from the start screen and a tap closes it.
+    // The help screen opens from the start screen and a tap closes it.
     [Fact]
     public void HelpOpensAndCloses()
     {

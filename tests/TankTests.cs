@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using GameServer;
 
-/// <summary>The tank and equipment jobs (J16-J19, J7) played through the Player from the main board.</summary>
+/// <summary>The tank and equipment jobs played through the Player from the main board.</summary>
 public class TankTests
 {
     // Opens the tank bag from the main board and closes the random tank offer it shows on top.

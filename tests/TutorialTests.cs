@@ -3,7 +3,7 @@ using System.Linq;
 using GameServer;
 
 /// <summary>
-/// The tutorial (J29): CStartHelperMgr's steps shown in the StartHelp overlay. Each step waits for a click on the
+/// The tutorial: CStartHelperMgr's steps shown in the StartHelp overlay. Each step waits for a click on the
 /// overlay's pointer collider (Collider1), its back board (m_objBackCollider) or a dialog's last line.
 /// </summary>
 public class TutorialTests
