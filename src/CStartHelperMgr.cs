@@ -103,7 +103,7 @@ public class CStartHelperMgr
     {
 		Debug.Log(nStartHelpProgress+"  "+nID);
 		// A mismatch returns before anything is shown or logged to analytics.
-		if ( (int)nStartHelpProgress != (int)nID )
+		if ( nStartHelpProgress != (int)nID )
 		{
 			Debug.LogWarning("StartHelp CurProgress: "+nStartHelpProgress +"  Check Progress:"+nID);
 			return false;
