@@ -109,8 +109,7 @@ public class CUIBase : MonoBehaviour
     {
         if(uiTweenCtrl == null)
         {
-            CUITweenAnimeCtrl temp = this.GetComponent<CUITweenAnimeCtrl>();
-            uiTweenCtrl = temp;
+            uiTweenCtrl = this.GetComponent<CUITweenAnimeCtrl>();
             if( uiTweenCtrl == null )
             {
                 uiTweenCtrl = gameObject.AddComponent<CUITweenAnimeCtrl>();

@@ -140,7 +140,6 @@ public class CUICreateChar : CUIBase
 
 	void OnClickRandomName( GameObject go )
 	{
-		var playerName = CTBLInfo.Inst.GetRandomName();
-		m_uiInputName.value = playerName;
+		m_uiInputName.value = CTBLInfo.Inst.GetRandomName();
 	}
 }
