@@ -116,12 +116,12 @@ public class CUIBase : MonoBehaviour
             }
         }
 
-        UITweener[] tmp = gameObject.GetComponentsInChildren<UITweener>(true);
-        Debug.Log(tmp.Length);
-        uiTweenCtrl.uiTweens = new UITweener[tmp.Length];
+        UITweener[] tweens = gameObject.GetComponentsInChildren<UITweener>(true);
+        Debug.Log(tweens.Length);
+        uiTweenCtrl.uiTweens = new UITweener[tweens.Length];
         for (int i = 0; i < uiTweenCtrl.uiTweens.Length; ++i)
         {
-            uiTweenCtrl.uiTweens[i] = tmp[i];
+            uiTweenCtrl.uiTweens[i] = tweens[i];
         }
     }
 

@@ -253,9 +253,9 @@ public class CUIManager
 
     public void ClearUI()
     {
-        foreach( CUIBase id in m_dicUI.Values )
+        foreach( CUIBase ui in m_dicUI.Values )
         {
-            MonoBehaviour.Destroy( id.gameObject );
+            MonoBehaviour.Destroy( ui.gameObject );
         }
         m_dicUI.Clear();
         m_dicVisibelUI.Clear();
@@ -422,11 +422,11 @@ public class CUIManager
 
         AddVisibelUI(pUI);
 
-        foreach (List<CUIBase> di in m_dicVisibelUI.Values)
+        foreach (List<CUIBase> listUI in m_dicVisibelUI.Values)
         {
-            for (int i = 0; i < di.Count; i++)
+            for (int i = 0; i < listUI.Count; i++)
             {
-                InitUIDepth(di[i], i);
+                InitUIDepth(listUI[i], i);
             }
         }
     }
