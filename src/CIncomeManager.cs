@@ -33,9 +33,9 @@ public class CIncomeManager
         {
             for (int i = 0; i < income.listEquips.Count; ++i)
             {
-                JSONNode json2 = income.listEquips[i];
+                JSONNode node = income.listEquips[i];
                 // An equip is added as active only when isActive is exactly 1.
-                CPlayerInfo.Instance.AddEquip(json2["tid"].Value, json2["equipID"].AsInt, json2["level"].AsInt, json2["exp"].AsInt, json2["isActive"].AsInt == 1);
+                CPlayerInfo.Instance.AddEquip(node["tid"].Value, node["equipID"].AsInt, node["level"].AsInt, node["exp"].AsInt, node["isActive"].AsInt == 1);
             }
         }
 
@@ -43,8 +43,8 @@ public class CIncomeManager
         {
             for (int i = 0; i < income.listProps.Count; ++i)
             {
-                JSONNode json2 = income.listProps[i];
-                CPlayerInfo.Instance.AddBagProp(json2["propID"].AsInt, json2["num"].AsInt);
+                JSONNode node = income.listProps[i];
+                CPlayerInfo.Instance.AddBagProp(node["propID"].AsInt, node["num"].AsInt);
             }
         }
 
@@ -52,8 +52,8 @@ public class CIncomeManager
         {
             for (int i = 0; i < income.listSupplys.Count; ++i)
             {
-                JSONNode json2 = income.listSupplys[i];
-                CPlayerInfo.Instance.AddSupply(json2["supplyID"].AsInt, json2["num"].AsInt);
+                JSONNode node = income.listSupplys[i];
+                CPlayerInfo.Instance.AddSupply(node["supplyID"].AsInt, node["num"].AsInt);
             }
         }
 
@@ -70,22 +70,22 @@ public class CIncomeManager
         income.nCash += json[INCOME_TYPE_CASH].AsInt;
         income.nSP += json[INCOME_TYPE_SP].AsInt;
 
-        JSONArray array0 = json["equips"].AsArray;
-        for (int i = 0; i < array0.Count; ++i)
+        JSONArray arrEquips = json["equips"].AsArray;
+        for (int i = 0; i < arrEquips.Count; ++i)
         {
-            income.listEquips.Add(array0[i]);
+            income.listEquips.Add(arrEquips[i]);
         }
 
-        JSONArray array1 = json["props"].AsArray;
-        for (int i = 0; i < array1.Count; ++i)
+        JSONArray arrProps = json["props"].AsArray;
+        for (int i = 0; i < arrProps.Count; ++i)
         {
-            income.listProps.Add(array1[i]);
+            income.listProps.Add(arrProps[i]);
         }
 
-        JSONArray array2 = json["supplys"].AsArray;
-        for (int i = 0; i < array2.Count; ++i)
+        JSONArray arrSupplys = json["supplys"].AsArray;
+        for (int i = 0; i < arrSupplys.Count; ++i)
         {
-            income.listSupplys.Add(array2[i]);
+            income.listSupplys.Add(arrSupplys[i]);
         }
         return income;
     }
