@@ -60,13 +60,13 @@ public class CUIPVPModle : CUIBase
         Server.Instance.SendToPlayer("top_random", null,
             (JSONNode json) =>
             {
-                JSONArray friends = json["fronts"].AsArray;
+                JSONArray enemies = json["fronts"].AsArray;
                 int nAvailable = 0;
                 // Fills at most as many slots as exist; extra opponents in the reply are dropped.
-                for (nAvailable = 0; nAvailable < Mathf.Min(friends.Count, m_pPVPSlot.Length); nAvailable++)
+                for (nAvailable = 0; nAvailable < Mathf.Min(enemies.Count, m_pPVPSlot.Length); nAvailable++)
                 {
                     m_pPVPSlot[nAvailable].gameObject.SetActive(true);
-                    m_pPVPSlot[nAvailable].SetData(friends[nAvailable]);
+                    m_pPVPSlot[nAvailable].SetData(enemies[nAvailable]);
                 }
                 // The "no enemy" label shows only when nothing was filled, which includes an empty
                 // or missing "fronts" array.

@@ -55,14 +55,14 @@ public class CUIPVPModle_New : CUIBase
         Server.Instance.SendToPlayer("top_random", null,
             (JSONNode json) =>
             {
-                JSONArray friends = json["fronts"].AsArray;
+                JSONArray enemies = json["fronts"].AsArray;
                 int nAvailable = 0;
                 // Surplus opponents beyond the slot count are ignored; the remaining slots are
                 // hidden below.
-                for (nAvailable = 0; nAvailable < Mathf.Min(friends.Count, m_pPVPSlot.Length); nAvailable++)
+                for (nAvailable = 0; nAvailable < Mathf.Min(enemies.Count, m_pPVPSlot.Length); nAvailable++)
                 {
                     m_pPVPSlot[nAvailable].gameObject.SetActive(true);
-                    m_pPVPSlot[nAvailable].SetData(friends[nAvailable]);
+                    m_pPVPSlot[nAvailable].SetData(enemies[nAvailable]);
                 }
                 m_uiLabelNoEnemy.gameObject.SetActive(nAvailable == 0);
                 for (; nAvailable < m_pPVPSlot.Length; nAvailable++)
