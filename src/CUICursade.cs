@@ -154,13 +154,13 @@ public class CUICursade : CUIBase
         // The preview always uses the level 1 model of the current tank.
         var stTankInfo = CTBLInfo.Inst.GetTank(CPlayerInfo.Instance.CurTank , 1);
         GameObject objTank = (GameObject)Instantiate(Resources.Load(stTankInfo.strMaterial));
-        Collider[] components = objTank.GetComponentsInChildren<Collider>();
+        Collider[] colliders = objTank.GetComponentsInChildren<Collider>();
        
-        foreach(var v in components)
+        foreach(var collider in colliders)
         {
             // Colliders and the tank script are switched off so the preview does not react as a
             // battle tank.
-            v.enabled = false;
+            collider.enabled = false;
         }
         CTankBase tankBase = objTank.GetComponent<CTankBase>();
         tankBase.enabled = false;

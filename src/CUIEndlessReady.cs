@@ -65,12 +65,12 @@ public class CUIEndlessReady : CUIBase
                 CPlayerInfo.Instance.SP = json["sp"].AsInt;
 
                 // If no toggle is selected, FindIndex gives -1, which falls through to stage 0.
-                int lv = m_uiToggles.FindIndex((UIToggle toggle) => toggle.value);
+                int tier = m_uiToggles.FindIndex((UIToggle toggle) => toggle.value);
                 // Tier index to stage: 0 gives 0, 1 gives 5, 2 gives 9, 3 gives 14. EndlessLevel
                 // adds 10, so tier 2 gives 19.
-                int sceneId = lv == 1 ? 5 : 0;
-                sceneId = lv == 2 ? 9 : sceneId;
-                sceneId = lv == 3 ? 14 : sceneId;
+                int sceneId = tier == 1 ? 5 : 0;
+                sceneId = tier == 2 ? 9 : sceneId;
+                sceneId = tier == 3 ? 14 : sceneId;
                 BattleScene.ReadyStageID = sceneId;
                 BattleScene.EndlessLevel = 10 + sceneId;
                 BattleScene.m_emBattleType = BattleScene.EM_BattleType.EM_BattleType_Endless;

@@ -120,18 +120,18 @@ public class CUIRecharageOne_third : CUIBase {
     public override void LoadComplete(object obj)
     {
         //显示坦克
-        int nTankID = 1;
+        int nTankLevel = 1;
         bool bNotHas = true;
         if (CPlayerInfo.Instance.HasTank(CUITankBag.nShowTankID))
         {
-            nTankID = CPlayerInfo.Instance.GetTankInfo(CUITankBag.nShowTankID).nLev + 1;
+            nTankLevel = CPlayerInfo.Instance.GetTankInfo(CUITankBag.nShowTankID).nLev + 1;
             bNotHas = false;
         }
-        CTBLInfo.ST_Tank stTank = CTBLInfo.Inst.GetTank(CUITankBag.nShowTankID, nTankID);
+        CTBLInfo.ST_Tank stTank = CTBLInfo.Inst.GetTank(CUITankBag.nShowTankID, nTankLevel);
         if (null != stTank)
         {
             //Show Tank            
-            txtCostDiamond.text = bNotHas ? CTBLInfo.Inst.GetPlayerTank(CUITankBag.nShowTankID).nCostDiamond.ToString() : CTBLInfo.Inst.GetTank(CUITankBag.nShowTankID, nTankID - 1).nLvUpCostDiamond.ToString();
+            txtCostDiamond.text = bNotHas ? CTBLInfo.Inst.GetPlayerTank(CUITankBag.nShowTankID).nCostDiamond.ToString() : CTBLInfo.Inst.GetTank(CUITankBag.nShowTankID, nTankLevel - 1).nLvUpCostDiamond.ToString();
             showTank = GameObject.Instantiate(Resources.Load(stTank.strMaterial)) as GameObject;
 
             //禁用碰撞器
