@@ -56,11 +56,11 @@ public class CUIStartGame : CUIBase
     private void Update()
     { }
 
-    public void OnClickMusic(bool go)
+    public void OnClickMusic(bool bActive)
     {
-        CAudioManager.Inst.bOpenMusic = go;
+        CAudioManager.Inst.bOpenMusic = bActive;
 		
-		PlayMusic(go);
+		PlayMusic(bActive);
     }
 
     public void OnClickHelp(GameObject go)
@@ -68,19 +68,19 @@ public class CUIStartGame : CUIBase
         CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_Help, true);
     }
 
-    public void OnClickAudio(bool go)
+    public void OnClickAudio(bool bActive)
     {
-        CAudioManager.Inst.bOpenSound = go;
+        CAudioManager.Inst.bOpenSound = bActive;
     }
 
     public void StartGame()
     {
         // 关闭开始游戏的特效
-        GameObject o = GameObject.Find("UIDefault");
-        if (o != null)
+        GameObject objDefault = GameObject.Find("UIDefault");
+        if (objDefault != null)
         {
-            CUIDefault cu = o.GetComponent<CUIDefault>();
-            cu.SetEffect(false);
+            CUIDefault uiDefault = objDefault.GetComponent<CUIDefault>();
+            uiDefault.SetEffect(false);
         }
         // 加载玩家数据
         CPlayerInfo.Instance.Init(() =>
