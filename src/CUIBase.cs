@@ -58,8 +58,8 @@ public class CUIBase : MonoBehaviour
         Transform anchor = transform.FindChild("Anchor");
         if (anchor != null)
         {
-            UIAnchor un = anchor.GetComponent<UIAnchor>();
-            un.uiCamera = CUIManager.Inst.GetUICamera().camera;
+            UIAnchor anchorScript = anchor.GetComponent<UIAnchor>();
+            anchorScript.uiCamera = CUIManager.Inst.GetUICamera().camera;
         }
     }
 
@@ -167,14 +167,14 @@ public class CUIBase : MonoBehaviour
     /// </summary>
     private void AddDepth(int value)
     {
-        UIWidget[] panels = this.gameObject.GetComponentsInChildren<UIWidget>(true);
-        if (panels == null)
+        UIWidget[] widgets = this.gameObject.GetComponentsInChildren<UIWidget>(true);
+        if (widgets == null)
         {
             return;
         }
-        for (int i = 0; i < panels.Length ; ++i )
+        for (int i = 0; i < widgets.Length ; ++i )
         {
-            panels[i].depth += value;
+            widgets[i].depth += value;
         }
     }
 }
