@@ -98,7 +98,7 @@ public class TopboardScene : PVPScene
         m_dicSupplys = CPlayerInfo.Instance.GetSupplys(CPlayerInfo.EM_SupplyBattleType.EM_SupplyBattleType_Topboard);
         foreach (CTBLInfo.ST_Supply stShowSupply in m_dicSupplys.Values)
         {
-            if (stShowSupply.nType != 3)
+            if (stShowSupply.nType != (int)CPlayerInfo.EM_SupplyType.EM_SupplyType_Money)
             {
                 m_listUsedSupplys.Add(stShowSupply.nID);
             }
