@@ -31,7 +31,7 @@ public class MainScene : CSceneBase
             CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_MsgBoxForCharge, false);
 
             // 兵库军武全都看不到就让引导结束
-            if (CStartHelperMgr.Instance.nStartHelpProgress == 15)
+            if (CStartHelperMgr.Instance.nStartHelpProgress == (int)CStartHelperMgr.EMSTEP.HELPSHOWNEWTANK_1)
             {
                 CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_MainBoard);
                 CUIManager.Inst.CreateUI(CUIManager.EM_UIList.EM_UIList_TankBag);
@@ -71,7 +71,7 @@ public class MainScene : CSceneBase
             CUIBattleResult.bWin = true;
             Debug.LogWarning("HelpProgress" + CStartHelperMgr.Instance.nStartHelpProgress);
             // 引导时不弹升级界面
-            if (CStartHelperMgr.Instance.nStartHelpProgress <= 15)
+            if (CStartHelperMgr.Instance.nStartHelpProgress <= (int)CStartHelperMgr.EMSTEP.HELPEND)
             {
                 return;
             }
