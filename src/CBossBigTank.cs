@@ -86,7 +86,7 @@ public class CBossBigTank : CBossTrain {
 
 				// The extra length term is always zero because j stays below 3, so every ray has
 				// length fDistance.
-				if (Physics.Raycast(rayPosition, dir, out hit, fDistance + 1f*(j/3), (int)nlayerMask))
+				if (Physics.Raycast(rayPosition, dir, out hit, fDistance + 1f*(j/3), nlayerMask))
 				{
 					if(hit.collider != null && !TerrainCheck(hit))
 					{

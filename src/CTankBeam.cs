@@ -147,7 +147,7 @@ public class CTankBeam : CTankBase {
         Vector3 direction = Constants.GetDirectionByInt(m_nDirection);
         GameObject objBullet = null;
 
-        if ((int)m_emType == (int)EM_TankType.EM_TankType_Self) {
+        if (m_emType == EM_TankType.EM_TankType_Self) {
             objBullet = GameObject.Instantiate(m_objBullet, transform.position + direction * 0.1f + Vector3.up * 0.5f, Quaternion.identity) as GameObject;
         } else {
             objBullet = GameObject.Instantiate(m_objEnemyBullet, transform.position + direction * 0.1f + Vector3.up * 0.5f, Quaternion.identity) as GameObject;
