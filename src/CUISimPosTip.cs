@@ -20,23 +20,23 @@ public class CUISimPosTip : MonoBehaviour
         }
         if (m_tranTarget != null)
         {
-            Vector3 _v1;
-            Vector3 _v2;
-            if (IsInScreen(m_tranTarget.gameObject, out _v1, out _v2))
+            Vector3 intersection;
+            Vector3 gameObjectPos;
+            if (IsInScreen(m_tranTarget.gameObject, out intersection, out gameObjectPos))
             {
                 Show(false);
             }
             else
             {
-                transform.position = UICamera.currentCamera.ViewportToWorldPoint(_v1);
+                transform.position = UICamera.currentCamera.ViewportToWorldPoint(intersection);
 
                 Show(true);
-                _v2 = UICamera.currentCamera.ViewportToWorldPoint(_v2);
+                gameObjectPos = UICamera.currentCamera.ViewportToWorldPoint(gameObjectPos);
                 // Keeping the arrow's own z makes the direction lie in the UI plane, so setting
                 // right only turns it within that plane.
-                _v2.z = transform.position.z;
-                Vector3 _v3 = (_v2 - transform.position).normalized;
-                transform.right = _v3;
+                gameObjectPos.z = transform.position.z;
+                Vector3 direction = (gameObjectPos - transform.position).normalized;
+                transform.right = direction;
 
             }
         }
@@ -62,28 +62,28 @@ public class CUISimPosTip : MonoBehaviour
         Vector3 viewport = Camera.main.WorldToViewportPoint(go.transform.position);
         // After the flip on the next line, the result is true only when the target lies inside the
         // central band from 0.02 to 0.98 on both viewport axes.
-        bool _bInScreen = !((viewport.x < 0.98f && viewport.x > 0.02f) && (viewport.y < 0.98f && viewport.y > 0.02f));
-        _bInScreen = !_bInScreen;
-        Vector3 _v3 = Camera.main.WorldToViewportPoint(go.transform.position);
+        bool bInScreen = !((viewport.x < 0.98f && viewport.x > 0.02f) && (viewport.y < 0.98f && viewport.y > 0.02f));
+        bInScreen = !bInScreen;
+        Vector3 viewportPos = Camera.main.WorldToViewportPoint(go.transform.position);
         intersection = Vector2.zero;
-        gameObjectPos = _v3;
-        if (!_bInScreen && CTankManager.Instance.Self != null)
+        gameObjectPos = viewportPos;
+        if (!bInScreen && CTankManager.Instance.Self != null)
         {
-            Vector3 _v1 = Camera.main.WorldToViewportPoint(CTankManager.Instance.Self.transform.position);
+            Vector3 source = Camera.main.WorldToViewportPoint(CTankManager.Instance.Self.transform.position);
             // The arrow goes where the line from the player tank to the target crosses the top line
             // (0.93) when the target is above the player tank in the viewport, else the bottom
             // line (0.07).
-            Vector3 aStart = new Vector3(0, _v3.y > _v1.y ? 0.93f : 0.07f, 0);
-            Vector3 bStart = new Vector3(resolution.width, _v3.y > _v1.y ? 0.93f : 0.07f, 0);
-            intersection = GetIntersection(_v1, _v3, aStart, bStart);
+            Vector3 aStart = new Vector3(0, viewportPos.y > source.y ? 0.93f : 0.07f, 0);
+            Vector3 bStart = new Vector3(resolution.width, viewportPos.y > source.y ? 0.93f : 0.07f, 0);
+            intersection = GetIntersection(source, viewportPos, aStart, bStart);
             // A target off to the side reaches a side line first, at 7% or 93% of viewport width.
             if (!(intersection.x >= 0.07f && intersection.x <= 0.93f))
             {
-                Vector3 side = new Vector3(_v3.x > _v1.x ? 0.93f : 0.07f, 0, 0);
-                intersection = GetIntersection(_v1, _v3, side, side + Vector3.up);
+                Vector3 side = new Vector3(viewportPos.x > source.x ? 0.93f : 0.07f, 0, 0);
+                intersection = GetIntersection(source, viewportPos, side, side + Vector3.up);
             }
         }
-        return _bInScreen;
+        return bInScreen;
         
     }
     Vector2 GetIntersection(Vector3 aStart, Vector3 aEnd, Vector3 bStart, Vector3 bEnd)
