@@ -422,8 +422,8 @@ public class CUIBattleResult : CUIBase
     {
         // Expects a "UISimRock" object with CUISimRocker in the scene, and leaves for the main
         // menu.
-        GameObject var = GameObject.Find("UISimRock");
-        CUISimRocker battleControl = var.GetComponent<CUISimRocker>();
+        GameObject objSimRock = GameObject.Find("UISimRock");
+        CUISimRocker battleControl = objSimRock.GetComponent<CUISimRocker>();
         battleControl.PlayBgm(false);
         battleControl.PlayStart(false);
         CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_BattleResult, false);

@@ -54,8 +54,8 @@ public class CUIGamePropItem : MonoBehaviour {
 				CPlayerInfo.Instance.m_pBaseInfo.nGold = json["nowCash"].AsInt;
 				CPlayerInfo.Instance.m_dlgBaseInfo();
 
-				char[] ss = json["endlessSupplys"].Value.ToCharArray();
-				char[] sss = json["normalSupplys"].Value.ToCharArray();
+				char[] endlessSupplys = json["endlessSupplys"].Value.ToCharArray();
+				char[] normalSupplys = json["normalSupplys"].Value.ToCharArray();
 				Refresh();
 				CEffectMgr.Instance.CreateClickEff(m_uiButton.transform, true);
 			}

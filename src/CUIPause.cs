@@ -54,9 +54,9 @@ public class CUIPause : CUIBase
 
     void OnClickRestart(GameObject go)
     {
-        GameObject bgMusic = GameObject.Find("UISimRock");
+        GameObject objSimRock = GameObject.Find("UISimRock");
 
-        CUISimRocker simRocker = bgMusic.GetComponent<CUISimRocker>();
+        CUISimRocker simRocker = objSimRock.GetComponent<CUISimRocker>();
         simRocker.PlayBgm(false);
         simRocker.PlayStart(false);
 
@@ -75,9 +75,9 @@ public class CUIPause : CUIBase
 
     void OnClickExit(GameObject go)
     {
-        GameObject bgMusic = GameObject.Find("UISimRock");
+        GameObject objSimRock = GameObject.Find("UISimRock");
 
-        CUISimRocker simRocker = bgMusic.GetComponent<CUISimRocker>();
+        CUISimRocker simRocker = objSimRock.GetComponent<CUISimRocker>();
         simRocker.PlayBgm(false);
         simRocker.PlayStart(false);
         CUIManager.Inst.SetUIVisible(CUIManager.EM_UIList.EM_UIList_Pause, false);
@@ -93,10 +93,10 @@ public class CUIPause : CUIBase
 
     void SetView(bool show)
     {
-        GameObject uiCamera = GameObject.Find("GlobalLight");
-        if (uiCamera != null)
+        GameObject lightObj = GameObject.Find("GlobalLight");
+        if (lightObj != null)
         {
-            Light light = uiCamera.GetComponent<Light>();
+            Light light = lightObj.GetComponent<Light>();
             if (show)
             {
                 light.shadows = LightShadows.Soft;

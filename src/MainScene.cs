@@ -6,8 +6,8 @@ public class MainScene : CSceneBase
     public static bool bFirstEnter = true;
     public override void OnSceneStart()
     {
-        UICamera btiCamera = CUIManager.Inst.GetUICamera().GetComponent<UICamera>();
-        btiCamera.allowMultiTouch = false;
+        UICamera uiCamera = CUIManager.Inst.GetUICamera().GetComponent<UICamera>();
+        uiCamera.allowMultiTouch = false;
 
         CUIBaseEventElements.bActive = true;
 
