@@ -90,11 +90,11 @@ public class CTankArsonist : CTankBase {
 			if(objRapidlBullet == null)
 				return;
 			
-			Vector3 pos = Constants.GetDirectionByInt(m_nDirection);
-			Vector3 crossDir = Vector3.Cross(Vector3.up, pos);
+			Vector3 dir = Constants.GetDirectionByInt(m_nDirection);
+			Vector3 crossDir = Vector3.Cross(Vector3.up, dir);
 			// Spreads the spawn point sideways by up to 0.15 either way across the facing.
 			float rate = UnityEngine.Random.Range(0, 0.3f);
-			GameObject go = Instantiate(objRapidlBullet, transform.position + pos * 0.5f + (rate- 0.15f)*crossDir+ Vector3.up*0.5f, Quaternion.LookRotation(pos)) as GameObject;
+			GameObject go = Instantiate(objRapidlBullet, transform.position + dir * 0.5f + (rate- 0.15f)*crossDir+ Vector3.up*0.5f, Quaternion.LookRotation(dir)) as GameObject;
 			CBullet bullet = go.GetComponent<CBullet>();
 			bullet.m_nDirection = m_nDirection;
 			bullet.m_emBulletType = (CBullet.EM_BulletType)m_emType;
@@ -163,9 +163,9 @@ public class CTankArsonist : CTankBase {
 		if(m_emState != EM_State.EM_State_Default)
 			return;
 
-		Vector3 pos = Constants.GetDirectionByInt(m_nDirection);
+		Vector3 dir = Constants.GetDirectionByInt(m_nDirection);
 
-		Vector3 beginPos = transform.position + pos * 0.5f + Vector3.up*0.5f;
+		Vector3 beginPos = transform.position + dir * 0.5f + Vector3.up*0.5f;
 		GameObject go = null;
 		if(m_emType == EM_TankType.EM_TankType_Self)
 		{

@@ -699,12 +699,12 @@ public class CTankBase : MonoBehaviour
 		// 创建加速效果
 		if (m_pSpeedUpController == null)
 		{
-			GameObject			objShield	= Instantiate(Resources.Load("Effects/Tank/sacredGround"),
+			GameObject			objSpeedUp	= Instantiate(Resources.Load("Effects/Tank/sacredGround"),
 															transform.position + Vector3.up * 0.3f,
 														 Quaternion.identity
 														 ) as GameObject;
-           objShield.transform.parent = transform;
-			m_pSpeedUpController	= objShield.GetComponent<DestoryThinTimed>();
+           objSpeedUp.transform.parent = transform;
+			m_pSpeedUpController	= objSpeedUp.GetComponent<DestoryThinTimed>();
 			m_pSpeedUpController.m_fDestoryTime = second;
 			// The effect object clears its own reference when its timed destroy fires, so the next
 			// SpeedUp does not destroy a dead object.
@@ -739,12 +739,12 @@ public class CTankBase : MonoBehaviour
 
 		if (m_pPowerUpController == null)
 		{
-			GameObject			objShield	= Instantiate(Resources.Load("Effects/Tank/berserkBase"),
+			GameObject			objPowerUp	= Instantiate(Resources.Load("Effects/Tank/berserkBase"),
 															transform.position + Vector3.up * 0.3f,
 														 Quaternion.identity
 														 ) as GameObject;
-			objShield.transform.parent = transform;
-			m_pPowerUpController	= objShield.GetComponent<DestoryThinTimed>();
+			objPowerUp.transform.parent = transform;
+			m_pPowerUpController	= objPowerUp.GetComponent<DestoryThinTimed>();
 			m_pPowerUpController.m_fDestoryTime = second;
 			m_pPowerUpController.DestoryCallback = delegate() 
 			{

@@ -28,9 +28,9 @@ public class CTankRapid : CTankBase {
                 Vector3 dir = Constants.GetDirectionByInt(m_nDirection);
                 // Sideways axis; each shot is offset randomly up to 0.15 either way across the
                 // barrel.
-                Vector3 newPos = Vector3.Cross(Vector3.up, dir);
-                float nor = UnityEngine.Random.Range(0f, 0.3f);
-                GameObject obj = Instantiate(objRapidlBullet, transform.position + dir * 0.5f + (nor - 0.15f) * newPos + Vector3.up * 0.5f, Quaternion.LookRotation(dir)) as GameObject;
+                Vector3 crossDir = Vector3.Cross(Vector3.up, dir);
+                float rate = UnityEngine.Random.Range(0f, 0.3f);
+                GameObject obj = Instantiate(objRapidlBullet, transform.position + dir * 0.5f + (rate - 0.15f) * crossDir + Vector3.up * 0.5f, Quaternion.LookRotation(dir)) as GameObject;
                 CBullet script = obj.GetComponent<CBullet>();
                 script.m_nDirection = this.m_nDirection;
                 script.m_emBulletType = (CBullet.EM_BulletType)this.m_emType;
