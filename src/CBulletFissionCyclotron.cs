@@ -156,9 +156,9 @@ public class CBulletFissionCyclotron : CBullet
         backPoint = transform.position;
 
         //分裂
-        Vector3 temp = backPoint + m_vDirection * 0.2f;
-        temp.x = Mathf.RoundToInt(temp.x);
-        temp.z = Mathf.RoundToInt(temp.z);
+        Vector3 vFissionPos = backPoint + m_vDirection * 0.2f;
+        vFissionPos.x = Mathf.RoundToInt(vFissionPos.x);
+        vFissionPos.z = Mathf.RoundToInt(vFissionPos.z);
         // At nFission 0 or below the shot still reverses but does not split.
         if (nFission <= 0) return;
         int[] direc = new int[2];
@@ -169,7 +169,7 @@ public class CBulletFissionCyclotron : CBullet
         {
             // Each child is a clone of this object, so it keeps the same prefab settings. The
             // fields set below are the ones that differ.
-            GameObject bullet = (GameObject)GameObject.Instantiate(gameObject, temp, Quaternion.LookRotation(Constants.GetDirectionByInt(direc[i])));
+            GameObject bullet = (GameObject)GameObject.Instantiate(gameObject, vFissionPos, Quaternion.LookRotation(Constants.GetDirectionByInt(direc[i])));
             CBulletFissionCyclotron bulletCyc = bullet.GetComponent<CBulletFissionCyclotron>();
             bulletCyc.m_nDirection = direc[i];
             bulletCyc.m_emBulletType = m_emBulletType;

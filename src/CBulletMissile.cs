@@ -165,12 +165,12 @@ public class CBulletMissile : CBullet
         else
         {
             // The first non-null entry in Enemys.Values is chosen, not the nearest.
-            foreach(CTankBase tmp in CTankManager.Instance.Enemys.Values)
+            foreach(CTankBase enemy in CTankManager.Instance.Enemys.Values)
             {
-                if(tmp != null)
+                if(enemy != null)
                 {
-                    objFollowTarget = tmp.gameObject;
-                    return tmp.transform.localPosition;
+                    objFollowTarget = enemy.gameObject;
+                    return enemy.transform.localPosition;
                 }
             }
             CTerrainManager.ST_TerrainPos pPos = CTerrainManager.Instance.GetRandomEmptyPos(); //随机位置

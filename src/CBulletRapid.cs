@@ -48,18 +48,18 @@ public class CBulletRapid : CBullet
     {
         // Bullets, terrain and Empty objects take the layer checks below, and everything else is
         // tested as a tank.
-        bool condition = 
+        bool bHit = 
                collisionInfo.gameObject.GetComponent<CBullet>() != null 
             || collisionInfo.gameObject.GetComponent<CTerrainBase>() != null 
             || collisionInfo.gameObject.GetComponent<Empty>() != null;
-        if (!condition)
+        if (!bHit)
         {
             CTankBase tankHit = null;
-            condition = (tankHit = collisionInfo.gameObject.GetComponent<CTankBase>()) != null;
+            bHit = (tankHit = collisionInfo.gameObject.GetComponent<CTankBase>()) != null;
             // The tank type and bullet type enums are compared by number, so a tank whose type
             // number matches the bullet's takes no hit.
-            condition = condition && (int)tankHit.m_emType != (int)m_emBulletType;
-            if (condition)
+            bHit = bHit && (int)tankHit.m_emType != (int)m_emBulletType;
+            if (bHit)
             {
                 MakeEffect();
                 tankHit.OnHit(this);
@@ -81,10 +81,10 @@ public class CBulletRapid : CBullet
             else if (collisionInfo.collider.gameObject.layer == LayerMask.NameToLayer("EnemyBullets") ||
                     collisionInfo.collider.gameObject.layer == LayerMask.NameToLayer("Bullets"))
             {
-                CBullet one = collisionInfo.collider.gameObject.GetComponent<CBullet>();
+                CBullet pOtherBullet = collisionInfo.collider.gameObject.GetComponent<CBullet>();
                 // Only a bullet of the other side cancels this one; same-side bullets pass
                 // through.
-                if (one != null && one.m_emBulletType != m_emBulletType)
+                if (pOtherBullet != null && pOtherBullet.m_emBulletType != m_emBulletType)
                 {
                     MakeEffect();
                     Destory();
