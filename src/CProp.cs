@@ -28,10 +28,10 @@ public class CProp : MonoBehaviour
         //是坦克碰到了道具
         if (bOk)
         {
-            // Despite its name, this flag is true for an enemy tank; in this method Enemy* runs
-            // for the player and Self* for an enemy, except Bomb and Stop.
-            bool bIsSelfTank = pTank.m_emType == CTankBase.EM_TankType.EM_TankType_Enemy;
-            if (bIsSelfTank && BattleScene.m_emBattleType == BattleScene.EM_BattleType.EM_BattleType_PVE)
+            // Bomb and Stop run the Self* effect when an enemy tank takes the pickup and the
+            // Enemy* one for the player; the other props run the reverse.
+            bool bIsEnemyTank = pTank.m_emType == CTankBase.EM_TankType.EM_TankType_Enemy;
+            if (bIsEnemyTank && BattleScene.m_emBattleType == BattleScene.EM_BattleType.EM_BattleType_PVE)
             {
                 // In PVE, enemy tanks cannot collect pickups.
                 return;
@@ -51,27 +51,27 @@ public class CProp : MonoBehaviour
                 switch (m_emPropType)
                 {
                     case CTBLInfo.EM_PropType.EM_PropType_Bomb:
-                        bLeftShow = bIsSelfTank ? SelfBomb(pTank) : EnemyBomb();
+                        bLeftShow = bIsEnemyTank ? SelfBomb(pTank) : EnemyBomb();
                         break;
                     case CTBLInfo.EM_PropType.EM_PropType_Stop:
-                        bLeftShow = bIsSelfTank ? SelfStop() : EnemyStop();
+                        bLeftShow = bIsEnemyTank ? SelfStop() : EnemyStop();
                         break;
                     case CTBLInfo.EM_PropType.EM_PropType_Shield:
                         // The condition is inverted from Bomb and Stop, so the player gets the
                         // Self effect here.
-                        bLeftShow = !bIsSelfTank ? SelfShield() : EnemyShield();
+                        bLeftShow = !bIsEnemyTank ? SelfShield() : EnemyShield();
                         break;
                     case CTBLInfo.EM_PropType.EM_PropType_Repair:
-                        bLeftShow = !bIsSelfTank ? SelfRepair() : EnemyRepair();
+                        bLeftShow = !bIsEnemyTank ? SelfRepair() : EnemyRepair();
                         break;
                     case CTBLInfo.EM_PropType.EM_PropType_PowerUp:
-                        bLeftShow = !bIsSelfTank ? SelfPowerUp() : EnemyPowerUp();
+                        bLeftShow = !bIsEnemyTank ? SelfPowerUp() : EnemyPowerUp();
                         break;
                     case CTBLInfo.EM_PropType.EM_PropType_SpeedUp:
-                        bLeftShow = !bIsSelfTank ? SelfSpeedUp() : EnemySpeedUp();
+                        bLeftShow = !bIsEnemyTank ? SelfSpeedUp() : EnemySpeedUp();
                         break;
                     case CTBLInfo.EM_PropType.EM_PropType_Steady:
-                        if (bIsSelfTank)
+                        if (bIsEnemyTank)
                         {
                             BattleScene.Instance.ClearSteady();
                         }
@@ -84,7 +84,7 @@ public class CProp : MonoBehaviour
                 }
                 // The left banner shows the player's pickup text and the right one shows the
                 // enemy's.
-                if (!bIsSelfTank)
+                if (!bIsEnemyTank)
                 {
                     pUIRocker.PlayLeft(m_pProp.strSelfText);
                 }
@@ -116,12 +116,12 @@ public class CProp : MonoBehaviour
         //释放道具的模型
         GameObject objFire = (GameObject)GameObject.Instantiate(Resources.Load("Effects/Supply/Supply_Boom"), transform.position + Vector3.up * 0.3f, Quaternion.identity);
         //所有敌方坦克爆炸
-        List<CTankBase> temp = new List<CTankBase>();
+        List<CTankBase> enemyList = new List<CTankBase>();
         foreach (var tTank in CTankManager.Instance.Enemys)
         {
-            temp.Add(tTank.Value);
+            enemyList.Add(tTank.Value);
         }
-        foreach (var tTank in temp)
+        foreach (var tTank in enemyList)
         {
             tTank.Dead(false);
         }
@@ -181,9 +181,9 @@ public class CProp : MonoBehaviour
 
     private bool SelfRepair()
     {
-        float m_fHPDel = 0;
-        float.TryParse(m_strParam, out m_fHPDel);
-        CTankManager.Instance.Self.Repair(m_fHPDel);
+        float fHPDel = 0;
+        float.TryParse(m_strParam, out fHPDel);
+        CTankManager.Instance.Self.Repair(fHPDel);
         return true;
     }
 
