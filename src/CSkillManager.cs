@@ -107,17 +107,17 @@ public class CSkillManager
                         float fRate = float.Parse(skill.strTriggerParam) / 100f;
                         // The sign of the parameter sets the direction: 30 needs above 30%, -30
                         // needs below 30%.
-                        var flag = fRate > 0 ? pParam.fHPRate > Mathf.Abs(fRate) : pParam.fHPRate < Mathf.Abs(fRate);
+                        var bRateMatch = fRate > 0 ? pParam.fHPRate > Mathf.Abs(fRate) : pParam.fHPRate < Mathf.Abs(fRate);
                         bCanTrigger = bCanTrigger && pParam.pOtherTank.Guid == CTankManager.Instance.Self.Guid;
-                        bCanTrigger = bCanTrigger && flag;
+                        bCanTrigger = bCanTrigger && bRateMatch;
                     }
                     break;
                 //时间百分比
                 case EM_TriggerType.EM_TriggerType_Time:
                     {
                         float fRate = float.Parse(skill.strTriggerParam) / 100f;
-                        var flag = fRate > 0 ? pParam.fTimeRate > Mathf.Abs(fRate) : pParam.fTimeRate < Mathf.Abs(fRate);
-                        bCanTrigger = bCanTrigger && flag;
+                        var bRateMatch = fRate > 0 ? pParam.fTimeRate > Mathf.Abs(fRate) : pParam.fTimeRate < Mathf.Abs(fRate);
+                        bCanTrigger = bCanTrigger && bRateMatch;
                         bCanTrigger = bCanTrigger && !listUsedSkills.Contains(skill.nId);
                     }
                     break;

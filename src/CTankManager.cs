@@ -323,8 +323,8 @@ public class CTankManager {
         }
         var enumerator = m_dicEnemys.Values.GetEnumerator();
         while (enumerator.MoveNext()) {
-            var val = enumerator.Current;
-            GameObject.Destroy(val.gameObject);
+            var enemy = enumerator.Current;
+            GameObject.Destroy(enemy.gameObject);
         }
         m_dicEnemys.Clear();
 	}
