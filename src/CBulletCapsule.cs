@@ -103,7 +103,7 @@ public class CBulletCapsule : CBulletMissile
         // With nEnemyLimit 5 it spawns only while fewer than 8 enemies exist.
         if (CTankManager.Instance.CurEnemyCount() < BattleScene.Instance.m_objCurStage.nEnemyLimit + 3)
         {
-            System.Guid tank = CTankManager.Instance.AddEnemy(nCapsuleID, 1, vPos,
+            CTankManager.Instance.AddEnemy(nCapsuleID, 1, vPos,
                 CTankBase.EM_TankType.EM_TankType_Enemy, null, false);
         }
     }

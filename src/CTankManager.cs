@@ -161,7 +161,7 @@ public class CTankManager {
             }
             CTankManager.Instance.m_fComboTime = BattleScene.Instance.m_uiFight.m_fMaxComboTime;
             CTankManager.Instance.m_nCombo += 1;
-            CSkillManager.ST_Result result = CSkillManager.TriggerSkill(CSkillManager.EM_TriggerType.EM_TriggerType_Combo, new CSkillManager.ST_Param() { nCombo = CTankManager.Instance.m_nCombo, pMainTank = tank, pOtherTank = CTankManager.Instance.Self });
+            CSkillManager.TriggerSkill(CSkillManager.EM_TriggerType.EM_TriggerType_Combo, new CSkillManager.ST_Param() { nCombo = CTankManager.Instance.m_nCombo, pMainTank = tank, pOtherTank = CTankManager.Instance.Self });
             BattleScene.Instance.Score += CTBLInfo.Inst.GetCombo(CTankManager.Instance.m_nCombo).nScore;
             // The combo UI shows only from the second kill on.
             if (CTankManager.Instance.m_nCombo > 1) {
