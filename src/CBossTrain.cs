@@ -83,10 +83,10 @@ public class CBossTrain : CTankBase {
 		CTerrainTower tower = go.GetComponent<CTerrainTower> ();
 		if (m_objFireEffect != null && tower != null && tower.bCreateFireEffect) {
 			Vector3 pos = go.transform.position;
-			GameObject tmp = Instantiate (m_objFireEffect, pos, Quaternion.identity) as GameObject;
+			GameObject objFire = Instantiate (m_objFireEffect, pos, Quaternion.identity) as GameObject;
 			// Parented to the moving target so the fire follows the boss as it drifts.
-			tmp.transform.parent = m_tranMoveTarget;
-			m_listEffects.Add (tmp);
+			objFire.transform.parent = m_tranMoveTarget;
+			m_listEffects.Add (objFire);
 		}
 		if (nTowerCount <= 0) {
 			this.Dead();
@@ -131,9 +131,9 @@ public class CBossTrain : CTankBase {
 			{
 				if (m_pTowers[i].m_TipPos == null)
 					continue;
-				GameObject tmp = Instantiate(m_objTip, m_pTowers[i].m_TipPos.position, Quaternion.identity) as GameObject;
-				tmp.transform.parent = m_pTowers[i].m_TipPos;
-				m_listTips.Add(tmp);
+				GameObject objTip = Instantiate(m_objTip, m_pTowers[i].m_TipPos.position, Quaternion.identity) as GameObject;
+				objTip.transform.parent = m_pTowers[i].m_TipPos;
+				m_listTips.Add(objTip);
 			}
 		}
 		else
